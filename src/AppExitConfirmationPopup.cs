@@ -1,0 +1,10 @@
+using UserInterface;
+using UserInterface.System;
+
+public class AppExitConfirmationPopup : Popup
+{
+	protected override string UiToLoad
+	{
+		get { return "AppExitConfirmationPopup"; }
+	}
+}

@@ -1,0 +1,7 @@
+using I2.Loc;
+using UnityEngine;
+using UserInterface;
+
+public class FacebookDisconnectedPopupControl : AnimatedPopupControl
+{
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using UserInterface;
+
+public class FacebookFailurePopupControl : AnimatedPopupControl
+{
+}

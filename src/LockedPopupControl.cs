@@ -1,0 +1,6 @@
+using UserInterface.System;
+
+public class LockedPopupControl : AnimatedPopupControl
+{
+    
+}

@@ -1,0 +1,35 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class MessageIconListener : MonoBehaviour
+{
+    public static MessageIconListener Instance;
+
+    [SerializeField]
+    private Text _indicator;
+
+    [SerializeField]
+    private Animator _wobbleAnimator;
+    
+	private void Awake()
+	{
+		Instance = this;
+	}
+
+    private void Start()
+    {
+        _indicator.text = SocialConduit.MessageCount.ToString();
+        PollMessages.Instance.OnMessagesUpdated += UpdateIndicator;
+        UpdateIndicator(SocialConduit.MessageCount);
+    }
+
+    public void UpdateIndicator(int count)
+    {
+        _indicator.text = count.ToString();
+
+	    if (_wobbleAnimator != null)
+	    {
+		    _wobbleAnimator.SetBool("Wobble", count > 0);
+	    }
+    }
+}

@@ -1,0 +1,6 @@
+namespace ParseModule.ServerData
+{
+    public class Score
+    {
+    }
+}

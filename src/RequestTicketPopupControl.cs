@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RequestTicketPopupControl : UserInterface.System.PopupControl {
+	[SerializeField] private FriendContentTiler _contentHolder;
+	
+	public void SetUp() {
+		
+	}
+}

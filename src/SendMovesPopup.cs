@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+using ParseModule;
+using SocialModule;
+
+public class SendMovesPopup : SelectFriendsPopup
+{
+	public SendMovesPopup(ISocialUser[] friends = null)
+	{
+		Action<List<string>, Action<bool>> onSelect = delegate(List<string> selected, Action<bool> onSent)
+		{
+			SocialConduit.SendMessages(selected, new Message("Moves"), null);
+		};
+		SendMovesPopup sendMovesPopup = this;
+		ISocialUser[] friends2 = friends;
+		sendMovesPopup._data = new SelectFriendData(onSelect, "SMVS_Title", "SMVS_Tagline", "GENSF_Button", null, friends2, false, null, string.Empty);
+	}
+}

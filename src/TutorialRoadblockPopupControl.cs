@@ -1,0 +1,7 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UserInterface.System;
+
+public class TutorialRoadblockPopupControl : AnimatedPopupControl
+{
+}

@@ -1,0 +1,124 @@
+using System.Collections.Generic;
+using I2.Loc;
+using UnityEngine;
+using UnityEngine.UI;
+using UserInterface.ProductSlide;
+using UserInterface.System;
+
+namespace UserInterface.Store
+{
+	public class StorePopupControl : AnimatedPopupControl
+	{
+		public void Init(StoreData data)
+		{
+			List<ProductSlideData> list = new List<ProductSlideData>();
+			for (int i = 0; i < data.products.Count; i++)
+			{
+				list.Add(new ProductSlideData
+				{
+					product = data.products[i],
+					currency = data.currency,
+					type = data.type
+				});
+			}
+			this.SetHeader(data.type);
+			this.Spawn(list);
+		}
+
+		private void SetHeader(StoreType type)
+		{
+			if (this._titleText == null)
+			{
+				return;
+			}
+			this._goldDisplay.SetActive(true);
+			string term;
+			switch (type)
+			{
+			case StoreType.Gold:
+				term = "GSTORE_Title";
+				this._goldDisplay.SetActive(false);
+				break;
+			case StoreType.Booster:
+				term = "BSTORE_Title";
+				break;
+			default:
+				term = "STORE_Store";
+				break;
+			}
+			this._titleText.text = ScriptLocalization.Get(term, false);
+		}
+
+		private void Spawn(List<ProductSlideData> products)
+		{
+			bool flag;
+			if (products.Count > this._showScrollWhenAbove)
+			{
+				this._scrollMain.SetActive(true);
+				flag = true;
+			}
+			else
+			{
+				this._scrollMain.SetActive(false);
+				flag = false;
+			}
+			ProductSlideControl productSlideControl;
+			UiState uiState = StateMachine.State as UiState;
+			ProductSlideControl productSlideControl2;
+			if (uiState != null && ((productSlideControl2 = (uiState.GetResource("StoreSlide") as ProductSlideControl)) != null))
+			{
+				productSlideControl = productSlideControl2;
+			}
+			else
+			{
+				productSlideControl = Resources.Load<ProductSlideControl>("StoreSlide");
+			}
+			for (int i = 0; i < products.Count; i++)
+			{
+				this.SpawnProduct(products[i], productSlideControl, flag);
+			}
+		}
+
+		private void SpawnProduct(ProductSlideData data, ProductSlideControl prefab, bool useScroll)
+		{
+			ProductSlideControl productSlideControl = UnityEngine.Object.Instantiate<ProductSlideControl>(prefab);
+			if (productSlideControl == null)
+			{
+				Debug.LogError("Could not create slide prefab", this);
+				return;
+			}
+			Transform transform = productSlideControl.transform;
+			transform.SetParent((!useScroll) ? this._container : this._scrollContainer, false);
+			productSlideControl.SetData(data);
+		}
+
+		public void OpenGoldStore()
+		{
+			StorePopup.SpawnGoldStore(true);
+		}
+
+		private const string _SLIDE_RESOURCE = "StoreSlide";
+
+		[Header("Spawn Container")]
+		[SerializeField]
+		private RectTransform _container;
+
+		[Header("Updateable Text")]
+		[SerializeField]
+		private Text _titleText;
+
+		[Header("Gold Display")]
+		[SerializeField]
+		private GameObject _goldDisplay;
+
+		[Header("Scroll")]
+		[SerializeField]
+		private GameObject _scrollMain;
+
+		[SerializeField]
+		private RectTransform _scrollContainer;
+
+		[SerializeField]
+		private int _showScrollWhenAbove = 7;
+	}
+}
