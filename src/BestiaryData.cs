@@ -2,6 +2,18 @@ using UnityEngine;
 
 public static class BestiaryData
 {
+    /// <summary>
+    /// The category indices, in the order of the categories below: the animals, the forests,
+    /// the special creatures and the sketches.
+    /// </summary>
+    public enum CreatureType
+    {
+        Creature = 0,
+        Forest = 1,
+        Special = 2,
+        Sketch = 3
+    }
+
     public static BestiaryEntry GetEntry(int category, int entry)
     {
         if (category < 0 || category >= GetCategoryCount()) { Debug.LogError("Bestiary category index out of range!"); return new BestiaryEntry(); }

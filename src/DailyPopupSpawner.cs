@@ -12,7 +12,7 @@ public class DailyPopupSpawner : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-        SocialNetwork service = SocialNetwork.Service;
+        var service = SocialNetwork.Service;
         if (!service.IsLoggedIn)
             return;
 

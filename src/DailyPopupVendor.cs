@@ -139,7 +139,7 @@ public class SendLivesTracker : DailyPopupTracker
             {"Value",friendIds}
         };
         
-        Server.CloudCall<IList<int>>("FetchFriendLivesState", parameters,
+        Server.CloudCall<int>("FetchFriendLivesState", parameters,
             delegate(ServerResult<IList<int>> result)
             {
                 var scores = result.payload;

@@ -41,7 +41,7 @@ static class Extensions
 	    }  
 	}  
 
-    public static IList<IList<IList<T>>> CastNestedLists<T>(List<List<List<T>>> nest)
+    public static IList<IList<IList<T>>> CastNestedLists<T>(this List<List<List<T>>> nest)
     {
         var castedNest = new List<IList<IList<T>>>();
 

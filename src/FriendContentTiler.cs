@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Text.RegularExpressions;
 using System;
-using Facebook.Unity;
 
 public class FriendContentTiler : MonoBehaviour
 {

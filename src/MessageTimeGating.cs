@@ -20,7 +20,7 @@ public static class MessageTimeGating
             {
                 if (FileIO.FileExists(FileName))
                 {
-                    var bytes = FileIO.ReadFromDisk<byte[]>(FileName);
+                    var bytes = FileIO.ReadFromDisk<string>(FileName);
                     _messageGates = FileIO.Deserialize<Dictionary<string, Dictionary<string, DateTime>>>(bytes);
                 }
                 else

@@ -14,7 +14,6 @@ public class Reachability : MonoBehaviour
 {
 	// CONSTANTS
 	private const float	_FORCE_OFFLINE_INTERVAL = 900f; // 900 seconds = 15 minutes
-	private const string _SERVER_HOST_NAME = "google.com";
 	private const float _TIME_OUT = 2f; // 2 seconds wait for ping
 	private const float _PING_INTERVAL = 2.5f; // 2.5 seconds ping server test interval
 
@@ -24,6 +23,8 @@ public class Reachability : MonoBehaviour
 	// INITIALIZERS
 	[SerializeField] private bool _debugMode;
 	[SerializeField] private bool _offlineMode;
+	[SerializeField] private string _serverHostName = "google.com";
+	[SerializeField] private string _facebookHostName = "integrated-plugin-canvas-rsrc.fbsbx.com";
 	private static bool _initialServerCheck = true;
 	private static bool _pingInProgress = false;
 	private static DateTime _offlineModeStart = DateTime.MinValue;
@@ -62,6 +63,11 @@ public class Reachability : MonoBehaviour
 	}
 
 	public static float AverageTime { get { return TotalTime/totalChecks; } }
+
+	public static string FacebookHostName
+	{
+		get { return _instance._facebookHostName; }
+	}
 
 	public static bool ForcedOfflineMode
 	{
@@ -125,7 +131,7 @@ public class Reachability : MonoBehaviour
 		{
 			// Retrieve host IP
 			if(string.IsNullOrEmpty(_serverIpAddress))
-				_serverIpAddress = Dns.GetHostEntry (_SERVER_HOST_NAME).AddressList [0].ToString ();
+				_serverIpAddress = Dns.GetHostEntry (_serverHostName).AddressList [0].ToString ();
 			_ping = new Ping(_serverIpAddress);
 
 			_pingInProgress = true;
@@ -180,7 +186,7 @@ public class Reachability : MonoBehaviour
 		try
 		{
 			// Retrieve host IP
-			_serverIpAddress = Dns.GetHostEntry (_SERVER_HOST_NAME).AddressList [0].ToString ();
+			_serverIpAddress = Dns.GetHostEntry (_serverHostName).AddressList [0].ToString ();
 			_ping = new Ping(_serverIpAddress);
 
 			_pingInProgress = true;

@@ -254,7 +254,7 @@ public class RoadblockLevelsPopupControl : AnimatedPopupControl {
 					Purchasing.Store.Purchase(
 						product,
 						result => {
-							if (result == Purchasing.PurchaseResult.Success) {
+							if (result == Purchasing.PurchaseResult.Succeeded) {
 								RemoveNotification();
 								
 								Close();

@@ -34,7 +34,7 @@ public static class SocialConduit
 			if (_messages == null)
 			{
 				if (FileIO.FileExists("Messages", string.Empty))
-					_messages = FileIO.Deserialize<List<Message>>(FileIO.ReadFromDisk<byte[]>("Messages", string.Empty));
+					_messages = FileIO.Deserialize<List<Message>>(FileIO.ReadFromDisk<string>("Messages", string.Empty));
 				else
 					_messages = new List<Message>();
 			}

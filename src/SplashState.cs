@@ -47,7 +47,7 @@ public class SplashState : UiState
 	public override void BeginState()
 	{
 		base.BeginState();
-		AudioPool.Instance.PlayeNewMusic(AudioPool.Instance.Clips.introMusic);
+		AudioPool.Instance.PlayeNewMusic(AudioPool.Instance.Clips.introMusic, null, 0.7f, 0f);
 		AnnouncementDownloader.Serve();
 
 		if (Reachability.ForcedOfflineMode)

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public static class SpriteTools {
 	
-	public static Sprite SpriteFromTexture(Texture2D texture){
+	public static Sprite SpriteFromTexture(this Texture2D texture){
 		if(texture == null){
 			Debug.LogWarning ("Tring to convert a null Texture");
 			return null;

@@ -72,7 +72,7 @@ public class TotemControl : UiControl
         TotemMachine.SetStartActions(HideButtons);
         TotemMachine.SetEndActions(ShowButtons);
         _continueButton.SetVisibleInstant(false);
-        AudioPool.Instance.PlayNewMusic(AudioPool.Instance.Clips.totemMusic, volume: 0.7f);
+        AudioPool.Instance.PlayNewMusic(AudioPool.Instance.Clips.totemMusic, null, 0.7f);
         ReadTutorialStatus();
         var lever = FindObjectOfType<TotemLever>();
         if (lever == null)

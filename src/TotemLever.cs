@@ -44,15 +44,15 @@ public class TotemLever : MonoBehaviour
 				allowPlay = true;
 				StartCoroutine (LeverSound ());
 				StartCoroutine (PlayoutAnimation ());
-				AchievementDefines.AchievementTriggers.ProgressTotemSpin ();
+				AchievementTriggers.ProgressTotemSpin ();
 				ParseModule.GameStateController.UpdateVirtualGoods (ParseModule.GameStateController.VirtualGoodType.SpinToken, -1);
 				if (SpinsUpdatedEvent != null) {
 					SpinsUpdatedEvent (ParseModule.GameStateController.GameState.SpinTokens);
 				}
-				int questsComp = AchievementDefines.AchievementTriggers.GetCompletedQuests ();
+				int questsComp = AchievementTriggers.GetCompletedQuests ();
 				if (FirstPlayAnalytics.IsFirstPlay () && questsComp < 10 && questsComp > FirstPlayAnalytics.totemSpins && !_hasSpunOnce) {
 					_hasSpunOnce = true;
-					AnalyticsEventHandler.firstPlay.FireEvent ("Spun The Totem After Quest " + AchievementDefines.AchievementTriggers.GetCompletedQuests ());
+					AnalyticsEventHandler.firstPlay.FireEvent ("Spun The Totem After Quest " + AchievementTriggers.GetCompletedQuests ());
 					FirstPlayAnalytics.totemSpins++;
 				}
 			} else if (animSlider.value > threshHold && ParseModule.GameStateController.GameState.SpinTokens == 0) {

@@ -192,7 +192,7 @@ public class UserTest : MonoBehaviour
                         { "Value", new List<string> { "100000000000001", "100000000000002", "100000000000003", "100000000000004", "test" } }
                     };
 
-        Server.CloudCall<IList<int>>( "FetchFriendLivesState", param, result =>
+        Server.CloudCall<int>( "FetchFriendLivesState", param, result =>
         {
             FetchLivesCallback( result.payload );
         } );

@@ -10,8 +10,6 @@ namespace Facebook
      */
     public class FBPing
     {
-        private const string _SERVER_ADDRESS = "integrated-plugin-canvas-rsrc.fbsbx.com";
-
         public static bool IsReachable
         {
             get
@@ -23,7 +21,7 @@ namespace Facebook
                 try
                 {
                     int waitTime = 0;
-                    string addr = Dns.GetHostEntry(_SERVER_ADDRESS).AddressList[0].ToString();
+                    string addr = Dns.GetHostEntry(Reachability.FacebookHostName).AddressList[0].ToString();
 
                     Ping pingReply = new Ping(addr);
 

@@ -43,7 +43,7 @@ namespace ParseModule
                         { "DateTime", LastDownloadCheck.lastUpdate }
                     };
 
-            Server.CloudCall<IList<string>>( "CheckAssetLibrary", param, result =>
+            Server.CloudCall<string>( "CheckAssetLibrary", param, result =>
             {
                 List<string> assetsToUpdate = new List<string>( result.payload );
 

@@ -72,7 +72,7 @@ namespace Purchasing
         /// </summary>
         public void SuccessPopup()
         {
-            PopupMachine.Spawn(new UserInterface.Store.PurchaseSuccessPopup(Product.id, Product.GetProductName()));
+            PopupMachine.Spawn(new PurchaseSuccessPopup(Product.id, Product.GetProductName()));
         }
 
         /// <summary>

@@ -8,7 +8,6 @@ namespace Purchasing
 {
 	using UnityEngine;
 
-	using Assets.Scripts.Util;
 
 	public class VirtualTransaction : Transaction
 	{
@@ -54,7 +53,7 @@ namespace Purchasing
 	    /// </summary>
 	    public void SuccessPopup()
 	    {
-	        UserInterface.System.PopupMachine.Spawn(new UserInterface.Store.PurchaseSuccessPopup(Product.id, Product.GetProductName()));
+	        UserInterface.System.PopupMachine.Spawn(new PurchaseSuccessPopup(Product.id, Product.GetProductName()));
 	    }
 
 	    /// <summary>

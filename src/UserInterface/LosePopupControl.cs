@@ -74,7 +74,7 @@ namespace UserInterface
             {
                 Purchasing.Store.Purchase(moreMoves, result =>
                     {
-                        if (result == Purchasing.PurchaseResult.Success)
+                        if (result == Purchasing.PurchaseResult.Succeeded)
                         {
                             Close();
                         }
@@ -92,7 +92,7 @@ namespace UserInterface
             {
                 AdVendor.IncentivisedAd(result =>
                     {
-                        if (result == AdResult.Success)
+                        if (result == AdResult.Finished)
                         {
                             if (Puzzle.Instance)
                             {

@@ -1,4 +1,3 @@
-using FacebookModule;
 using I2.Loc;
 using ParseModule;
 using SocialModule;

@@ -75,7 +75,7 @@ namespace UserInterface
 				{
 					Purchasing.Store.Purchase(passRoadblock, delegate(PurchaseResult result)
 					{
-						if (result != PurchaseResult.Success)
+						if (result != PurchaseResult.Succeeded)
 						{
 							return;
 						}
@@ -99,7 +99,7 @@ namespace UserInterface
 			{
 				AdVendor.IncentivisedAd(delegate(AdResult result)
 				{
-					if (result != AdResult.Success)
+					if (result != AdResult.Finished)
 					{
 						return;
 					}

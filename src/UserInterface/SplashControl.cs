@@ -1,7 +1,6 @@
 using UnityEngine;
 using UserInterface.System;
 using UserInterface.Store;
-using FacebookModule;
 using ParseModule;
 using SocialModule;
 using System.Collections.Generic;

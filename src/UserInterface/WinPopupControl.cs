@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UserInterface.System;
+using ParseModule;
 using SocialModule;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,0 +1,219 @@
+// The host: does the part of the Unity player that the scripts need and no more. It builds the first scene and the
+// root objects of each scene the states load (from Scenes/<name>.scene), runs the frame loop, and turns the typed
+// commands of a player into input.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public class GameHost
+    {
+        /// <summary>The scenes in build order; Init is the first scene, Editor is the level editor's own.</summary>
+        public static readonly string[] SceneOrder = { "Init", "Menu", "Map", "Game", "Story", "Totem", "Bestiary", "AppleWatch", "Editor" };
+
+        /// <summary>Virtual seconds let pass after each input, for the game to answer it.</summary>
+        public float SettleTime = 1f;
+
+        public const string Help = "commands: click <Handler> [arg] | tap <object> | drag x,y x,y ... | back | wait <seconds> | look | quit";
+
+        /// <summary>Starts the game in its first scene (or the level editor's) and lets it run its first seconds.</summary>
+        public void Boot(bool editor = false, float seconds = 5f)
+        {
+            EngineLoop.Scenes = SceneOrder;
+            EngineLoop.SceneHook = LoadScene;
+            EngineLoop.Invoke(() => Application.LoadLevel(editor ? "Editor" : "Init"));
+            EngineLoop.Run(seconds);
+        }
+
+        private static void LoadScene(string name)
+        {
+            EngineLoop.LoadSceneFile(Path.Combine(AppContext.BaseDirectory, "Scenes", name + ".scene"));
+        }
+
+        /// <summary>Runs one typed command and returns what it has to say.</summary>
+        public string Command(string line)
+        {
+            string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return "";
+            }
+            switch (words[0])
+            {
+                case "click":
+                    return words.Length < 2 ? Help : Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null);
+                case "tap":
+                    return words.Length < 2 ? Help : Tap(words[1]);
+                case "drag":
+                    return Drag(words.Skip(1).Select(ParseCell).ToList());
+                case "back":
+                    Input.PressKey(KeyCode.Escape);
+                    EngineLoop.Run(SettleTime);
+                    return "back";
+                case "wait":
+                    EngineLoop.Run(words.Length < 2 ? SettleTime : float.Parse(words[1], CultureInfo.InvariantCulture));
+                    return "waited";
+                case "look":
+                    return Look();
+                case "quit":
+                    EngineLoop.Invoke(Application.Quit);
+                    return "quit";
+                default:
+                    return Help;
+            }
+        }
+
+        #region Input
+
+        /// <summary>Presses the button wired to the public method <paramref name="handler"/> on the top-most active UI.</summary>
+        private string Click(string handler, string arg)
+        {
+            foreach (MonoBehaviour behaviour in TopMostFirst())
+            {
+                MethodInfo method = behaviour.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                    .FirstOrDefault(m => m.Name == handler && m.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly
+                        && m.GetParameters().Length == (arg == null ? 0 : 1));
+                if (method == null)
+                {
+                    continue;
+                }
+                object[] args = arg == null ? null : new[] { Convert(arg, method.GetParameters()[0].ParameterType) };
+                EngineLoop.Invoke(() => method.Invoke(behaviour, args));
+                EngineLoop.Run(SettleTime);
+                return "clicked " + behaviour.GetType().Name + "." + handler;
+            }
+            return "no button for " + handler;
+        }
+
+        /// <summary>Touches a world object by name.</summary>
+        private string Tap(string name)
+        {
+            GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
+                .FirstOrDefault(g => g.activeInHierarchy && g.name == name);
+            if (target == null)
+            {
+                return "nothing called " + name;
+            }
+            EngineLoop.Tap(target);
+            EngineLoop.Run(SettleTime);
+            return "tapped " + name;
+        }
+
+        /// <summary>Draws a finger through grid cells, through the main camera onto the tiles.</summary>
+        private string Drag(List<IntVector2> cells)
+        {
+            if (cells.Count == 0 || Camera.main == null)
+            {
+                return Help;
+            }
+            Vector3 last = Vector3.zero;
+            foreach (IntVector2 cell in cells)
+            {
+                GridElement tile = Grid.Get(cell.x, cell.y);
+                if (tile == null)
+                {
+                    break;
+                }
+                last = EngineLoop.WorldToScreenPoint(Camera.main, tile.transform.position);
+                Input.SetMouse(last, true);
+                EngineLoop.Frame();
+                EngineLoop.Frame();
+            }
+            Input.SetMouse(last, false);
+            EngineLoop.Frame();
+            EngineLoop.Run(SettleTime);
+            return "dragged " + cells.Count;
+        }
+
+        private static IntVector2 ParseCell(string text)
+        {
+            string[] parts = text.Split(',');
+            return new IntVector2(int.Parse(parts[0]), int.Parse(parts[1]));
+        }
+
+        private static object Convert(string text, Type type)
+        {
+            if (type.IsEnum)
+            {
+                return Enum.Parse(type, text, true);
+            }
+            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+        }
+
+        #endregion
+
+        #region Look
+
+        /// <summary>The state, the open popups and the texts shown.</summary>
+        public string Look()
+        {
+            var text = new StringBuilder();
+            var state = UserInterface.System.StateMachine.State;
+            text.AppendLine("state: " + (state == null ? "none" : state.GetType().Name) + " scene: " + EngineLoop.SceneName);
+            text.AppendLine("popups: " + string.Join(", ", OpenPopups()));
+            foreach (string shown in TextsShown())
+            {
+                text.AppendLine("text: " + shown);
+            }
+            return text.ToString().TrimEnd();
+        }
+
+        /// <summary>The popups on screen, top-most first.</summary>
+        public List<string> OpenPopups()
+        {
+            return TopMostFirst().OfType<UserInterface.System.PopupControl>().Select(p => p.gameObject.name.Replace("(Clone)", "")).Distinct().ToList();
+        }
+
+        /// <summary>Every text of an active Text on screen, in the order they are drawn.</summary>
+        public List<string> TextsShown()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text))
+                .OrderBy(t => HierarchyPath(t.transform), new PathOrder()).Select(t => t.text).ToList();
+        }
+
+        /// <summary>Active behaviours, the UI first, top-most first: later depths and later siblings are drawn on top.</summary>
+        private static List<MonoBehaviour> TopMostFirst()
+        {
+            return UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.enabled && b.gameObject.activeInHierarchy)
+                .OrderByDescending(b => HierarchyPath(b.transform), new PathOrder()).ToList();
+        }
+
+        /// <summary>Sibling indices from the root down; objects under the UI canvas rank above the world.</summary>
+        private static List<int> HierarchyPath(Transform transform)
+        {
+            var path = new List<int>();
+            Transform root = transform;
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                path.Insert(0, t.GetSiblingIndex());
+                root = t;
+            }
+            path[0] = root.name == "UI" ? 1 : 0;
+            return path;
+        }
+
+        private class PathOrder : IComparer<List<int>>
+        {
+            public int Compare(List<int> a, List<int> b)
+            {
+                for (int i = 0; i < Math.Min(a.Count, b.Count); i++)
+                {
+                    if (a[i] != b[i])
+                    {
+                        return a[i].CompareTo(b[i]);
+                    }
+                }
+                return a.Count.CompareTo(b.Count);
+            }
+        }
+
+        #endregion
+    }
+}
