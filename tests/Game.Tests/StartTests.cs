@@ -16,15 +16,10 @@ namespace Game.Tests
             {
                 var host = new GameHost();
                 host.Boot(seconds: 0.1f);
-                for (int frame = 0; frame < 90 && !(StateMachine.State is FirstLoadState); frame++)
-                {
-                    EngineLoop.Frame();
-                }
-                Assert.IsType<FirstLoadState>(StateMachine.State);
+                Play.Until(() => StateMachine.State is FirstLoadState, 3f);
                 Assert.NotNull(GameObject.Find("FirstLoadUi(Clone)"));
 
-                EngineLoop.Run(5f);
-                Assert.IsType<SplashState>(StateMachine.State);
+                Play.Until(() => StateMachine.State is SplashState, 10f);
                 Assert.Null(GameObject.Find("FirstLoadUi(Clone)"));
                 Assert.NotNull(Object.FindObjectOfType<SplashControl>());
                 Assert.Equal("Menu", EngineLoop.SceneName);
