@@ -17,7 +17,7 @@ namespace Game.Tests
             EngineLoop.ShowLogs = false;
             var host = new GameHost();
             host.Boot(seconds: 0.1f);
-            Until(() => StateMachine.State is SplashState);
+            Until(() => StateMachine.State is SplashState && UnityEngine.Object.FindObjectOfType<UserInterface.SplashControl>() != null);
             return host;
         }
 

@@ -19,7 +19,8 @@ namespace Game.Tests
                 Play.Until(() => StateMachine.State is FirstLoadState, 3f);
                 Assert.NotNull(GameObject.Find("FirstLoadUi(Clone)"));
 
-                Play.Until(() => StateMachine.State is SplashState, 10f);
+                Play.Until(() => Object.FindObjectOfType<SplashControl>() != null, 10f);
+                Assert.IsType<SplashState>(StateMachine.State);
                 Assert.Null(GameObject.Find("FirstLoadUi(Clone)"));
                 Assert.NotNull(Object.FindObjectOfType<SplashControl>());
                 Assert.Equal("Menu", EngineLoop.SceneName);
