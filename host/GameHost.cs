@@ -21,7 +21,7 @@ namespace Host
         /// <summary>Virtual seconds let pass after each input, for the game to answer it.</summary>
         public float SettleTime = 1f;
 
-        public const string Help = "commands: click <Handler> [arg] | tap <object> | drag x,y x,y ... | back | wait <seconds> | look | quit";
+        public const string Help = "commands: click <Handler> [arg] | tap <object> | type <field> <text> | drag x,y x,y ... | back | pause | resume | wait <seconds> | look | quit";
 
         /// <summary>Starts the game in its first scene (or the level editor's) and lets it run its first seconds.</summary>
         public void Boot(bool editor = false, float seconds = 5f)
@@ -51,12 +51,19 @@ namespace Host
                     return words.Length < 2 ? Help : Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null);
                 case "tap":
                     return words.Length < 2 ? Help : Tap(words[1]);
+                case "type":
+                    return words.Length < 2 ? Help : Type(words[1], string.Join(" ", words.Skip(2)));
                 case "drag":
                     return Drag(words.Skip(1).Select(ParseCell).ToList());
                 case "back":
                     Input.PressKey(KeyCode.Escape);
                     EngineLoop.Run(SettleTime);
                     return "back";
+                case "pause":
+                case "resume":
+                    EngineLoop.SendApplicationPause(words[0] == "pause");
+                    EngineLoop.Run(SettleTime);
+                    return words[0] == "pause" ? "left the game" : "back in the game";
                 case "wait":
                     EngineLoop.Run(words.Length < 2 ? SettleTime : float.Parse(words[1], CultureInfo.InvariantCulture));
                     return "waited";
@@ -75,21 +82,43 @@ namespace Host
         /// <summary>Presses the button wired to the public method <paramref name="handler"/> on the top-most active UI.</summary>
         private string Click(string handler, string arg)
         {
-            foreach (MonoBehaviour behaviour in TopMostFirst())
+            // A handler that takes nothing, given a number: the n-th such button in list order (a store's products).
+            List<MonoBehaviour> pressable = TopMostFirst().Where(b => Shown(b, true)).ToList();
+            int nth;
+            if (arg != null && int.TryParse(arg, out nth) && !pressable.Any(b => Handler(b, handler, 1) != null))
             {
-                MethodInfo method = behaviour.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                    .FirstOrDefault(m => m.Name == handler && m.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly
-                        && m.GetParameters().Length == (arg == null ? 0 : 1));
+                pressable = pressable.Where(b => Handler(b, handler, 0) != null).Reverse().Skip(nth - 1).Take(1).ToList();
+                arg = null;
+            }
+            foreach (MonoBehaviour behaviour in pressable)
+            {
+                MethodInfo method = Handler(behaviour, handler, arg == null ? 0 : 1);
                 if (method == null)
                 {
                     continue;
                 }
                 object[] args = arg == null ? null : new[] { Convert(arg, method.GetParameters()[0].ParameterType) };
-                EngineLoop.Invoke(() => method.Invoke(behaviour, args));
+                try
+                {
+                    EngineLoop.Invoke(() => method.Invoke(behaviour, args));
+                }
+                catch (TargetInvocationException e)
+                {
+                    // As the engine does for a button's handler: logged, and the game goes on.
+                    EngineLoop.Errors.Add(e.InnerException);
+                    Debug.LogError(e.InnerException);
+                }
                 EngineLoop.Run(SettleTime);
                 return "clicked " + behaviour.GetType().Name + "." + handler;
             }
             return "no button for " + handler;
+        }
+
+        private static MethodInfo Handler(MonoBehaviour behaviour, string name, int parameters)
+        {
+            return behaviour.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .FirstOrDefault(m => m.Name == name && m.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly
+                    && m.GetParameters().Length == parameters);
         }
 
         /// <summary>Touches a world object by name.</summary>
@@ -104,6 +133,33 @@ namespace Host
             EngineLoop.Tap(target);
             EngineLoop.Run(SettleTime);
             return "tapped " + name;
+        }
+
+        /// <summary>Types into an input field, or moves a slider to a value, found by its object's name.</summary>
+        private string Type(string name, string text)
+        {
+            foreach (Selectable field in UnityEngine.Object.FindObjectsOfType<Selectable>())
+            {
+                if (field.name != name || !field.gameObject.activeInHierarchy || !Shown(field, true))
+                {
+                    continue;
+                }
+                if (field is InputField)
+                {
+                    ((InputField)field).text = text;
+                }
+                else if (field is Slider)
+                {
+                    ((Slider)field).value = float.Parse(text, CultureInfo.InvariantCulture);
+                }
+                else
+                {
+                    continue;
+                }
+                EngineLoop.Run(SettleTime);
+                return "typed " + name;
+            }
+            return "no field " + name;
         }
 
         /// <summary>Draws a finger through grid cells, through the main camera onto the tiles.</summary>
@@ -162,21 +218,69 @@ namespace Host
             {
                 text.AppendLine("text: " + shown);
             }
+            foreach (string row in GridShown())
+            {
+                text.AppendLine("grid: " + row);
+            }
             return text.ToString().TrimEnd();
         }
 
         /// <summary>The popups on screen, top-most first.</summary>
         public List<string> OpenPopups()
         {
-            return TopMostFirst().OfType<UserInterface.System.PopupControl>().Select(p => p.gameObject.name.Replace("(Clone)", "")).Distinct().ToList();
+            return TopMostFirst().OfType<UserInterface.System.PopupControl>().Where(p => Shown(p, false)).Select(p => p.gameObject.name.Replace("(Clone)", "")).Distinct().ToList();
         }
 
         /// <summary>Every text of an active Text on screen, in the order they are drawn.</summary>
         public List<string> TextsShown()
         {
-            return UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text))
+            return UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled && t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text) && Shown(t, false))
                 .OrderBy(t => HierarchyPath(t.transform), new PathOrder()).Select(t => t.text).ToList();
         }
+
+        /// <summary>False under a canvas group that hides it, or, for a press, that lets no touch through.</summary>
+        private static bool Shown(Component component, bool touched)
+        {
+            for (Transform t = component.transform; t != null; t = t.parent)
+            {
+                CanvasGroup group = t.GetComponent<CanvasGroup>();
+                if (group != null && (group.alpha <= 0f || touched && (!group.interactable || !group.blocksRaycasts)))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        /// <summary>The puzzle's grid, a row of cells for each y: what each cell is (S start, H home, M shared home,
+        /// F food, B bridge, # blocked, . empty) and the lines through it.</summary>
+        private static List<string> GridShown()
+        {
+            var rows = new List<string>();
+            if (UnityEngine.Object.FindObjectOfType<Grid>() == null || Grid.Get(0, 0) == null)
+            {
+                return rows;
+            }
+            for (int y = 0; y < Grid.GridSize.y; y++)
+            {
+                var row = new StringBuilder();
+                for (int x = 0; x < Grid.GridSize.x; x++)
+                {
+                    GridElement tile = Grid.Get(x, y);
+                    string kind = tile == null ? "?" : CellKinds.FirstOrDefault(k => tile.node.GetType().Name.StartsWith(k.Key)).Value ?? ".";
+                    string lines = tile == null ? "" : string.Join("/", tile.node.LineIds.Where(id => id >= 0));
+                    row.Append((kind + lines).PadRight(5));
+                }
+                rows.Add(row.ToString().TrimEnd());
+            }
+            return rows;
+        }
+
+        private static readonly Dictionary<string, string> CellKinds = new Dictionary<string, string>
+        {
+            { "GridStart", "S" }, { "GridEnd", "H" }, { "GridMultiEnd", "M" }, { "GridCollection", "F" },
+            { "GridBridge", "B" }, { "GridHorizontal", "B" }, { "GridVertical", "B" }, { "GridBlocked", "#" }
+        };
 
         /// <summary>Active behaviours, the UI first, top-most first: later depths and later siblings are drawn on top.</summary>
         private static List<MonoBehaviour> TopMostFirst()

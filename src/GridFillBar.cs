@@ -115,7 +115,7 @@ public class GridFillBar : LerpImageFill
     {
         float value = base.SetTarget (newTarget);
 
-        if (_starAnimators == null)
+        if (_starAnimators == null || _normStars == null)
         {
             return value;
         }

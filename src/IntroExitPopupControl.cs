@@ -12,4 +12,9 @@ public class IntroExitPopupControl : AnimatedPopupControl
             popup.CallCallback();
         }
     }
+
+    public override void Escape()
+    {
+        TreeExit();
+    }
 }

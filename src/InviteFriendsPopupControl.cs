@@ -149,7 +149,7 @@ public class InviteFriendsPopupControl : AnimatedPopupControl
         {
             var referralIds = new List<string>();
             for (int i = 0; i < 5; i++)
-                referralIds.Add(referrals[i].Id);
+                referralIds.Add(referrals[i].Name);
             SocialController.RemoveAcceptedReferral(null, referralIds, null);
             GivePrize();
         }

@@ -3,7 +3,8 @@
  * starts and given back when it is won; one more comes back every refill period until the lives are
  * full, counted from the time the refill started, so the time away is caught up on the next run.
  * While bought unlimited lives last, none is taken. Listeners hear of every change of the lives
- * or of the seconds left.
+ * or of the seconds left. The tracker counts the lives itself and writes its count into the save
+ * data; what others write there (a load, the server's copy, a repair) it takes in at its next frame.
  */
 using System;
 using ParseModule;
@@ -55,6 +56,13 @@ public class LifeTracker : MonoBehaviour
     private int _shownLives = -1;
     private int _shownSeconds = -1;
 
+    /// <summary>
+    /// The lives as the tracker counts them: the save data's at its last frame, then moved by its own
+    /// changes. A caller that adds lives to the save data and then tells the tracker of them
+    /// (GameStateController's Life goods) so gets them once. -1 before the first frame with a user.
+    /// </summary>
+    private int _counted = -1;
+
     #endregion
 
     #region Properties
@@ -67,6 +75,11 @@ public class LifeTracker : MonoBehaviour
     public bool LivesFull
     {
         get { return Life >= MaxLives; }
+    }
+
+    private int Counted
+    {
+        get { return _counted < 0 ? Life : _counted; }
     }
 
     #endregion
@@ -97,6 +110,7 @@ public class LifeTracker : MonoBehaviour
         {
             UserController.Save();
         }
+        _counted = Life;
 
         int seconds = (int)Math.Ceiling(GetRemaining().TotalSeconds);
         if (Life != _shownLives || seconds != _shownSeconds)
@@ -111,7 +125,7 @@ public class LifeTracker : MonoBehaviour
 
     public void AddLife(int amount)
     {
-        SetLives(Life + amount);
+        SetLives(Counted + amount);
     }
 
     public void TakeLife(int amount)
@@ -120,7 +134,7 @@ public class LifeTracker : MonoBehaviour
         {
             return;
         }
-        SetLives(Life - amount);
+        SetLives(Counted - amount);
     }
 
     public void RefillLives()
@@ -202,11 +216,12 @@ public class LifeTracker : MonoBehaviour
     {
         ParseModule.LocalData.GameState state = State;
 
-        if (state.Lives >= state.MaxLives)
+        if (Counted >= state.MaxLives)
         {
             state.LifeRefillStart = DateTime.UtcNow;
         }
         state.Lives = Mathf.Clamp(lives, 0, state.MaxLives);
+        _counted = state.Lives;
         state.Changes++;
 
         UserController.Save();

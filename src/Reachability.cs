@@ -262,8 +262,9 @@ public class Reachability : MonoBehaviour
 			{
 				ForcedOfflineMode = false;
 				_offlineModeStart = DateTime.MinValue;
-				return true;
+				return false;
 			}
+			return true;
 		}
 		return false;
 	}

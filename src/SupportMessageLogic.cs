@@ -17,7 +17,7 @@ public class SupportMessageLogic : MessageLogic
 
     public override MessageSlideData CreateMessageData(LinkedMessage linkedMessage)
     {
-        var product = ProductList.AllProducts[linkedMessage.message.payload];
+        var product = ProductList.AllProducts.ContainsKey(linkedMessage.message.payload) ? ProductList.AllProducts[linkedMessage.message.payload] : null;
         var title = MessageTitle;
         var subtitle = product != null ? string.Format(ScriptLocalization.Get("MSGS_SupportSubtext"), product.GetProductName())
             : ScriptLocalization.Get("MSGS_SupportError");

@@ -111,7 +111,7 @@ public class WorldMapTiler : MonoBehaviour {
     if(needsBelow) --mapNeeded;
     if(mapNeeded + ChunkAmount >= MapConstants.MapAmount())
       --mapNeeded;
-    return mapNeeded;
+    return Mathf.Max(mapNeeded, 0);
   }
 
   void CenterCameraOnPosition(float questZ, int map){

@@ -57,14 +57,14 @@ namespace ParseModule
 
             if ( serverAnnouncement.ContainsKey( "fullScreen" ) && serverAnnouncement.Get<ParseFile>( "fullScreen" ) != null )
             {
-                Instance.StartCoroutine( Instance.FetchTexture( "FullScreen", serverAnnouncement, result => { localAnnouncement.fullScreen = result; } ) );
+                Instance.StartCoroutine( Instance.FetchTexture( "fullScreen", serverAnnouncement, result => { localAnnouncement.fullScreen = result; } ) );
                 while ( localAnnouncement.fullScreen == null )
                 { yield return null; }
             }
 
-            if ( serverAnnouncement.ContainsKey( "PopImage" ) && serverAnnouncement.Get<ParseFile>( "PopImage" ) != null )
+            if ( serverAnnouncement.ContainsKey( "popImage" ) && serverAnnouncement.Get<ParseFile>( "popImage" ) != null )
             {
-                Instance.StartCoroutine( Instance.FetchTexture( "PopImage", serverAnnouncement, result => { localAnnouncement.popImage = result; } ) );
+                Instance.StartCoroutine( Instance.FetchTexture( "popImage", serverAnnouncement, result => { localAnnouncement.popImage = result; } ) );
                 while ( localAnnouncement.popImage == null )
                 { yield return null; }
             }

@@ -98,6 +98,10 @@ namespace Parse
 
         public ParseACL(ParseUser owner) { ownerId = owner != null ? owner.ObjectId : null; }
 
+        internal ParseACL(string ownerId) { this.ownerId = ownerId; }
+
+        internal string OwnerId { get { return ownerId; } }
+
         internal ParseACL(ParseACL other)
         {
             ownerId = other.ownerId;
@@ -131,6 +135,8 @@ namespace Parse
             this.name = name;
             this.url = url;
         }
+
+        internal string Name { get { return name; } }
 
         public Uri Url
         {

@@ -1,7 +1,7 @@
-// Stand-in for the Parse SDK and the game's Parse server: the server's store, held in this process
-// (ParseStore is the stand-in's own API for tests and the host, not a Parse API), plus what the SDK
-// types share: the class registry, value encoding/conversion and the tasks, which all run on the
-// frame loop's scheduler so they complete in frame order.
+// Stand-in for the Parse SDK and the game's Parse server: the server's store, held in this process and
+// kept in a file between runs (ParseServerFile.cs) (ParseStore is the stand-in's own API for tests and
+// the host, not a Parse API), plus what the SDK types share: the class registry, value encoding/conversion
+// and the tasks, which all run on the frame loop's scheduler so they complete in frame order.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ using UnityEngine;
 namespace Parse
 {
     /// <summary>
-    /// The server side. Each class is a list of rows in the order they were made; a row is a
+    /// The server side, kept in a file between runs (ParseServerFile.cs). Each class is a list of rows in the order they were made; a row is a
     /// dictionary of stored fields plus "objectId", "createdAt" and "updatedAt". Stored values are
     /// string, bool, long, double, DateTime (UTC), byte[], ParseFile, ParseACL, List&lt;object&gt;,
     /// Dictionary&lt;string, object&gt; and pointers (a dictionary with "__type" = "Pointer",
@@ -26,8 +26,15 @@ namespace Parse
         static readonly Dictionary<string, List<Dictionary<string, object>>> classes = new Dictionary<string, List<Dictionary<string, object>>>();
         static System.Random random = new System.Random(1);
 
+        static Dictionary<string, object> config = new Dictionary<string, object>();
+        static bool loaded;
+
         /// <summary>Values ParseConfig.GetAsync hands out; an absent key leaves the code's default.</summary>
-        public static Dictionary<string, object> Config { get; private set; } = new Dictionary<string, object>();
+        public static Dictionary<string, object> Config
+        {
+            get { Load(); return config; }
+            private set { config = value; }
+        }
 
         /// <summary>While set, every call to the server fails as if there were no connection.</summary>
         public static bool Offline { get; set; }
@@ -35,12 +42,14 @@ namespace Parse
         /// <summary>Empties the server and forgets the signed-in user and the fetched config.</summary>
         public static void Reset()
         {
+            loaded = true;
             classes.Clear();
             Config = new Dictionary<string, object>();
             Offline = false;
             random = new System.Random(1);
             ParseUser.current = null;
             ParseConfig.current = null;
+            Keep();
         }
 
         /// <summary>The live rows of a class (users are "_User"); an unknown class has none.</summary>
@@ -67,6 +76,7 @@ namespace Parse
             var obj = new ParseObject(className);
             foreach (var field in fields) obj[field.Key] = field.Value;
             Save(obj, true);
+            Keep();
             return obj.ObjectId;
         }
 
@@ -74,12 +84,14 @@ namespace Parse
         public static void Add(ParseObject obj)
         {
             Save(obj, true);
+            Keep();
         }
 
         #region Rows
 
         internal static List<Dictionary<string, object>> Rows(string className)
         {
+            Load();
             List<Dictionary<string, object>> rows;
             if (!classes.TryGetValue(className, out rows)) classes[className] = rows = new List<Dictionary<string, object>>();
             return rows;
@@ -107,6 +119,26 @@ namespace Parse
         {
             var d = value as IDictionary;
             return d != null && d.Contains("__type") && "Pointer".Equals(d["__type"]);
+        }
+
+        /// <summary>Reads back the server kept in its file (ParseServerFile.cs), once, at the first use in this run.</summary>
+        static void Load()
+        {
+            if (loaded) return;
+            loaded = true;
+            var kept = ParseServerFile.Read();
+            if (kept == null) return;
+            foreach (var c in (Dictionary<string, object>)kept["classes"])
+                classes[c.Key] = ((List<object>)c.Value).Cast<Dictionary<string, object>>().ToList();
+            config = (Dictionary<string, object>)kept["config"];
+            random = new System.Random(classes.Values.Sum(rows => rows.Count) + 1);
+        }
+
+        /// <summary>Writes the server to its file, after each call to it.</summary>
+        static void Keep()
+        {
+            Load();
+            ParseServerFile.Write(classes, config);
         }
 
         #endregion
@@ -410,7 +442,9 @@ namespace Parse
             return Task.Factory.StartNew(() =>
             {
                 if (Offline && !local) throw NoConnection();
-                return work();
+                var result = work();
+                Keep();
+                return result;
             }, CancellationToken.None, TaskCreationOptions.None, EngineLoop.Scheduler);
         }
 

@@ -1,8 +1,9 @@
-// Stand-in for the Parse SDK: ParseUser (sign up, log in and out, the current user, password reset)
+// Stand-in for the Parse SDK: ParseUser (sign up, log in and out, the current user kept on the device, password reset)
 // and ParseFacebookUtils (log in with, link and unlink a Facebook id), over the in-process store.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json;
 using System.Threading.Tasks;
 using UnityEngine;
 
@@ -10,7 +11,46 @@ namespace Parse
 {
     public class ParseUser : ParseObject
     {
-        internal static ParseUser current;
+        static ParseUser currentUser;
+        static bool restored;
+
+        /// <summary>
+        /// The signed-in user. As the SDK does, it is kept on the device (PlayerPrefs "currentUser": its
+        /// objectId and username), so it is still signed in at the next start.
+        /// </summary>
+        internal static ParseUser current
+        {
+            get
+            {
+                if (!restored)
+                {
+                    restored = true;
+                    currentUser = Restore();
+                }
+                return currentUser;
+            }
+            set
+            {
+                restored = true;
+                currentUser = value;
+                PlayerPrefs.SetString("currentUser", value == null || value.ObjectId == null ? ""
+                    : JsonSerializer.Serialize(new[] { value.ObjectId, value.Username }));
+            }
+        }
+
+        /// <summary>The kept user: its row when the store has it, else its objectId and username alone.</summary>
+        static ParseUser Restore()
+        {
+            string kept = PlayerPrefs.GetString("currentUser");
+            if (string.IsNullOrEmpty(kept)) return null;
+            string[] idAndName = JsonSerializer.Deserialize<string[]>(kept);
+            var row = ParseStore.Find("_User", idAndName[0]);
+            if (row != null) return (ParseUser)ParseStore.Materialize("_User", row);
+            var user = (ParseUser)ParseStore.Create("_User");
+            user.ObjectId = idAndName[0];
+            user.data["username"] = idAndName[1];
+            return user;
+        }
 
         public ParseUser() { }
 

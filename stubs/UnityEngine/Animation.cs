@@ -46,7 +46,7 @@ namespace UnityEngine
     public class AnimationState
     {
         public float time { get; set; }
-        public float length => 0f;
+        public float length { get; internal set; }
         public float weight { get; set; }
         public bool enabled { get; set; }
     }
@@ -54,6 +54,8 @@ namespace UnityEngine
     /// Legacy animation: clips are blank (length 0), so nothing is ever still playing.
     public class Animation : Behaviour
     {
+        /// <summary>The stand-in's own: how long this object's clips play, as their states report it (0 unless the scene gives it).</summary>
+        [SerializeField] float clipLength = 0f;
         readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
         readonly Dictionary<string, AnimationClip> _clips = new Dictionary<string, AnimationClip>();
         AnimationClip _clip;
@@ -62,7 +64,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!_states.TryGetValue(name, out AnimationState s)) _states[name] = s = new AnimationState();
+                if (!_states.TryGetValue(name, out AnimationState s)) _states[name] = s = new AnimationState { length = clipLength };
                 return s;
             }
         }

@@ -88,11 +88,11 @@ namespace UnityEngine
         public const int SystemSetting = -2;
     }
 
-    /// <summary>A fixed portrait screen.</summary>
+    /// <summary>A portrait screen; only tests turn the device (internal setters).</summary>
     public static class Screen
     {
-        public static int width => 1080;
-        public static int height => 1920;
+        public static int width { get; internal set; } = 1080;
+        public static int height { get; internal set; } = 1920;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static bool autorotateToPortrait { get; set; } = true;
         public static bool autorotateToPortraitUpsideDown { get; set; } = true;

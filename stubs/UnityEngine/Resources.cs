@@ -9,7 +9,7 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         internal byte[] data = new byte[0];
-        public byte[] bytes => data;
+        public byte[] bytes => (byte[])data.Clone(); // a copy on each read, as in Unity
         public string text
         {
             get

@@ -16,9 +16,10 @@ namespace UnityEngine
     ///                                       header belong to the root (named after the file) and headers are its children.
     ///   TypeName field=value ...            a component on the current object (simple or full type name); field=value sets a
     ///                                       field or property: a value (string, number, bool, enum, "x,y[,z]" vector, "r,g,b[,a]"
-    ///                                       colour; "..." quotes spaces), a count for an array/List (or a comma list of values),
-    ///                                       null to keep a reference null, the name/path of an object in the same file for an
-    ///                                       object/component reference, or a Resources path for an asset.
+    ///                                       colour; "..." quotes spaces), a count for an array/List (or a comma list of values,
+    ///                                       ';' between vectors/colours, or of references), null to keep a reference null, the
+    ///                                       name/path of an object in the same file for an object/component reference, or a
+    ///                                       Resources path for an asset or a prefab.
     /// Building adds all objects and components first (Awake deferred), then fills the inspector references, then runs
     /// Awake/OnEnable (not for prefab templates).
     /// </summary>
@@ -101,7 +102,15 @@ namespace UnityEngine
                     foreach (var (key, value) in Pairs(tokens.Skip(1), where)) Assign(set, comp, key, value, where);
                 }
                 set.comps.RemoveAll(c => c.destroyed);
-                foreach (var r in set.refs) SetMember(r.Key.Item2, r.Key.Item1, Named(set, MemberType(r.Key.Item2), r.Value));
+                foreach (var r in set.refs)
+                {
+                    Type mt = MemberType(r.Key.Item2), elem = ElementType(mt);
+                    if (elem == null) { SetMember(r.Key.Item2, r.Key.Item1, Named(set, mt, r.Value)); continue; }
+                    string[] names = r.Value.Split(',');
+                    IList list = MakeCollection(mt, names.Length);
+                    for (int i = 0; i < names.Length; i++) list[i] = Named(set, elem, names[i]);
+                    SetMember(r.Key.Item2, r.Key.Item1, list);
+                }
                 foreach (var r in set.counts)
                 {
                     Type mt = MemberType(r.Key.Item2);
@@ -232,9 +241,10 @@ namespace UnityEngine
             else if (elem != null)
             {
                 if (!value.Contains(",") && int.TryParse(value, out int count) && count >= 0) set.counts[slot] = count;
+                else if (typeof(Object).IsAssignableFrom(elem)) set.refs[slot] = value;
                 else
                 {
-                    string[] items = value.Split(',');
+                    string[] items = value.Split(elem == typeof(Vector2) || elem == typeof(Vector3) || elem == typeof(Color) ? ';' : ',');
                     IList list = MakeCollection(mt, items.Length);
                     for (int i = 0; i < items.Length; i++) list[i] = ParseValue(elem, items[i], where);
                     SetMember(member, comp, list);
@@ -287,7 +297,8 @@ namespace UnityEngine
                 }
                 else if (IsSerializableClass(ft) && depth < 7)
                 {
-                    if (value == null) f.SetValue(target, value = Create(ft));
+                    // A curve the inspector would hold: the blank one is a straight rise from 0 to 1.
+                    if (value == null) f.SetValue(target, value = ft == typeof(AnimationCurve) ? AnimationCurve.Linear(0f, 0f, 1f, 1f) : Create(ft));
                     FillFields(set, value, ft, holder, depth + 1);
                 }
             }
@@ -354,7 +365,8 @@ namespace UnityEngine
                     Component c = go.GetComponent(ft);
                     if (c != null) return c;
                 }
-                throw new FormatException(set.source + ": no object '" + name + "' with a " + ft.Name);
+                // Else a prefab, as an inspector names a prefab asset.
+                return Resources.Load(name, ft) ?? throw new FormatException(set.source + ": no object or prefab '" + name + "' with a " + ft.Name);
             }
             return Resources.Load(name, ft) ?? throw new FormatException(set.source + ": no asset '" + name + "' of type " + ft.Name);
         }

@@ -91,27 +91,26 @@ namespace UnityEngine
 
     /// A real ICMP echo, sent in the background. isDone turns true when a reply arrives
     /// (never, if none does); time is the round trip in ms, -1 until then.
+    /// A real echo, sent when the Ping is made and answered before the game's next look at it: the game times its
+    /// pings on the virtual clock, which runs ahead of the wire. No reply within a second: never done.
     public sealed class Ping
     {
-        volatile int _time = -1;
-        volatile bool _done;
+        readonly int _time = -1;
+        readonly bool _done;
 
         public Ping(string address)
         {
-            Task.Run(() =>
+            try
             {
-                try
+                using var ping = new System.Net.NetworkInformation.Ping();
+                var reply = ping.Send(address, 1000);
+                if (reply.Status == System.Net.NetworkInformation.IPStatus.Success)
                 {
-                    using var ping = new System.Net.NetworkInformation.Ping();
-                    var reply = ping.Send(address, 4000);
-                    if (reply.Status == System.Net.NetworkInformation.IPStatus.Success)
-                    {
-                        _time = (int)reply.RoundtripTime;
-                        _done = true;
-                    }
+                    _time = (int)reply.RoundtripTime;
+                    _done = true;
                 }
-                catch (Exception) { }
-            });
+            }
+            catch (Exception) { }
         }
 
         public bool isDone => _done;

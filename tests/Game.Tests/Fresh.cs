@@ -20,9 +20,21 @@ namespace Game.Tests
 
         public static void Run(Action body)
         {
+            Run(Device(), body);
+        }
+
+        /// <summary>A new data folder, which several fresh loads of the game may share, as one device does between starts.</summary>
+        public static string Device()
+        {
             string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(data);
-            Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+            return data;
+        }
+
+        /// <summary>Runs a body in a fresh load of the game on the data folder of <paramref name="device"/>.</summary>
+        public static void Run(string device, Action body)
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", device);
             var context = new FreshContext();
             try
             {

@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Host;
+using Parse;
+using ParseModule;
+using UnityEngine;
+using UserInterface;
+using UserInterface.System;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The player's account: sign-up, the local save, server saves and the next start (JOBS J70).</summary>
+    public class AccountTests
+    {
+        #region Helpers
+
+        /// <summary>The server's row of the player.</summary>
+        static Dictionary<string, object> ServerUser()
+        {
+            return ParseStore.Objects("_User").Single(r => (string)r["username"] == UserController.LocalUser.Username);
+        }
+
+        /// <summary>The local save as the next start reads it.</summary>
+        internal static ParseModule.LocalData.User Saved()
+        {
+            return FileIO.Deserialize<ParseModule.LocalData.User>(FileIO.ReadFromDisk<byte[]>("LocalUser"), true);
+        }
+
+        /// <summary>Boots the game on a device without a connection, as far as the splash.</summary>
+        static GameHost BootOffline()
+        {
+            ParseStore.Offline = true;
+            EngineLoop.ShowLogs = false;
+            var host = new GameHost();
+            host.Boot(seconds: 0f);
+            Play.Until(() => UnityEngine.Object.FindObjectOfType<Reachability>() != null);
+            Reachability.TempOfflineMode();
+            Play.Until(() => UnityEngine.Object.FindObjectOfType<SplashControl>() != null);
+            return host;
+        }
+
+        /// <summary>The player leaves the game for a moment and comes back.</summary>
+        static void Pause(GameHost host)
+        {
+            EngineLoop.SendApplicationPause(true);
+            host.Command("wait 1");
+            EngineLoop.SendApplicationPause(false);
+        }
+
+        #endregion
+
+        [Fact]
+        public void ANewPlayerSignsUpWithItsPartsAndIsSavedOnTheDevice()
+        {
+            Fresh.Run(() =>
+            {
+                Play.Boot();
+
+                ParseModule.LocalData.User user = UserController.LocalUser;
+                Assert.Matches("^U[0-9A-Z]{10}$", user.Username);
+                Dictionary<string, object> row = ServerUser();
+                Assert.Equal(user.Password, row["password"]);
+                foreach (string part in new[] { "social", "gameState", "wallet", "support", "messages" })
+                {
+                    Assert.NotNull(ParseStore.Follow(row[part]));
+                }
+                Assert.True(((ParseACL)row["ACL"]).PublicReadAccess);
+                Assert.False(((ParseACL)row["ACL"]).PublicWriteAccess);
+                Assert.False(((ParseACL)ParseStore.Follow(row["wallet"])["ACL"]).PublicReadAccess);
+                Assert.Equal(30L, ParseStore.Follow(row["wallet"])["currency"]);
+                Assert.Equal(user.Username, Saved().Username);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void APlayerWhoStartedOfflineIsSignedUpAtTheNextStartWithItsSave()
+        {
+            string device = Fresh.Device();
+            Fresh.Run(device, () =>
+            {
+                GameHost host = BootOffline();
+                Assert.Equal("OFFLINEUSER", UserController.LocalUser.Username);
+                host.Command("click DebugUnlock");
+                Pause(host);
+                Assert.Equal(3, Saved().GameState.Stars[0][1][4]);
+                Assert.Empty(ParseStore.Objects("_User"));
+                Assert.Empty(EngineLoop.Errors);
+            });
+            Fresh.Run(device, () =>
+            {
+                GameHost host = Play.Boot();
+                Assert.Matches("^U[0-9A-Z]{10}$", UserController.LocalUser.Username);
+                var stars = (List<object>)ParseStore.Follow(ServerUser()["gameState"])["stars"];
+                Assert.Equal(3L, ((List<object>)((List<object>)stars[0])[1])[4]);
+                Assert.Empty(EngineLoop.Errors);
+                host.Command("click PlayNow");
+                Play.Until(() => StateMachine.State is MapState);
+            });
+        }
+
+        [Fact]
+        public void AtTheNextStartTheNewerOfTheDeviceAndTheServerCopyWins()
+        {
+            string device = Fresh.Device();
+            Fresh.Run(device, () =>
+            {
+                Play.Boot();
+            });
+            Fresh.Run(device, () =>
+            {
+                // Played since on another device: the server's copy is newer.
+                Dictionary<string, object> row = ParseStore.Objects("_User").Single();
+                row["modifiedAt"] = DateTime.UtcNow.AddMinutes(5);
+                ParseStore.Follow(row["wallet"])["currency"] = 77L;
+                ParseStore.Follow(row["gameState"])["scores"] = new List<object> { new List<object> { new List<object> { 1.0, 0.0, 0.0, 0.0, 0.0 } } };
+
+                GameHost host = Play.Boot();
+                Assert.Equal(77, UserController.LocalUser.Wallet.Currency);
+                Assert.Equal(77, Saved().Wallet.Currency);
+                Assert.Empty(EngineLoop.Errors);
+                host.Command("click PlayNow");
+                Play.Until(() => StateMachine.State is MapState);
+            });
+            Fresh.Run(device, () =>
+            {
+                // The server missed the last saves: the device's copy is newer and is sent.
+                Dictionary<string, object> row = ParseStore.Objects("_User").Single();
+                row["modifiedAt"] = new DateTime(2000, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+                ParseStore.Follow(row["wallet"])["currency"] = 1L;
+
+                Play.Boot();
+                Assert.Equal(77L, ParseStore.Follow(row["wallet"])["currency"]);
+                Assert.True((DateTime)row["modifiedAt"] > DateTime.UtcNow.AddMinutes(-5));
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void AUserTheServerNoLongerKnowsIsSignedUpAgainWithItsSave()
+        {
+            string device = Fresh.Device();
+            Fresh.Run(device, () =>
+            {
+                GameHost host = Play.Boot();
+                host.Command("click DebugUnlock");
+                Pause(host);
+            });
+            Fresh.Run(device, () =>
+            {
+                ParseStore.Objects("_User").Clear();
+
+                Play.Boot();
+                Assert.Equal(UserController.LocalUser.Username, ParseUser.CurrentUser.Username);
+                var stars = (List<object>)ParseStore.Follow(ServerUser()["gameState"])["stars"];
+                Assert.Equal(3L, ((List<object>)((List<object>)stars[0])[1])[4]);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void ServerSavesWaitForTheSaveIntervalAndForChanges()
+        {
+            Fresh.Run(() =>
+            {
+                GameHost host = Play.Boot();
+                host.Command("click DebugUnlock");
+                Pause(host);
+                Assert.Empty((List<object>)ParseStore.Follow(ServerUser()["gameState"])["stars"]);
+            });
+            Fresh.Run(() =>
+            {
+                ParseStore.Config["userSaveInterval"] = 0;
+                GameHost host = Play.Boot();
+                object signedUp = ServerUser()["modifiedAt"];
+                Pause(host);
+                object saved = ServerUser()["modifiedAt"];
+                Assert.NotEqual(signedUp, saved);
+
+                Pause(host);
+                Assert.Equal(saved, ServerUser()["modifiedAt"]);
+
+                host.Command("click DebugUnlock");
+                Pause(host);
+                Assert.NotEqual(saved, ServerUser()["modifiedAt"]);
+                Assert.NotEmpty((List<object>)ParseStore.Follow(ServerUser()["gameState"])["stars"]);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+    }
+}
