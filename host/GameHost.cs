@@ -21,7 +21,7 @@ namespace Host
         /// <summary>Virtual seconds let pass after each input, for the game to answer it.</summary>
         public float SettleTime = 1f;
 
-        public const string Help = "commands: click <Handler> [arg] | tap <object> | type <field> <text> | drag x,y x,y ... | back | pause | resume | wait <seconds> | look | quit";
+        public const string Help = "commands: click <Handler> [arg] | tap <object> [n] | type <field> <text> | drag x,y x,y ... | back | pause | resume | wait <seconds> | look | quit";
 
         /// <summary>Starts the game in its first scene (or the level editor's) and lets it run its first seconds.</summary>
         public void Boot(bool editor = false, float seconds = 5f)
@@ -50,7 +50,7 @@ namespace Host
                 case "click":
                     return words.Length < 2 ? Help : Click(words[1], words.Length > 2 ? string.Join(" ", words.Skip(2)) : null);
                 case "tap":
-                    return words.Length < 2 ? Help : Tap(words[1]);
+                    return words.Length < 2 ? Help : Tap(words[1], words.Length > 2 ? int.Parse(words[2]) : 1);
                 case "type":
                     return words.Length < 2 ? Help : Type(words[1], string.Join(" ", words.Skip(2)));
                 case "drag":
@@ -121,11 +121,10 @@ namespace Host
                     && m.GetParameters().Length == parameters);
         }
 
-        /// <summary>Touches a world object by name.</summary>
-        private string Tap(string name)
+        /// <summary>Touches a world object by name; of several with that name, the n-th in the world's order (from 1).</summary>
+        private string Tap(string name, int nth)
         {
-            GameObject target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject)
-                .FirstOrDefault(g => g.activeInHierarchy && g.name == name);
+            GameObject target = Touchable().Where(g => g.name == name).Skip(nth - 1).FirstOrDefault();
             if (target == null)
             {
                 return "nothing called " + name;
@@ -133,6 +132,13 @@ namespace Host
             EngineLoop.Tap(target);
             EngineLoop.Run(SettleTime);
             return "tapped " + name;
+        }
+
+        /// <summary>The world objects a finger can touch: active, with a collider, in the world's order.</summary>
+        private static List<GameObject> Touchable()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Collider>().Where(c => c.enabled && c.gameObject.activeInHierarchy)
+                .Select(c => c.gameObject).Distinct().OrderBy(g => HierarchyPath(g.transform), new PathOrder()).ToList();
         }
 
         /// <summary>Types into an input field, or moves a slider to a value, found by its object's name.</summary>
@@ -218,6 +224,11 @@ namespace Host
             {
                 text.AppendLine("text: " + shown);
             }
+            List<string> world = Touchable().Where(g => g.GetComponents<MonoBehaviour>().Any(b => Touched(b))).Select(g => g.name).ToList();
+            if (world.Count > 0 && UnityEngine.Object.FindObjectOfType<Grid>() == null)
+            {
+                text.AppendLine("world: " + string.Join(", ", world.GroupBy(n => n).Select(g => g.Count() > 1 ? g.Key + " x" + g.Count() : g.Key)));
+            }
             foreach (string row in GridShown())
             {
                 text.AppendLine("grid: " + row);
@@ -250,6 +261,20 @@ namespace Host
                 }
             }
             return true;
+        }
+
+        /// <summary>True for a behaviour that answers a touch.</summary>
+        private static bool Touched(MonoBehaviour behaviour)
+        {
+            for (Type type = behaviour.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                if (type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                    .Any(m => m.Name == "OnMouseDown" || m.Name == "OnMouseUp"))
+                {
+                    return behaviour.enabled;
+                }
+            }
+            return false;
         }
 
         /// <summary>The puzzle's grid, a row of cells for each y: what each cell is (S start, H home, M shared home,

@@ -288,10 +288,11 @@ namespace Game.Tests
         {
             Fresh.Run(() =>
             {
-                var host = OnTheMap();
-                // The roadblock of the first map: with one map in the data, the map shows none to tap.
-                EngineLoop.Invoke(() => PopupMachine.Spawn(new UserInterface.RoadblockPopup(new LevelData(0, -1, 0)), true));
-                host.Command("wait 1");
+                // Map 0 finished: its roadblock stands on the map before map 1.
+                var host = Play.Boot();
+                PuzzleTests.Played(10);
+                MapPlay.ToMap(host);
+                host.Command("tap Roadblock(Clone)");
                 host.Command("click WatchAd");
                 Assert.Equal(1, State.RbQuestsCompleted);
                 Assert.Equal(new[] { "Quest" }, State.RbFriendIDs);

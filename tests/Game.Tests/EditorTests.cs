@@ -24,14 +24,14 @@ namespace Game.Tests
                 Fresh.Run(() =>
                 {
                     GameHost host = Editor.Boot();
-                    Editor.Type("Width", "4");
-                    Editor.Type("Height", "4");
+                    Editor.Type(host, "Width", "4");
+                    Editor.Type(host, "Height", "4");
                     Editor.Do(host, "click InitialiseGrid", "click AddLine", "click AddStartPoint", "drag 0,0", "click AddEndPoint", "drag 0,3",
                         "click AddSolutionPath", "drag 0,1", "drag 0,2", "drag 0,3", "click AddCollectionPoint", "drag 0,1",
                         "click AddLine", "click AddStartPoint", "drag 1,0", "click AddEndPoint", "drag 3,0", "click AddSolutionPath", "drag 2,0", "drag 3,0",
                         "click OpenSavePanel");
-                    Editor.Type("spriteIdObjects0", "2");
-                    Editor.Type("spriteIdObjects1", "5");
+                    Editor.Type(host, "spriteIdObjects0", "2");
+                    Editor.Type(host, "spriteIdObjects1", "5");
                     Assert.StartsWith("clicked", host.Command("click ExportLevel"));
 
                     PuzzleData level = Editor.Exported();
@@ -67,8 +67,8 @@ namespace Game.Tests
             Fresh.Run(() =>
             {
                 GameHost host = Editor.Boot();
-                Editor.Type("Quest", "1");
-                Editor.Type("Level", "2");
+                Editor.Type(host, "Quest", "1");
+                Editor.Type(host, "Level", "2");
                 Editor.Do(host, "click LoadLevel", "click OpenSavePanel", "click ExportLevel");
                 PuzzleData shipped = FileIO.Deserialize<PuzzleData>(File.ReadAllBytes(Path.Combine(System.AppContext.BaseDirectory, "Resources/Levels/level_0_1_2.bytes")), true);
                 PuzzleData exported = Editor.Exported();
@@ -77,8 +77,8 @@ namespace Game.Tests
                 Assert.Equal(shipped.collectionItems, exported.collectionItems);
 
                 Editor.Do(host, "click Reset"); // opened again in the same session
-                Editor.Type("Quest", "1");
-                Editor.Type("Level", "2");
+                Editor.Type(host, "Quest", "1");
+                Editor.Type(host, "Level", "2");
                 Editor.Do(host, "click LoadLevel");
                 Assert.Equal(shipped.lineData.Count, Editor.Info.Lines.Count);
                 Assert.Empty(EngineLoop.Errors);
@@ -120,8 +120,8 @@ namespace Game.Tests
                     "click AddSolutionPath", "drag 2,2", "drag 2,1", "click AddCollectionPoint", "drag 2,2", "click OpenSavePanel");
                 Assert.Empty(Editor.Info.Lines[0].collectionPoints);
                 Assert.Empty(Editor.Info.Lines[1].collectionPoints);
-                Editor.Type("spriteIdObjects0", "4");
-                Editor.Type("spriteIdObjects1", "7");
+                Editor.Type(host, "spriteIdObjects0", "4");
+                Editor.Type(host, "spriteIdObjects1", "7");
                 host.Command("click ExportLevel");
 
                 PuzzleData level = Editor.Exported();
@@ -205,10 +205,10 @@ namespace Game.Tests
             }
         }
 
-        /// <summary>The designer types into an input field on screen (the host has no typing command yet).</summary>
-        public static void Type(string field, string text)
+        /// <summary>The designer types into an input field on screen.</summary>
+        public static void Type(GameHost host, string field, string text)
         {
-            Object.FindObjectsOfType<InputField>().Single(f => f.name == field).text = text;
+            Assert.Equal("typed " + field, host.Command("type " + field + " " + text));
         }
 
         public static EditorGridInfo Info => Object.FindObjectOfType<GridEditorControl>().editorGridInfo;

@@ -69,14 +69,20 @@ namespace Game.Tests
         {
             Fresh.Run(() =>
             {
+                // Asked after a totem prize once the player is past quest 5 (here on map 1), every spin a win.
+                Parse.ParseStore.Config["totemWinChance"] = 100;
                 var host = Play.Boot();
-                // Shown after a totem prize once the player is past quest 5, which the shipped map does not reach.
-                EngineLoop.Invoke(() => PopupMachine.Spawn(new RateAppPopup()));
-                host.Command("wait 1");
+                PuzzleTests.Played(10);
+                EngineLoop.Invoke(() => ParseModule.GameStateController.GameState.RoadblocksCompleted = 1);
+                MapPlay.ScoreOn(1, 0, 3);
+                EngineLoop.Invoke(() => ParseModule.GameStateController.UpdateVirtualGoods(ParseModule.GameStateController.VirtualGoodType.SpinToken, 2));
+                MapPlay.ToMap(host);
+                host.Command("click LoadTotemScene");
+                MapPlay.Reach("Totem");
+                SpinToThePrize(host);
                 host.Command("click RateLater");
                 Assert.Equal(1, PlayerPrefs.GetInt("ShowRatePopup"));
-                EngineLoop.Invoke(() => PopupMachine.Spawn(new RateAppPopup()));
-                host.Command("wait 1");
+                SpinToThePrize(host);
                 string log = MapPlay.Logged(() => host.Command("click RateYes"));
                 Assert.Contains("Application.OpenURL: " + ParseModule.ConfigController.Config.StoreUrl, log);
                 Assert.Equal(-1, PlayerPrefs.GetInt("ShowRatePopup"));
@@ -84,6 +90,17 @@ namespace Game.Tests
                 Assert.Contains(GA.GameAnalyticsLog.Events, e => e.Contains("Later"));
                 Assert.Empty(EngineLoop.Errors);
             });
+        }
+
+        /// <summary>Pulls the totem's lever and closes the prize won, up to the rating popup.</summary>
+        private static void SpinToThePrize(Host.GameHost host)
+        {
+            host.Command("type Lever 1");
+            Play.Until(() => host.OpenPopups().Contains("PurchaseSuccessPopup"));
+            host.Command("wait 2");
+            host.Command("click Close");
+            Play.Until(() => host.OpenPopups().Contains("RateAppPopup"));
+            host.Command("wait 1");
         }
     }
 }

@@ -1,6 +1,7 @@
 using System.Linq;
 using Host;
 using ParseModule;
+using SocialModule;
 using UnityEngine;
 using UserInterface;
 using UserInterface.System;
@@ -107,32 +108,51 @@ namespace Game.Tests
         {
             Fresh.Run(() =>
             {
-                // A player with map 0's quests done plays the roadblock's stages from the map's roadblock popup.
+                // A player with map 0's quests done taps the roadblock between the maps and plays its stages.
                 GameHost host = Play.Boot();
                 Played(10);
-                Load(0, -1, 0);
+                MapPlay.ToMap(host);
+                host.Command("tap Node(Clone) 3"); // map 1's quest, behind the roadblock
+                Assert.Contains("MAP_Locked", host.TextsShown());
                 host.Command("click Close");
+                host.Command("tap Roadblock(Clone)");
+                Assert.Equal(new[] { "RoadblockPopup" }, host.OpenPopups());
+                host.Command("click PlayPuzzles");
                 for (int stage = 0; stage < 3; stage++)
                 {
+                    Play.Until(() => host.OpenPopups().Contains("RoadblockLevelsPopup"));
+                    EngineLoop.Run(1f);
+                    Puzzle before = Puzzle.Instance;
+                    host.Command("click PlayPuzzle");
+                    Play.Until(() => Puzzle.Instance != null && !ReferenceEquals(Puzzle.Instance, before) && Plan() != null && !GridInput.Instance.inputStopped);
+                    EngineLoop.Run(1f);
+                    if (stage == 0)
+                    {
+                        Assert.Equal("TutorialRoadblockPopup", host.OpenPopups()[0]);
+                        host.Command("click Close");
+                    }
+                    Assert.Equal(new LevelData(0, -1, stage), ((GameState)StateMachine.State).LevelData);
                     Assert.Contains("0:" + (Plan().lineData.Count * 7).ToString("00"), host.TextsShown());
                     Solve(host);
                     Play.Until(() => host.OpenPopups().Contains("RoadblockWinPopup"));
                     Assert.Equal(stage + 1, GameStateController.GameState.RbQuestsCompleted);
+                    Assert.Equal(stage + 1, GameStateController.GameState.RbFriendIDs.Count);
                     EngineLoop.Run(1f);
                     host.Command("click CallCallback");
-                    Play.Until(() => StateMachine.State is MapState);
-                    if (stage < 2)
-                    {
-                        Play.Until(() => host.OpenPopups().Contains("RoadblockLevelsPopup"));
-                        EngineLoop.Run(1f);
-                        Puzzle before = Puzzle.Instance;
-                        host.Command("click PlayPuzzle");
-                        Play.Until(() => Puzzle.Instance != null && !ReferenceEquals(Puzzle.Instance, before) && Plan() != null && !GridInput.Instance.inputStopped);
-                        EngineLoop.Run(1f);
-                        Assert.Equal(stage + 1, ((GameState)StateMachine.State).LevelData.level);
-                    }
+                    MapPlay.Reach("Map");
                 }
-                Assert.Equal(3, GameStateController.GameState.RbFriendIDs.Count);
+
+                // Back on the map after the third, the roadblock breaks and map 1 opens; Safe Passage waits for the second roadblock.
+                Play.Until(() => Object.FindObjectOfType<RoadBlockIcon>() == null);
+                Assert.Equal(1, GameStateController.GameState.RoadblocksCompleted);
+                Assert.Equal(0, GameStateController.GameState.RbQuestsCompleted);
+                Assert.Equal(new LevelData(1, 0, 0), StorageMediator.UnlockedProgress);
+                Assert.True(GameService.Service.IsLoggedIn);
+                Assert.Equal(-1, AchievementTests.Progress("Safe Passage"));
+                host.Command("tap Node(Clone) 3");
+                host.Command("click PlayLevel");
+                MapPlay.Reach("Game");
+                Assert.Equal(new LevelData(1, 0, 0), ((GameState)StateMachine.State).LevelData);
                 Assert.Empty(EngineLoop.Errors);
             });
         }

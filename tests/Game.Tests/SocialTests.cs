@@ -269,6 +269,7 @@ namespace Game.Tests
                 var host = Play.Boot();
                 foreach (string friend in Friends.All) Friends.Plays(friend, 5);
                 Friends.Score(0, 700f, 5);
+                Friends.Score(1, 700f, 5);
                 Friends.Connect(host);
                 Friends.ToMap(host);
 
@@ -280,9 +281,8 @@ namespace Game.Tests
                 Assert.All(Friends.All, f => Assert.Equal(new[] { "LifeRequest" }, Friends.Inbox(f).Select(m => m.type)));
                 while (host.OpenPopups().Count > 0) host.Command("click Close");
 
-                // The map of this world ends without a roadblock to tap: the roadblock's popup is opened as its tap would.
-                EngineLoop.Invoke(() => PopupMachine.Spawn(new RoadblockPopup(new LevelData(0, 2, 0)), true));
-                host.Command("wait 1");
+                // Map 0 finished: its roadblock stands on the map before map 1.
+                host.Command("tap Roadblock(Clone)");
                 host.Command("click AskFriends");
                 Assert.Contains("RBRT_Title", host.TextsShown());
                 host.Command("click ToggleFriends");

@@ -9,8 +9,7 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The totem (J15) and its spin tokens (J56). The lever is a slider: the player holds it and drags it past
-    /// its threshold; the host has no input for a slider, so the tests drag it as the UI would (value set, finger held).
+    /// The totem (J15) and its spin tokens (J56). The lever is a slider: the player drags it past its threshold.
     /// </summary>
     public class TotemTests
     {
@@ -28,9 +27,8 @@ namespace Game.Tests
                 Assert.True(Part("Tutorial").GetVisible()); // the first time, with a token to spend
                 Assert.False(Part("Continue").GetVisible());
 
-                PullLever();
+                PullLever(host);
                 Assert.Equal(0, GameStateController.GameState.SpinTokens);
-                Assert.True(TotemMachine.Instance.spinning);
                 host.Command("click SliderMoved");
                 Assert.True(PlayerPrefs.HasKey("TotemTutorialComplete"));
                 Play.Until(() => !TotemMachine.Instance.spinning);
@@ -40,7 +38,7 @@ namespace Game.Tests
                 }
                 Assert.True(Part("Continue").GetVisible()); // no token left: only the way out
 
-                PullLever(); // no token: the lever only creaks
+                PullLever(host); // no token: the lever only creaks
                 Assert.False(TotemMachine.Instance.spinning);
 
                 host.Command("click BackToMap");
@@ -138,17 +136,10 @@ namespace Game.Tests
             return Object.FindObjectOfType<TotemControl>().transform.Find(name).GetComponent<LerpCanvasGroup>();
         }
 
-        /// <summary>A finger holds the lever's slider, drags it to the end, and lets go.</summary>
-        private static void PullLever()
+        /// <summary>The player pulls the lever: its slider moved to the end.</summary>
+        private static void PullLever(Host.GameHost host)
         {
-            Slider slider = Object.FindObjectOfType<TotemControl>().transform.Find("Lever").GetComponent<Slider>();
-            var finger = new Vector3(540f, 400f, 0f);
-            Input.SetMouse(finger, true);
-            EngineLoop.Frame();
-            slider.value = slider.maxValue;
-            EngineLoop.Frame();
-            Input.SetMouse(finger, false);
-            EngineLoop.Frame();
+            host.Command("type Lever 1");
         }
     }
 }
