@@ -282,7 +282,7 @@ namespace Host
         private static List<string> GridShown()
         {
             var rows = new List<string>();
-            if (UnityEngine.Object.FindObjectOfType<Grid>() == null || Grid.Get(0, 0) == null)
+            if (UnityEngine.Object.FindObjectOfType<Grid>() == null || Grid.GridSize.x == 0)
             {
                 return rows;
             }
