@@ -50,7 +50,7 @@ namespace Game.Tests
         }
 
         /// <summary>The texts shown by the open popup of that control.</summary>
-        static string[] TextsOf<T>() where T : Component
+        internal static string[] TextsOf<T>() where T : Component
         {
             return UnityEngine.Object.FindObjectOfType<T>().GetComponentsInChildren<Text>()
                 .Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => t.text).ToArray();

@@ -37,32 +37,6 @@ namespace Game.Tests
             return host;
         }
 
-        /// <summary>The texts shown by the open popup of that control.</summary>
-        static string[] TextsOf<T>() where T : Component
-        {
-            return UnityEngine.Object.FindObjectOfType<T>().GetComponentsInChildren<UnityEngine.UI.Text>()
-                .Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => t.text).ToArray();
-        }
-
-        /// <summary>What Debug.Log writes while the action runs.</summary>
-        static string Logged(Action action)
-        {
-            TextWriter console = Console.Out;
-            var log = new StringWriter();
-            Console.SetOut(log);
-            EngineLoop.ShowLogs = true;
-            try
-            {
-                action();
-            }
-            finally
-            {
-                EngineLoop.ShowLogs = false;
-                Console.SetOut(console);
-            }
-            return log.ToString();
-        }
-
         #endregion
 
         #region J71 game state
@@ -227,7 +201,7 @@ namespace Game.Tests
                 GameHost host = Start();
                 Play.Until(() => host.OpenPopups().Contains("OldVersionPopup"));
 
-                Assert.Contains("Application.OpenURL: https://store.example/forest", Logged(() => host.Command("click OpenUpdate")));
+                Assert.Contains("Application.OpenURL: https://store.example/forest", MapPlay.Logged(() => host.Command("click OpenUpdate")));
                 Assert.IsType<FirstLoadState>(StateMachine.State);
                 Assert.Empty(EngineLoop.Errors);
             });
@@ -348,7 +322,7 @@ namespace Game.Tests
                 Announce(1, "News", "acorn", 5);
                 GameHost host = Play.Boot();
                 Assert.Equal(new[] { "AnnouncementPopup" }, host.OpenPopups());
-                Assert.Equal(new[] { "News", "News text", "ANNOUNCE_Okay" }, TextsOf<AnnouncementPopupControl>());
+                Assert.Equal(new[] { "News", "News text", "ANNOUNCE_Okay" }, EconomyTests.TextsOf<AnnouncementPopupControl>());
                 Assert.Equal(35, User.Wallet.Currency);
 
                 host.Command("wait 1");
@@ -367,7 +341,7 @@ namespace Game.Tests
                 Announce(1, "Old");
                 Announce(2, "New", "hint", 2);
                 GameHost host = Play.Boot();
-                Assert.Contains("New", TextsOf<AnnouncementPopupControl>());
+                Assert.Contains("New", EconomyTests.TextsOf<AnnouncementPopupControl>());
                 Assert.Equal(5, User.GameState.Hints);
                 EngineLoop.SendApplicationPause(true);
             });
@@ -375,7 +349,7 @@ namespace Game.Tests
             {
                 PlayerPrefs.SetInt("cfg_Language", (int)LanguageGlobal.eLanguages.JAPANESE);
                 GameHost host = Play.Boot();
-                Assert.Equal(new[] { "Old (ja)", "Old text (ja)", "ANNOUNCE_Okay" }, TextsOf<AnnouncementPopupControl>());
+                Assert.Equal(new[] { "Old (ja)", "Old text (ja)", "ANNOUNCE_Okay" }, EconomyTests.TextsOf<AnnouncementPopupControl>());
                 Assert.Equal(5, User.GameState.Hints);
             });
             Fresh.Run(device, () =>
