@@ -8,7 +8,7 @@ using ParseModule;
 public class GoldDisplay : MonoBehaviour
 {
     [SerializeField]
-    public Text _goldLabel;
+    private Text _goldLabel;
 
     private void Start()
     {

@@ -89,10 +89,9 @@ namespace UnityEngine
         public void Unload(bool unloadAllLoadedObjects) { }
     }
 
-    /// A real ICMP echo, sent in the background. isDone turns true when a reply arrives
+    /// A real ICMP echo, sent when the Ping is made and answered before the game's next look at it: the game times its
+    /// pings on the virtual clock, which runs ahead of the wire. isDone turns true when a reply arrives within a second
     /// (never, if none does); time is the round trip in ms, -1 until then.
-    /// A real echo, sent when the Ping is made and answered before the game's next look at it: the game times its
-    /// pings on the virtual clock, which runs ahead of the wire. No reply within a second: never done.
     public sealed class Ping
     {
         readonly int _time = -1;

@@ -23,12 +23,6 @@ namespace Game.Tests
             return ParseStore.Objects("_User").Single(r => (string)r["username"] == UserController.LocalUser.Username);
         }
 
-        /// <summary>The local save as the next start reads it.</summary>
-        internal static ParseModule.LocalData.User Saved()
-        {
-            return FileIO.Deserialize<ParseModule.LocalData.User>(FileIO.ReadFromDisk<byte[]>("LocalUser"), true);
-        }
-
         /// <summary>Boots the game on a device without a connection, as far as the splash.</summary>
         static GameHost BootOffline()
         {
@@ -71,7 +65,7 @@ namespace Game.Tests
                 Assert.False(((ParseACL)row["ACL"]).PublicWriteAccess);
                 Assert.False(((ParseACL)ParseStore.Follow(row["wallet"])["ACL"]).PublicReadAccess);
                 Assert.Equal(30L, ParseStore.Follow(row["wallet"])["currency"]);
-                Assert.Equal(user.Username, Saved().Username);
+                Assert.Equal(user.Username, MapPlay.Saved().Username);
                 Assert.Empty(EngineLoop.Errors);
             });
         }
@@ -86,7 +80,7 @@ namespace Game.Tests
                 Assert.Equal("OFFLINEUSER", UserController.LocalUser.Username);
                 host.Command("click DebugUnlock");
                 Pause(host);
-                Assert.Equal(3, Saved().GameState.Stars[0][1][4]);
+                Assert.Equal(3, MapPlay.Saved().GameState.Stars[0][1][4]);
                 Assert.Empty(ParseStore.Objects("_User"));
                 Assert.Empty(EngineLoop.Errors);
             });
@@ -120,7 +114,7 @@ namespace Game.Tests
 
                 GameHost host = Play.Boot();
                 Assert.Equal(77, UserController.LocalUser.Wallet.Currency);
-                Assert.Equal(77, Saved().Wallet.Currency);
+                Assert.Equal(77, MapPlay.Saved().Wallet.Currency);
                 Assert.Empty(EngineLoop.Errors);
                 host.Command("click PlayNow");
                 Play.Until(() => StateMachine.State is MapState);

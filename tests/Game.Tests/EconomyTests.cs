@@ -32,16 +32,6 @@ namespace Game.Tests
             return host;
         }
 
-        /// <summary>Uses up the first puzzle's four moves without connecting a line.</summary>
-        static void SpendAllMoves(GameHost host)
-        {
-            for (int move = 0; move < 4; move++)
-            {
-                PuzzleTests.Drag(host, PuzzleTests.Line(0).Take(2 + move % 2));
-            }
-            Play.Until(() => host.OpenPopups().Contains("LosePopup"));
-        }
-
         /// <summary>From the map to the totem, its screen shown.</summary>
         static void ToTotem(GameHost host)
         {
@@ -54,12 +44,6 @@ namespace Game.Tests
         {
             return UnityEngine.Object.FindObjectOfType<T>().GetComponentsInChildren<Text>()
                 .Where(t => t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(t.text)).Select(t => t.text).ToArray();
-        }
-
-        /// <summary>The local user as saved on the device.</summary>
-        static ParseModule.LocalData.User Saved()
-        {
-            return FileIO.Deserialize<ParseModule.LocalData.User>(FileIO.ReadFromDisk<byte[]>("LocalUser"), true);
         }
 
         static ParseModule.LocalData.GameState State
@@ -94,7 +78,7 @@ namespace Game.Tests
                 var host = OnTheMap();
                 host.Command("click OpenBoosterStore");
                 Assert.Equal("30", TextsOf<GoldDisplay>().Single());
-                Assert.Equal(30, Saved().Wallet.Currency);
+                Assert.Equal(30, MapPlay.Saved().Wallet.Currency);
                 Assert.Empty(EngineLoop.Errors);
             });
         }
@@ -113,7 +97,7 @@ namespace Game.Tests
                 Assert.Single(UserController.LocalUser.Wallet.VirtualReceipts);
                 Assert.Contains("GSTORE_Title", host.TextsShown());
                 Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<StorePopupControl>().Length);
-                Assert.Equal(5, Saved().Wallet.Currency);
+                Assert.Equal(5, MapPlay.Saved().Wallet.Currency);
                 Assert.Empty(EngineLoop.Errors);
             });
         }
@@ -163,7 +147,7 @@ namespace Game.Tests
                 Assert.Contains("GSTORE_Fail", host.TextsShown());
                 Assert.Equal(30, Bank.Gold);
                 Assert.Empty(UserController.LocalUser.Wallet.FiatReceipts);
-                string failed = Saved().Support.FailedPurchases.Single();
+                string failed = MapPlay.Saved().Support.FailedPurchases.Single();
                 Assert.Contains("foresthome.acorns.150", failed);
                 Assert.Contains("unpaid", failed);
                 Assert.Empty(EngineLoop.Errors);
@@ -183,7 +167,7 @@ namespace Game.Tests
 
                 Assert.Equal(new[] { "PurchaseSuccessPopup" }, host.OpenPopups());
                 Assert.Contains("150 GLOBAL_Acorns", host.TextsShown());
-                var saved = Saved();
+                var saved = MapPlay.Saved();
                 Assert.Equal(180, saved.Wallet.Currency);
                 Assert.Contains("foresthome.acorns.150", saved.Wallet.FiatReceipts.Single());
                 Assert.Empty(saved.Support.FailedPurchases);
@@ -213,7 +197,7 @@ namespace Game.Tests
                 Assert.True(LifeTracker.Instance.UnlimitedLives());
                 double hours = (State.UnlimitedLivesTimeOut - DateTime.UtcNow).TotalHours;
                 Assert.InRange(hours, 1.99, 2.0);
-                var saved = Saved();
+                var saved = MapPlay.Saved();
                 Assert.Equal(5, saved.Wallet.Currency);
                 Assert.Contains("foresthome.virtual.unlimitedLives", saved.Wallet.VirtualReceipts.Single());
                 Assert.Empty(EngineLoop.Errors);
@@ -237,7 +221,7 @@ namespace Game.Tests
                 Buy(host, () => host.Command("click OpenStore"), "foresthome.virtual.spinToken.1");
                 Assert.Equal(1, State.SpinTokens);
                 Assert.Equal(130 - 12 - 20 - 5, Bank.Gold);
-                Assert.Equal(3, Saved().Wallet.VirtualReceipts.Count);
+                Assert.Equal(3, MapPlay.Saved().Wallet.VirtualReceipts.Count);
                 Assert.Empty(EngineLoop.Errors);
             });
         }
@@ -266,7 +250,7 @@ namespace Game.Tests
             Fresh.Run(() =>
             {
                 GameHost host = PuzzleTests.Open(0, 0, 0);
-                SpendAllMoves(host);
+                PuzzleEndTests.SpendAllMoves(host);
                 EngineLoop.Invoke(() => WalletController.Currency = 7);
                 host.Command("click BuyMoves");
                 Assert.Equal(new[] { "StorePopup", "LosePopup" }, host.OpenPopups().Take(2));
@@ -305,7 +289,7 @@ namespace Game.Tests
                 Assert.Empty(host.OpenPopups());
                 Assert.Equal(1, State.RoadblocksCompleted);
                 Assert.Equal(0, State.RbQuestsCompleted);
-                Assert.Equal(30 - 20, Saved().Wallet.Currency);
+                Assert.Equal(30 - 20, MapPlay.Saved().Wallet.Currency);
                 Assert.Empty(EngineLoop.Errors);
             });
         }
@@ -345,7 +329,7 @@ namespace Game.Tests
 
                 Assert.Equal(1, State.SpinTokens);
                 Assert.Equal(30, Bank.Gold);
-                Assert.Contains("\"time\"", Saved().Wallet.VirtualReceipts.Single());
+                Assert.Contains("\"time\"", MapPlay.Saved().Wallet.VirtualReceipts.Single());
                 Assert.Empty(EngineLoop.Errors);
             });
         }
@@ -357,7 +341,7 @@ namespace Game.Tests
             {
                 var host = OnTheMap();
                 Buy(host, () => host.Command("click OpenStore"), "foresthome.acorns.ad");
-                Assert.Equal(33, Saved().Wallet.Currency);
+                Assert.Equal(33, MapPlay.Saved().Wallet.Currency);
                 Assert.Empty(UserController.LocalUser.Wallet.FiatReceipts);
                 Assert.Empty(UserController.LocalUser.Support.FailedPurchases);
                 Assert.Empty(EngineLoop.Errors);

@@ -16,7 +16,7 @@ namespace Game.Tests
         #region Helpers
 
         /// <summary>Uses up the first puzzle's four moves without connecting a line.</summary>
-        static void SpendAllMoves(GameHost host)
+        internal static void SpendAllMoves(GameHost host)
         {
             for (int move = 0; move < 4; move++)
             {

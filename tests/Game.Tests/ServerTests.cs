@@ -53,7 +53,7 @@ namespace Game.Tests
                 PuzzleTests.Solve(host);
                 Play.Until(() => host.TextsShown().Contains("WIN_TitleYouWin"));
 
-                ParseModule.LocalData.GameState saved = AccountTests.Saved().GameState;
+                ParseModule.LocalData.GameState saved = MapPlay.Saved().GameState;
                 Assert.True(saved.Scores[0][0][0] > 0f);
                 Assert.Equal(3, saved.Stars[0][0][0]);
                 Assert.Equal(1, saved.Attempts[0][0][0]);
@@ -71,7 +71,7 @@ namespace Game.Tests
                 host.Command("click DebugUnlock");
                 EngineLoop.SendApplicationPause(true);
 
-                ParseModule.LocalData.GameState saved = AccountTests.Saved().GameState;
+                ParseModule.LocalData.GameState saved = MapPlay.Saved().GameState;
                 Assert.Equal(new[] { 1f, 1f, 1f, 1f, 1f }, saved.Scores[0][1]);
                 Assert.Equal(new[] { 3, 3, 3, 3, 3 }, saved.Stars[0][1]);
                 Assert.Equal(new[] { 1, 1, 1, 1, 1 }, saved.Attempts[0][1]);
@@ -109,7 +109,7 @@ namespace Game.Tests
                 }
                 Assert.True(GameStateController.CompletedQuest(0, 0));
                 Assert.Equal(new LevelData(0, 1, 0), StorageMediator.UnlockedProgress);
-                Assert.Equal(15, AccountTests.Saved().GameState.Stars[0][0].Sum());
+                Assert.Equal(15, MapPlay.Saved().GameState.Stars[0][0].Sum());
                 Assert.Empty(EngineLoop.Errors);
             });
         }
