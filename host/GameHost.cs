@@ -9,6 +9,8 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Host
@@ -79,46 +81,71 @@ namespace Host
 
         #region Input
 
-        /// <summary>Presses the button wired to the public method <paramref name="handler"/> on the top-most active UI.</summary>
+        /// <summary>Presses the button (or toggle) wired to the public method <paramref name="handler"/>, the top-most a finger
+        /// can reach; given an argument, the one wired with that argument. Refused if a finger can't reach it.</summary>
         private string Click(string handler, string arg)
         {
-            // A handler that takes nothing, given a number: the n-th such button in list order (a store's products).
-            List<MonoBehaviour> pressable = TopMostFirst().Where(b => Shown(b, true)).ToList();
+            List<Selectable> wired = Shown().Where(s => Listeners(s, handler).Any()).ToList();
+            List<Selectable> chosen = wired.Where(s => arg == null || Listeners(s, handler).Any(l => string.Equals(l.Value, arg, StringComparison.OrdinalIgnoreCase))).ToList();
             int nth;
-            if (arg != null && int.TryParse(arg, out nth) && !pressable.Any(b => Handler(b, handler, 1) != null))
+            if (chosen.Count == 0 && int.TryParse(arg, out nth) && wired.All(s => Listeners(s, handler).All(l => l.Value == null)))
             {
-                pressable = pressable.Where(b => Handler(b, handler, 0) != null).Reverse().Skip(nth - 1).Take(1).ToList();
-                arg = null;
+                // A handler that takes nothing, given a number: the n-th such button in list order (a store's products).
+                chosen = Enumerable.Reverse(wired).Skip(nth - 1).Take(1).ToList();
             }
-            foreach (MonoBehaviour behaviour in pressable)
+            if (chosen.Count == 0)
             {
-                MethodInfo method = Handler(behaviour, handler, arg == null ? 0 : 1);
-                if (method == null)
-                {
-                    continue;
-                }
-                object[] args = arg == null ? null : new[] { Convert(arg, method.GetParameters()[0].ParameterType) };
-                try
-                {
-                    EngineLoop.Invoke(() => method.Invoke(behaviour, args));
-                }
-                catch (TargetInvocationException e)
-                {
-                    // As the engine does for a button's handler: logged, and the game goes on.
-                    EngineLoop.Errors.Add(e.InnerException);
-                    Debug.LogError(e.InnerException);
-                }
-                EngineLoop.Run(SettleTime);
-                return "clicked " + behaviour.GetType().Name + "." + handler;
+                return "no button for " + handler;
             }
-            return "no button for " + handler;
+            Selectable pressed = chosen.FirstOrDefault(Reachable);
+            if (pressed == null)
+            {
+                return "can't press " + handler;
+            }
+            string target = Listeners(pressed, handler).First().Key.GetType().Name;
+            try
+            {
+                EngineLoop.Invoke(() => ((IPointerClickHandler)pressed).OnPointerClick(new PointerEventData(EventSystem.current)));
+            }
+            catch (TargetInvocationException e)
+            {
+                // As the engine does for a button's handler: logged, and the game goes on.
+                EngineLoop.Errors.Add(e.InnerException);
+                Debug.LogError(e.InnerException);
+            }
+            EngineLoop.Run(SettleTime);
+            return "clicked " + target + "." + handler;
         }
 
-        private static MethodInfo Handler(MonoBehaviour behaviour, string name, int parameters)
+        /// <summary>The targets of a button's or toggle's listeners to <paramref name="handler"/>, with the argument each is
+        /// given (null: none, or the toggle's value).</summary>
+        private static IEnumerable<KeyValuePair<UnityEngine.Object, string>> Listeners(Selectable selectable, string handler)
         {
-            return behaviour.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .FirstOrDefault(m => m.Name == name && m.DeclaringType.Assembly != typeof(MonoBehaviour).Assembly
-                    && m.GetParameters().Length == parameters);
+            UnityEventBase wiring = selectable is Button ? (UnityEventBase)((Button)selectable).onClick : selectable is Toggle ? ((Toggle)selectable).onValueChanged : null;
+            for (int i = 0; wiring != null && i < wiring.GetPersistentEventCount(); i++)
+            {
+                if (wiring.GetPersistentMethodName(i) == handler && wiring.GetPersistentTarget(i) != null)
+                {
+                    object argument = wiring.GetPersistentArgument(i);
+                    yield return new KeyValuePair<UnityEngine.Object, string>(wiring.GetPersistentTarget(i),
+                        argument == null ? null : System.Convert.ToString(argument, CultureInfo.InvariantCulture));
+                }
+            }
+        }
+
+        /// <summary>The active buttons, toggles, sliders and fields shown, top-most first.</summary>
+        private static List<Selectable> Shown()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Selectable>().Where(s => s.IsActive() && Shown(s, false))
+                .OrderByDescending(s => HierarchyPath(s.transform), new PathOrder()).ToList();
+        }
+
+        /// <summary>True where a finger can reach it: interactable, and under no popup but its own.</summary>
+        private static bool Reachable(Selectable selectable)
+        {
+            List<int> path = HierarchyPath(selectable.transform);
+            return selectable.IsInteractable() && Shown(selectable, true)
+                && !OpenPopupControls().Any(p => new PathOrder().Compare(HierarchyPath(p.transform), path) > 0);
         }
 
         /// <summary>Touches a world object by name; of several with that name, the n-th in the world's order (from 1).</summary>
@@ -141,12 +168,18 @@ namespace Host
                 .Select(c => c.gameObject).Distinct().OrderBy(g => HierarchyPath(g.transform), new PathOrder()).ToList();
         }
 
-        /// <summary>Types into an input field, or moves a slider to a value, found by its object's name.</summary>
+        /// <summary>Types into an input field, or moves a slider to a value as a finger's drag does (pressed, moved, released),
+        /// found by its object's name or the end of its path (Music/Volume).</summary>
         private string Type(string name, string text)
         {
-            foreach (Selectable field in UnityEngine.Object.FindObjectsOfType<Selectable>())
+            foreach (Selectable field in Shown().Where(Reachable))
             {
-                if (field.name != name || !field.gameObject.activeInHierarchy || !Shown(field, true))
+                string path = "";
+                for (Transform t = field.transform; t != null; t = t.parent)
+                {
+                    path = "/" + t.name + path;
+                }
+                if (!path.EndsWith("/" + name))
                 {
                     continue;
                 }
@@ -156,7 +189,11 @@ namespace Host
                 }
                 else if (field is Slider)
                 {
-                    ((Slider)field).value = float.Parse(text, CultureInfo.InvariantCulture);
+                    Input.SetMouse(Input.mousePosition, true);
+                    EngineLoop.Frame();
+                    EngineLoop.Invoke(() => ((Slider)field).value = float.Parse(text, CultureInfo.InvariantCulture));
+                    EngineLoop.Frame();
+                    Input.SetMouse(Input.mousePosition, false);
                 }
                 else
                 {
@@ -200,15 +237,6 @@ namespace Host
             return new IntVector2(int.Parse(parts[0]), int.Parse(parts[1]));
         }
 
-        private static object Convert(string text, Type type)
-        {
-            if (type.IsEnum)
-            {
-                return Enum.Parse(type, text, true);
-            }
-            return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
-        }
-
         #endregion
 
         #region Look
@@ -239,7 +267,12 @@ namespace Host
         /// <summary>The popups on screen, top-most first.</summary>
         public List<string> OpenPopups()
         {
-            return TopMostFirst().OfType<UserInterface.System.PopupControl>().Where(p => Shown(p, false)).Select(p => p.gameObject.name.Replace("(Clone)", "")).Distinct().ToList();
+            return OpenPopupControls().Select(p => p.gameObject.name.Replace("(Clone)", "")).Distinct().ToList();
+        }
+
+        private static IEnumerable<UserInterface.System.PopupControl> OpenPopupControls()
+        {
+            return TopMostFirst().OfType<UserInterface.System.PopupControl>().Where(p => Shown(p, false));
         }
 
         /// <summary>Every text of an active Text on screen, in the order they are drawn.</summary>

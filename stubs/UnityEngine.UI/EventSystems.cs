@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: UI event system (UnityEngine.EventSystems). No pointer events are raised by it.
+// Stand-in for the Unity engine: UI event system (UnityEngine.EventSystems). No pointer events are raised by it: the host
+// clicks a button itself.
 namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
@@ -33,5 +34,10 @@ namespace UnityEngine.EventSystems
     public interface IPointerUpHandler : IEventSystemHandler
     {
         void OnPointerUp(PointerEventData eventData);
+    }
+
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
     }
 }

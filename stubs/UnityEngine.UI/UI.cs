@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: UI components (UnityEngine.UI). Nothing is drawn or laid out; values are kept.
 using System.Collections.Generic;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -61,21 +62,66 @@ namespace UnityEngine.UI
         public virtual bool IsInteractable() => interactable;
     }
 
-    public class Button : Selectable { }
-
-    public class Toggle : Selectable
+    /// A click calls what onClick is wired to, while the button is active and interactable.
+    public class Button : Selectable, IPointerClickHandler
     {
-        public bool isOn { get; set; }
+        public class ButtonClickedEvent : UnityEvent { }
+
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) onClick.Invoke();
+        }
     }
 
-    /// value is kept within minValue (0) and maxValue (1 unless set).
+    /// A click turns it over; each change of isOn is sent to what onValueChanged is wired to.
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        public class ToggleEvent : UnityEvent<bool> { }
+
+        bool _isOn;
+
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+
+        public bool isOn
+        {
+            get => _isOn;
+            set
+            {
+                if (_isOn == value) return;
+                _isOn = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable()) isOn = !isOn;
+        }
+    }
+
+    /// value is kept within minValue (0) and maxValue (1 unless set); each change is sent to what onValueChanged is wired to.
     public class Slider : Selectable
     {
+        public class SliderEvent : UnityEvent<float> { }
+
         const float MinValue = 0f;
         float _max = 1f, _value;
 
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
         public float maxValue { get => _max; set { _max = value; this.value = _value; } }
-        public float value { get => _value; set => _value = Mathf.Clamp(value, MinValue, _max); }
+
+        public float value
+        {
+            get => _value;
+            set
+            {
+                float was = _value;
+                _value = Mathf.Clamp(value, MinValue, _max);
+                if (_value != was) onValueChanged.Invoke(_value);
+            }
+        }
     }
 
     public class InputField : Selectable

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Loader;
 using System.Text;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -19,7 +20,9 @@ namespace UnityEngine
     ///                                       colour; "..." quotes spaces), a count for an array/List (or a comma list of values,
     ///                                       ';' between vectors/colours, or of references), null to keep a reference null, the
     ///                                       name/path of an object in the same file for an object/component reference, or a
-    ///                                       Resources path for an asset or a prefab.
+    ///                                       Resources path for an asset or a prefab. For an event (a button's onClick, a
+    ///                                       toggle's or slider's onValueChanged) the public method it is wired to, "Method" or
+    ///                                       "Method(argument)", on the nearest component from the object up, else in the file.
     /// Building adds all objects and components first (Awake deferred), then fills the inspector references, then runs
     /// Awake/OnEnable (not for prefab templates).
     /// </summary>
@@ -32,6 +35,7 @@ namespace UnityEngine
             public readonly HashSet<(object, MemberInfo)> keepNull = new HashSet<(object, MemberInfo)>();
             public readonly Dictionary<(object, MemberInfo), int> counts = new Dictionary<(object, MemberInfo), int>();
             public readonly Dictionary<(object, MemberInfo), string> refs = new Dictionary<(object, MemberInfo), string>();
+            public readonly List<(Component, MemberInfo, string, string)> listeners = new List<(Component, MemberInfo, string, string)>();
             public string source;
 
             public void Add(GameObject go)
@@ -119,6 +123,7 @@ namespace UnityEngine
                     for (int i = 0; i < r.Value; i++) list[i] = NewElement(set, ElementType(mt), holder, r.Key.Item2.Name + i, 0);
                     SetMember(r.Key.Item2, r.Key.Item1, list);
                 }
+                foreach (var (comp, member, call, where) in set.listeners) Wire(set, comp, member, call, where);
                 for (int i = 0; i < set.comps.Count; i++) FillFields(set, set.comps[i], set.comps[i].GetType(), set.comps[i].gameObject, 0);
             }
             finally
@@ -238,6 +243,7 @@ namespace UnityEngine
                 set.keepNull.Add(slot);
                 SetMember(member, comp, null);
             }
+            else if (typeof(UnityEventBase).IsAssignableFrom(mt)) set.listeners.Add((comp, member, value, where));
             else if (elem != null)
             {
                 if (!value.Contains(",") && int.TryParse(value, out int count) && count >= 0) set.counts[slot] = count;
@@ -271,6 +277,32 @@ namespace UnityEngine
             catch (Exception e) when (!(e is FormatException)) { throw new FormatException(where + ": bad " + t.Name + " '" + s + "'", e); }
             catch (FormatException e) { throw new FormatException(where + ": bad " + t.Name + " '" + s + "'", e); }
             throw new FormatException(where + ": can't set a " + t.Name + " from text");
+        }
+
+        #endregion
+
+        #region Events
+
+        /// <summary>Wires an event to the public method the text names, as the inspector's persistent listener.</summary>
+        static void Wire(BuildSet set, Component comp, MemberInfo member, string call, string where)
+        {
+            int open = call.IndexOf('(');
+            string method = open < 0 ? call : call.Substring(0, open);
+            string argument = open < 0 ? null : call.Substring(open + 1).TrimEnd(')');
+            var near = new List<Component>();
+            for (Transform t = comp.transform; t != null; t = t.parentT) near.AddRange(t.gameObject.components);
+            foreach (Component target in near.Concat(set.comps))
+            {
+                MethodInfo found = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                    .Where(m => m.Name == method && m.GetParameters().Length <= 1 && (argument == null || m.GetParameters().Length == 1))
+                    .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
+                if (found == null || target.destroyed) continue;
+                bool fixedArgument = argument != null;
+                object value = fixedArgument ? ParseValue(found.GetParameters()[0].ParameterType, argument, where) : null;
+                ((UnityEventBase)(member is FieldInfo f ? f.GetValue(comp) : ((PropertyInfo)member).GetValue(comp))).AddPersistentListener(target, found, fixedArgument, value);
+                return;
+            }
+            throw new FormatException(where + ": no public method '" + method + "' for " + comp.GetType().Name + "." + member.Name);
         }
 
         #endregion

@@ -41,7 +41,7 @@ namespace Game.Tests
                 PuzzleTests.Played(4);
                 PuzzleTests.Load(0, 0, 4);
                 host.Command("click Close");
-                host.Command("click HintBooster");
+                host.Command("click Hint");
                 Assert.Equal(20, Progress("I See All"));
                 Assert.Equal(5, Progress("Crystal Ball"));
 

@@ -8,7 +8,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// The bestiary (J16): pages unlocked by stars, the unlock popup on the map; the 3-D viewer (J17), whose button
-    /// the game keeps hidden (the host still reaches its handler, as a call would).
+    /// the game keeps hidden: its popup is opened as the button would open it.
     /// </summary>
     public class BestiaryTests
     {
@@ -86,7 +86,9 @@ namespace Game.Tests
                 MapPlay.ToMap(host);
                 host.Command("click OpenBestiary");
                 MapPlay.Reach("Bestiary");
-                host.Command("click OpenWatchApp");
+                Assert.Equal("can't press OpenWatchApp", host.Command("click OpenWatchApp"));
+                EngineLoop.Invoke(() => PopupMachine.Spawn(new WatchTutorialPopup(BestiaryData.GetEntry(0, 0)), false));
+                host.Command("wait 1");
                 Assert.Equal(new[] { "WatchTutorialPopup" }, host.OpenPopups());
                 host.Command("click OpenWatch");
                 MapPlay.Reach("AppleWatch");

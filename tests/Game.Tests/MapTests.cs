@@ -68,7 +68,7 @@ namespace Game.Tests
                 Assert.Contains("Score: 100", host.TextsShown());
                 host.Command("click StartPuzzle 2"); // the tutorial quest is played in order
                 Assert.Contains("QUEST_DoPrev", host.TextsShown());
-                Assert.False(popup.Find("Play").GetComponent<Button>().interactable);
+                Assert.Equal("can't press PlayLevel", host.Command("click PlayLevel")); // Play is disabled
 
                 host.Command("click StartPuzzle 1");
                 Assert.Contains("QUEST_Play", host.TextsShown());
@@ -76,6 +76,8 @@ namespace Game.Tests
                 MapPlay.Reach("Game");
                 Assert.Equal(new LevelData(0, 0, 1), ((GameState)StateMachine.State).LevelData);
 
+                Assert.Equal("can't press Back", host.Command("click Back")); // under the lesson's popup
+                host.Command("click Close");
                 host.Command("click Back"); // leaving the puzzle reopens its quest
                 Play.Until(() => EngineLoop.SceneName == "Map" && host.OpenPopups().Contains("QuestPopup"));
                 Assert.Empty(EngineLoop.Errors);
@@ -116,7 +118,7 @@ namespace Game.Tests
 
                 host.Command("click Close");
                 MapPlay.Reach("Totem");
-                host.Command("click BackToMap");
+                host.Command("back"); // with the quest's spin left, Continue is hidden
                 Play.Until(() => GameObject.Find("FriendMarker(Clone)") != null);
                 Transform avatar = GameObject.Find("FriendMarker(Clone)").transform;
                 Assert.True(avatar.position.z < 7f, "the walk starts at the finished quest");
@@ -142,7 +144,7 @@ namespace Game.Tests
                 MapPlay.FinishQuest(host, MapPlay.Nodes()[2]);
                 host.Command("click Close");
                 MapPlay.Reach("Totem");
-                host.Command("click BackToMap");
+                host.Command("back"); // with the quest's spin left, Continue is hidden
                 MapPlay.Reach("Map");
                 Play.Until(() => host.OpenPopups().Contains("FinishedAllPopup"));
                 Assert.Equal(new Vector3(-1f, 0f, 36.3f), GameObject.Find("FriendMarker(Clone)").transform.position);
@@ -230,6 +232,10 @@ namespace Game.Tests
             Tap(node);
             host.Command("click PlayLevel");
             Reach("Game");
+            if (host.OpenPopups().Count > 0)
+            {
+                host.Command("click Close"); // the lesson's popup lies over the puzzle
+            }
             host.Command("click DebugWin");
             while (!host.OpenPopups().Contains("QuestCompletePopup"))
             {

@@ -80,7 +80,7 @@ namespace Game.Tests
                 Assert.Equal("2", Badge());
 
                 host.Command("click OpenMessages");
-                host.Command("click Apply false"); // the last: Kit asks for a life
+                host.Command("click Apply"); // the last: Kit asks for a life
                 Assert.Equal(new[] { "Life" }, Friends.Inbox(Friends.Kit).Select(m => m.type));
                 host.Command("click Okay");
                 Assert.Equal("1", Badge());
@@ -135,7 +135,7 @@ namespace Game.Tests
 
                 host.Command("click OpenMessages");
                 Assert.Contains("MSGS_ChallengeSubtext", host.TextsShown());
-                host.Command("click Apply false");
+                host.Command("click Apply");
                 Play.Until(() => Puzzle.Instance != null && EngineLoop.SceneName == "Game");
                 LevelData level = ((GameState)StateMachine.State).LevelData;
                 Assert.Equal(new LevelData(0, 1, 0), level);

@@ -44,13 +44,13 @@ namespace Game.Tests
                 Play.Until(() => host.OpenPopups().Contains("RoadblockLevelsPopup"));
                 EngineLoop.Run(1f);
 
-                host.Command("click SetNotification true"); // the gate's notification toggle
+                host.Command("click SetNotification"); // the gate's notification toggle
                 Assert.Equal(new[] { "Goblin" }, Scheduled());
-                host.Command("click SetNotification false");
+                host.Command("click SetNotification");
                 Assert.Empty(Scheduled());
                 Assert.Equal(2, PlayerPrefs.GetInt("PPNotifiTimeStatus"));
 
-                host.Command("click SetNotification true");
+                host.Command("click SetNotification");
                 host.Command("click PlayPuzzle");
                 Assert.Empty(Scheduled());
                 Assert.Equal(0, PlayerPrefs.GetInt("PPNotifiTimeStatus"));

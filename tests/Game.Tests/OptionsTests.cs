@@ -20,8 +20,8 @@ namespace Game.Tests
                 Assert.Equal(new[] { "MenuPopup" }, host.OpenPopups());
                 Assert.Contains("Connect", host.TextsShown());
 
-                host.Command("click DisableMusic true");
-                host.Command("click SetSfx 0.25");
+                host.Command("click DisableMusic");
+                host.Command("type Effects/Volume 0.25");
                 Assert.True(AudioPool.Instance.MusicMuted);
                 Assert.Equal(1, PlayerPrefs.GetInt("cfg_MusicMuted"));
                 Assert.Equal(0.25f, PlayerPrefs.GetFloat("cfg_EffectsVolume", 1f));

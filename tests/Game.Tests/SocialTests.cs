@@ -211,10 +211,10 @@ namespace Game.Tests
                 host.Command("click StartPuzzle 1");
                 Assert.Equal(new[] { "#1", "Max", "800", "#2", "Robin", "700", "#3", "Sam", "600" }, Friends.Rows());
 
-                host.Command("click SendLife"); // Sam's row
+                host.Command("click SendLife 3"); // Sam's row
                 Assert.Equal("Life", Friends.Inbox(Friends.Sam).Single().type);
                 Assert.Equal(Friends.Me, Friends.Inbox(Friends.Sam).Single().senderId);
-                host.Command("click SendLife");
+                Assert.Equal("can't press SendLife", host.Command("click SendLife 3"));
                 Assert.Single(Friends.Inbox(Friends.Sam));
                 host.Command("click StartPuzzle 2"); // a new list: Sam's row stays shut for the day
                 Assert.False(Friends.Row(Friends.Sam).Interactable);
@@ -272,6 +272,7 @@ namespace Game.Tests
                 Friends.Score(1, 700f, 5);
                 Friends.Connect(host);
                 Friends.ToMap(host);
+                EngineLoop.Invoke(() => LifeTracker.Instance.TakeLife(1)); // with lives full the popup offers no asking
 
                 host.Command("click BuyMoreLives");
                 host.Command("click AskFriends");

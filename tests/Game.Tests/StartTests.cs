@@ -108,7 +108,8 @@ namespace Game.Tests
             {
                 var host = Play.Boot();
                 host.Command("click ConnectHelp");
-                host.Command("click ConnectHelp");
+                Assert.Equal("can't press ConnectHelp", host.Command("click ConnectHelp")); // the popup lies over the splash
+                EngineLoop.Invoke(() => PopupMachine.Spawn(new ConnectHelpPopup("LND_Help"))); // a second, queued
                 Assert.Equal(new[] { "ConnectHelpPopup" }, host.OpenPopups());
                 Assert.Contains("LND_Help", host.TextsShown());
                 Assert.Equal("Popup", GameObject.Find("ConnectHelpPopup(Clone)").transform.parent.name);
@@ -129,7 +130,7 @@ namespace Game.Tests
             {
                 var host = Play.Boot();
                 host.Command("click ConnectHelp");
-                host.Command("click ShowMenu");
+                EngineLoop.Invoke(() => PopupMachine.Spawn(new MenuPopup(), false)); // queued
                 Assert.Equal(new[] { "ConnectHelpPopup" }, host.OpenPopups());
 
                 host.SettleTime = 0f;

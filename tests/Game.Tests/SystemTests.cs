@@ -101,8 +101,8 @@ namespace Game.Tests
                 var host = Play.Boot();
                 host.Command("click ShowMenu");
                 Assert.Equal(new[] { "MenuPopup" }, host.OpenPopups());
-                host.Command("click DisableMusic true");
-                host.Command("click SetSfx 0.4");
+                host.Command("click DisableMusic");
+                host.Command("type Effects/Volume 0.4");
 
                 AudioPool audio = AudioPool.Instance;
                 Assert.Equal(0f, audio.music.volume);
@@ -110,7 +110,7 @@ namespace Game.Tests
                 Assert.Equal(1, PlayerPrefs.GetInt("cfg_MusicMuted", 0));
                 Assert.Equal(0.4f, PlayerPrefs.GetFloat("cfg_EffectsVolume", 1f));
 
-                host.Command("click DisableMusic false");
+                host.Command("click DisableMusic");
                 Assert.Equal(0.5f, audio.music.volume);
                 Assert.Equal(0, PlayerPrefs.GetInt("cfg_MusicMuted", 1));
                 Assert.Empty(EngineLoop.Errors);

@@ -29,8 +29,8 @@ namespace Game.Tests
 
                 PullLever(host);
                 Assert.Equal(0, GameStateController.GameState.SpinTokens);
-                host.Command("click SliderMoved");
                 Assert.True(PlayerPrefs.HasKey("TotemTutorialComplete"));
+                Assert.False(Part("Tutorial").GetVisible());
                 Play.Until(() => !TotemMachine.Instance.spinning);
                 if (PopupMachine.IsPopupActive)
                 {
