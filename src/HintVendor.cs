@@ -98,7 +98,7 @@ public static class HintVendor
             return tileValid;
         }
 
-        return grid[linePoint].node.LineIds.Contains(lineId);
+        return grid[linePoint].node.LineIds.Contains(lineId) && (grid[linePoint].node.GetType() != typeof(GridEmptyElement) || grid[linePoint].node.TileInputs[0] != null);
     }
 
     static List<IntVector2> FindShortestPath(List<List<IntVector2>> paths)

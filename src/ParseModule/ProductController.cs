@@ -1,6 +1,7 @@
 #region
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 #endregion
 
@@ -106,7 +107,7 @@ namespace ParseModule {
 
             if ((LocalVirtualListVersion == null) ||
                 (VirtualProducts == null) ||
-                float.Parse(LocalVirtualListVersion) < float.Parse(ConfigController.Config.VirtualProductListVersion)) {
+                float.Parse(LocalVirtualListVersion, CultureInfo.InvariantCulture) < float.Parse(ConfigController.Config.VirtualProductListVersion, CultureInfo.InvariantCulture)) {
                 FetchVirtualGoodsList(() => FinishFetch(callback));
             } else {
                 FinishFetch(callback);
@@ -114,7 +115,7 @@ namespace ParseModule {
 
             if ((LocalFiatListVersion == null) ||
                 (FiatProducts == null) ||
-                float.Parse(LocalFiatListVersion) < float.Parse(ConfigController.Config.FiatProductListVersion)) {
+                float.Parse(LocalFiatListVersion, CultureInfo.InvariantCulture) < float.Parse(ConfigController.Config.FiatProductListVersion, CultureInfo.InvariantCulture)) {
                 FetchFiatGoodsList(() => FinishFetch(callback));
             } else {
                 FinishFetch(callback);

@@ -263,7 +263,7 @@ namespace UserInterface
 
             if ((_starDifference >= plusTotal) && (plusTotal > 0))
             {
-                StartCoroutine(PumpAfterAnim((_starTotalPre + plusTotalFinal).ToString()));
+                StartCoroutine(PumpAfterAnim((_starTotalPre + plusTotal).ToString()));
                 _animatedStars[plusTotal - 1].SetActive(true);
                 _starParticles[plusTotal - 1].SetActive(true); 
             }

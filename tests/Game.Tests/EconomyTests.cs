@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Host;
 using ParseModule;
@@ -126,6 +127,29 @@ namespace Game.Tests
                 host.Command("click OpenStore");
                 Assert.Equal(new[] { "STORE_Store", "30", "BSTORE_SpinTokens", "5", "BSTORE_SpinTokens", "GSTORE_WatchAd" }, TextsOf<StorePopupControl>());
                 Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void UnderADecimalCommaLanguageTheGoldStoreIsPriced()
+        {
+            Fresh.Run(() =>
+            {
+                CultureInfo phone = CultureInfo.CurrentCulture, phoneUi = CultureInfo.CurrentUICulture;
+                try
+                {
+                    // A phone set to Russian: the game is shown in it, and its numbers write "1,00".
+                    CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("ru-RU");
+                    var host = OnTheMap();
+                    host.Command("click OpenStore");
+                    Assert.Contains("$0.99", TextsOf<StorePopupControl>());
+                    Assert.Empty(EngineLoop.Errors);
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = phone;
+                    CultureInfo.CurrentUICulture = phoneUi;
+                }
             });
         }
 

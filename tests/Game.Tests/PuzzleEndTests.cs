@@ -89,6 +89,31 @@ namespace Game.Tests
             });
         }
 
+        [Fact]
+        public void TheWinPopupsStarTotalCountsEachStarGained()
+        {
+            Fresh.Run(() =>
+            {
+                // A first win with one star (line A skips two cells), then the same puzzle again with three.
+                GameHost host = Open(0, 0, 0);
+                List<IntVector2> a = Line(0);
+                Drag(host, new[] { a[0], a[1], a[2], a[5], a[6], a[7] });
+                Drag(host, Line(1));
+                Play.Until(() => host.TextsShown().Contains("WIN_TitleResult"));
+                EngineLoop.Run(2f);
+                Assert.Equal(new[] { "WIN_TitleResult", "1" }, EconomyTests.TextsOf<WinPopupControl>().Take(2));
+
+                Puzzle first = Puzzle.Instance;
+                host.Command("click RestartLevel");
+                Play.Until(() => Playing(0, 0) && !ReferenceEquals(Puzzle.Instance, first));
+                Solve(host);
+                Won(host);
+                EngineLoop.Run(1f);
+                Assert.Equal(new[] { "WIN_TitleYouWin", "3" }, EconomyTests.TextsOf<WinPopupControl>().Take(2));
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
         #endregion
 
         #region J25 Lose popup
@@ -207,6 +232,25 @@ namespace Game.Tests
                 host.Command("click Hint");
                 Assert.Equal("StorePopup", host.OpenPopups()[0]);
                 Assert.Equal(1, Puzzle.Instance.CompletedPoints);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void AHintAfterALineIsRedrawnTheShortWayDrawsThatLine()
+        {
+            Fresh.Run(() =>
+            {
+                // Line 0, the longest, drawn along its solution, then home the short way: its start and home are neighbours.
+                GameHost host = Play.Boot();
+                Played(5);
+                Load(0, 1, 0);
+                Drag(host, Line(0));
+                Drag(host, new[] { Line(0)[0], Line(0).Last() });
+
+                host.Command("click Hint");
+                EngineLoop.Run(2f);
+                Assert.All(Line(0).Skip(1), c => Assert.NotNull(Node(c).TileInputs[0]));
                 Assert.Empty(EngineLoop.Errors);
             });
         }

@@ -178,9 +178,10 @@ namespace Game.Tests
                 EngineLoop.Run(1f);
                 Puzzle lost = Puzzle.Instance;
                 host.Command("click Retry");
-                Play.Until(() => Puzzle.Instance != null && !ReferenceEquals(Puzzle.Instance, lost) && Plan() != null);
+                Play.Until(() => Puzzle.Instance != null && !ReferenceEquals(Puzzle.Instance, lost) && Plan() != null && !GridInput.Instance.inputStopped);
                 Assert.Equal(2, ((GameState)StateMachine.State).LevelData.level);
-                Assert.Equal(lives, LifeTracker.Instance.Life);
+                Drag(host, new[] { Line(0)[0] });
+                Assert.Equal(lives - 1, LifeTracker.Instance.Life);
                 Assert.Empty(EngineLoop.Errors);
             });
         }

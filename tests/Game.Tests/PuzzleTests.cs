@@ -223,7 +223,8 @@ namespace Game.Tests
                 Drag(host, new[] { b[0], b[1], cross });
                 Assert.Equal(0, Puzzle.Instance.CompletedPoints);
                 Assert.Equal(1, Node(cross).LineIds[0]);
-                Assert.Equal(0, Node(a[at - 1]).LineIds[0]);
+                Assert.NotNull(Node(a[at - 1]).TileInputs[0]);
+                Assert.Null(Node(a[at - 1]).TileOutputs[0]);
                 Assert.Null(Node(a[at + 1]).TileInputs[0]);
                 Assert.Empty(EngineLoop.Errors);
             });

@@ -112,6 +112,29 @@ namespace Game.Tests
             });
         }
 
+        [Fact]
+        public void TheTotemPrizeShowsItsNameAndCountsTheAcornsUp()
+        {
+            Fresh.Run(() =>
+            {
+                var host = EconomyTests.OnTheMap();
+                host.Command("click LoadTotemScene");
+                MapPlay.Reach("Totem");
+                int acorns = WalletController.Wallet.Currency;
+
+                // The reels stop on three acorns.
+                EngineLoop.Invoke(() =>
+                {
+                    Slots.slotPrize = new RewardAcorns("", 4, 10, 3);
+                    Slots.ProcessSlotPrize();
+                });
+                Play.Until(() => host.OpenPopups().Contains("PurchaseSuccessPopup"));
+                host.Command("wait 3");
+                Assert.Equal(new[] { "3 GLOBAL_Acorns", (acorns + 3).ToString() }, EconomyTests.TextsOf<PurchaseSuccessPopupControl>());
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
         /// <summary>The machine stops on the prize: the prize is given, saved and shown, and the popup is closed.</summary>
         private static void Win(Host.GameHost host, ISlotItem prize)
         {
