@@ -1,8 +1,9 @@
 // Stand-in for the Facebook SDK 6 for Unity and the Facebook service behind it: FB, FBResult and
 // the SDK's delegates. Sign-in and social come from the data file facebook.json beside the program
 // (the user, the friends and the invitable friends); the Graph paths the game asks are answered
-// from it; app requests and feed posts are logged and reported sent. Callbacks come at the next
-// frame, through the frame loop's scheduler.
+// from it; app requests and feed posts are logged and reported sent. As the SDK keeps its token,
+// the sign-in is kept in FacebookToken.json in the data folder until Logout, and Init signs in
+// with it. Callbacks come at the next frame, through the frame loop's scheduler.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,12 +54,14 @@ public static class FB
         Later(() =>
         {
             IsInitialized = true;
-            Debug.Log("Facebook: initialised");
+            if (File.Exists(TokenPath) && Account() != null)
+                SignIn((List<object>)((Dictionary<string, object>)Facebook.MiniJSON.Json.Deserialize(File.ReadAllText(TokenPath)))["granted_permissions"]);
+            Debug.Log("Facebook: initialised" + (IsLoggedIn ? ", logged in as " + UserId : ""));
             if (onInitComplete != null) onInitComplete();
         });
     }
 
-    /// <summary>Signs in the user of facebook.json, granting the permissions asked (comma-separated).</summary>
+    /// <summary>Signs in the user of facebook.json, granting the permissions asked (comma-separated); the answer is kept as the token.</summary>
     public static void Login(string scope = "", FacebookDelegate callback = null)
     {
         Later(() =>
@@ -69,22 +72,30 @@ public static class FB
                 Answer(callback, new FBResult("", error));
                 return;
             }
-            IsLoggedIn = true;
-            UserId = (string)account["id"];
-            AccessToken = "stand-in-access-token-" + UserId;
-            AccessTokenExpiresAt = DateTime.UtcNow.AddDays(60);
-            granted.Add("public_profile");
-            foreach (var permission in (scope ?? "").Split(',').Select(s => s.Trim()).Where(s => s.Length > 0)) granted.Add(permission);
+            SignIn(new[] { "public_profile" }.Concat((scope ?? "").Split(',').Select(s => s.Trim()).Where(s => s.Length > 0)));
             Debug.Log("Facebook: logged in as " + account["name"] + " (" + UserId + "), permissions " + string.Join(",", granted));
-            Answer(callback, new FBResult(ToJson(new Dictionary<string, object>
+            var answer = ToJson(new Dictionary<string, object>
             {
                 { "is_logged_in", true }, { "user_id", UserId }, { "access_token", AccessToken }, { "granted_permissions", granted.ToList() }
-            })));
+            });
+            File.WriteAllText(TokenPath, answer);
+            Answer(callback, new FBResult(answer));
         });
+    }
+
+    /// <summary>Signs in the user of facebook.json with a fresh token, adding these permissions.</summary>
+    static void SignIn(IEnumerable<object> permissions)
+    {
+        IsLoggedIn = true;
+        UserId = (string)account["id"];
+        AccessToken = "stand-in-access-token-" + UserId;
+        AccessTokenExpiresAt = DateTime.UtcNow.AddDays(60);
+        foreach (string permission in permissions) granted.Add(permission);
     }
 
     public static void Logout()
     {
+        File.Delete(TokenPath);
         IsLoggedIn = false;
         UserId = "";
         AccessToken = "";
@@ -219,6 +230,11 @@ public static class FB
     }
 
     #endregion
+
+    static string TokenPath
+    {
+        get { return Path.Combine(Application.persistentDataPath, "FacebookToken.json"); }
+    }
 
     static Dictionary<string, object> Account()
     {

@@ -1,7 +1,10 @@
 // Stand-in for the Google Play Games plugin: PlayGamesPlatform (the local social platform of
-// SocialPlatforms.cs, with the player "g-local-player"; Activate makes it Social.Active) and the
-// Invitation type. GooglePlayGames.ReportProgress and InvitationReceivedDelegate are the game's own.
+// SocialPlatforms.cs; Activate makes it Social.Active) and the Invitation type. Its player is the phone's
+// Google account: the id in PlayGamesPlayer.txt in the data folder, "g-local-player" without the file,
+// none (sign-in refused) when it is empty. GooglePlayGames.ReportProgress and InvitationReceivedDelegate
+// are the game's own.
 using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
@@ -11,7 +14,14 @@ namespace GooglePlayGames
     {
         static PlayGamesPlatform instance;
 
-        PlayGamesPlatform() : base("g-local-player", "Local Player") { }
+        PlayGamesPlatform() : base(Player, "Local Player") { }
+
+        /// <summary>The id in PlayGamesPlayer.txt in the data folder, read at each sign-in; "g-local-player" without the file.</summary>
+        static string Player()
+        {
+            var path = Path.Combine(Application.persistentDataPath, "PlayGamesPlayer.txt");
+            return File.Exists(path) ? File.ReadAllText(path).Trim() : "g-local-player";
+        }
 
         public static PlayGamesPlatform Instance
         {

@@ -1,6 +1,7 @@
 // Stand-in for Unity's social API (UnityEngine.Social and UnityEngine.SocialPlatforms): the active
-// platform is a local one whose user signs in at once and whose achievements are kept in memory
-// with their progress. Google Play Games (PlayGamesPlatform.cs) is such a platform too.
+// platform is a local one whose user signs in at once, as the player the platform names at that
+// moment (none: sign-in refused), and whose achievements are kept in memory with their progress.
+// Google Play Games (PlayGamesPlatform.cs) is such a platform too.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -46,11 +47,11 @@ namespace UnityEngine.SocialPlatforms
         readonly LocalUser user;
         readonly Dictionary<string, Achievement> achievements = new Dictionary<string, Achievement>();
 
-        public Local() : this("local-player", "Local Player") { }
+        public Local() : this(() => "local-player", "Local Player") { }
 
-        internal Local(string userId, string userName)
+        internal Local(Func<string> player, string userName)
         {
-            user = new LocalUser(userId, userName);
+            user = new LocalUser(player, userName);
         }
 
         public ILocalUser localUser { get { return user; } }
@@ -90,9 +91,11 @@ namespace UnityEngine.SocialPlatforms
 
         class LocalUser : ILocalUser
         {
-            public LocalUser(string id, string userName)
+            readonly Func<string> player;
+
+            public LocalUser(Func<string> player, string userName)
             {
-                this.id = id;
+                this.player = player;
                 this.userName = userName;
             }
 
@@ -101,12 +104,14 @@ namespace UnityEngine.SocialPlatforms
             public Texture2D image { get; private set; }
             public bool authenticated { get; set; }
 
+            /// <summary>Signs in as the player the platform names now; an empty id refuses.</summary>
             public void Authenticate(Action<bool> callback)
             {
-                authenticated = true;
+                id = player();
+                authenticated = !string.IsNullOrEmpty(id);
                 if (image == null) image = new Texture2D(128, 128) { name = userName };
-                Debug.Log("Social: signed in as " + userName + " (" + id + ")");
-                if (callback != null) callback(true);
+                Debug.Log(authenticated ? "Social: signed in as " + userName + " (" + id + ")" : "Social: sign-in refused");
+                if (callback != null) callback(authenticated);
             }
         }
 

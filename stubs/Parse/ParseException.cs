@@ -13,6 +13,7 @@ namespace Parse
             ObjectNotFound = 101,
             MissingObjectId = 104,
             ScriptFailed = 141,
+            RequestLimitExceeded = 155,
             UsernameMissing = 200,
             PasswordMissing = 201,
             UsernameTaken = 202,

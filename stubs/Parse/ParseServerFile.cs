@@ -1,8 +1,9 @@
 // Stand-in for the Parse server's database: the in-process store (ParseStore) is kept in the file
 // ParseServer.json beside the device's data (persistentDataPath), so the server still knows its users,
-// objects and config when the game starts again. Values are written as Parse's JSON writes them:
-// plain JSON, pointers as they are stored, and {"__type": ...} objects for dates, bytes, files, ACLs
-// and floating-point numbers.
+// objects and config when the game starts again, and its setting "error" (ParseStore.Error: 100, every
+// call fails for want of a connection; 155, for the request limit). Values are written as Parse's JSON
+// writes them: plain JSON, pointers as they are stored, and {"__type": ...} objects for dates, bytes,
+// files, ACLs and floating-point numbers.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,7 +29,7 @@ namespace Parse
                 return (Dictionary<string, object>)Value(document.RootElement);
         }
 
-        internal static void Write(Dictionary<string, List<Dictionary<string, object>>> classes, Dictionary<string, object> config)
+        internal static void Write(Dictionary<string, List<Dictionary<string, object>>> classes, Dictionary<string, object> config, long error)
         {
             using (var stream = File.Create(Path))
             using (var writer = new Utf8JsonWriter(stream))
@@ -38,6 +39,7 @@ namespace Parse
                 Write(writer, classes.ToDictionary(c => c.Key, c => (object)c.Value.Cast<object>().ToList()));
                 writer.WritePropertyName("config");
                 Write(writer, config);
+                writer.WriteNumber("error", error);
                 writer.WriteEndObject();
             }
         }

@@ -1,7 +1,8 @@
 // Stand-in for the Parse SDK and the game's Parse server: the server's store, held in this process and
 // kept in a file between runs (ParseServerFile.cs) (ParseStore is the stand-in's own API for tests and
 // the host, not a Parse API), plus what the SDK types share: the class registry, value encoding/conversion
-// and the tasks, which all run on the frame loop's scheduler so they complete in frame order.
+// and the tasks, which all run on the frame loop's scheduler so they complete in frame order, or fail with
+// the error the server's setting names (no connection or the request limit).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,6 +28,7 @@ namespace Parse
         static System.Random random = new System.Random(1);
 
         static Dictionary<string, object> config = new Dictionary<string, object>();
+        static long error;
         static bool loaded;
 
         /// <summary>Values ParseConfig.GetAsync hands out; an absent key leaves the code's default.</summary>
@@ -36,8 +38,12 @@ namespace Parse
             private set { config = value; }
         }
 
-        /// <summary>While set, every call to the server fails as if there were no connection.</summary>
-        public static bool Offline { get; set; }
+        /// <summary>The server's setting "error": every call fails with this Parse error code, 100 no connection or 155 the request limit; 0 answers.</summary>
+        public static long Error
+        {
+            get { Load(); return error; }
+            set { Load(); error = value; }
+        }
 
         /// <summary>Empties the server and forgets the signed-in user and the fetched config.</summary>
         public static void Reset()
@@ -45,7 +51,7 @@ namespace Parse
             loaded = true;
             classes.Clear();
             Config = new Dictionary<string, object>();
-            Offline = false;
+            error = 0;
             random = new System.Random(1);
             ParseUser.current = null;
             ParseConfig.current = null;
@@ -128,9 +134,10 @@ namespace Parse
             loaded = true;
             var kept = ParseServerFile.Read();
             if (kept == null) return;
-            foreach (var c in (Dictionary<string, object>)kept["classes"])
+            foreach (var c in (Dictionary<string, object>)kept.GetValueOrDefault("classes", new Dictionary<string, object>()))
                 classes[c.Key] = ((List<object>)c.Value).Cast<Dictionary<string, object>>().ToList();
-            config = (Dictionary<string, object>)kept["config"];
+            config = (Dictionary<string, object>)kept.GetValueOrDefault("config", config);
+            error = (long)kept.GetValueOrDefault("error", 0L);
             random = new System.Random(classes.Values.Sum(rows => rows.Count) + 1);
         }
 
@@ -138,7 +145,7 @@ namespace Parse
         static void Keep()
         {
             Load();
-            ParseServerFile.Write(classes, config);
+            ParseServerFile.Write(classes, config, error);
         }
 
         #endregion
@@ -431,8 +438,10 @@ namespace Parse
 
         #region Tasks
 
-        internal static ParseException NoConnection()
+        /// <summary>The failure the setting Error names: the request limit for 155, else no connection.</summary>
+        static ParseException Failure()
         {
+            if (error == 155) return new ParseException(ParseException.ErrorCode.RequestLimitExceeded, "This application has exceeded its request limit.");
             return new ParseException(ParseException.ErrorCode.ConnectionFailed, "Could not connect to the server: the Internet connection appears to be offline.");
         }
 
@@ -441,7 +450,7 @@ namespace Parse
         {
             return Task.Factory.StartNew(() =>
             {
-                if (Offline && !local) throw NoConnection();
+                if (Error != 0 && !local) throw Failure();
                 var result = work();
                 Keep();
                 return result;

@@ -26,7 +26,7 @@ namespace Game.Tests
         /// <summary>Boots the game on a device without a connection, as far as the splash.</summary>
         static GameHost BootOffline()
         {
-            ParseStore.Offline = true;
+            ParseStore.Error = 100;
             EngineLoop.ShowLogs = false;
             var host = new GameHost();
             host.Boot(seconds: 0f);

@@ -285,7 +285,7 @@ namespace Game.Tests
             Fresh.Run(() =>
             {
                 NewerBoosterList(7);
-                ParseStore.Offline = true;
+                ParseStore.Error = 100;
                 Play.Boot();
                 Assert.True(ProductController.VirtualProducts.Count > 1);
                 Assert.False(FileIO.FileExists("VirtualProductList.bytes"));

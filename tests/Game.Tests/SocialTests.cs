@@ -54,11 +54,29 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FacebookIsStillSignedInAtTheNextStart()
+        {
+            string device = Fresh.Device();
+            Fresh.Run(device, () =>
+            {
+                Friends.Connect(Play.Boot());
+            });
+            Fresh.Run(device, () =>
+            {
+                var host = Play.Boot();
+                Assert.Equal("Robin Ashgrove", SocialModule.SocialNetwork.Service.User.Name);
+                host.Command("click OpenOptions");
+                Assert.Contains("Disconnect", host.TextsShown());
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
         public void ConnectingWithoutAConnectionFails()
         {
             Fresh.Run(() =>
             {
-                ParseStore.Offline = true;
+                ParseStore.Error = 100;
                 var host = new GameHost();
                 host.Boot(seconds: 0f);
                 Play.Until(() => UnityEngine.Object.FindObjectOfType<Reachability>() != null);
@@ -147,19 +165,36 @@ namespace Game.Tests
                 EngineLoop.Run(1f);
             });
             File.Copy(Path.Combine(first, "ParseServer.json"), Path.Combine(second, "ParseServer.json")); // one server, a second phone
+            File.WriteAllText(Path.Combine(second, "PlayGamesPlayer.txt"), "");                            // not yet signed in to Google
             Fresh.Run(second, () =>
             {
                 var host = Play.Boot();
-                Assert.Single(ParseStore.Objects("_User"));
-                Assert.Equal(5, GameStateController.GameState.Scores[0][0].Count);
-                host.Command("click PlayNow");
-                Play.Until(() => StateMachine.State is MapState);
+                Assert.Equal(2, ParseStore.Objects("_User").Count); // a new player of its own
+                Assert.Empty(GameStateController.GameState.Scores);
 
-                GooglePlayGames.PlayGamesPlatform.Instance.SignOut(); // signed out in the phone's settings
-                host.Command("click BackToMenu");
+                File.WriteAllText(Path.Combine(Application.persistentDataPath, "PlayGamesPlayer.txt"), "g-local-player"); // signed in in the phone's settings
+                host.Command("click OpenOptions");
                 host.Command("click GameServiceTap");
+                Assert.Single(ParseStore.Objects("_User"));
                 Assert.True(UnityEngine.Social.localUser.authenticated);
+                Assert.Equal(5, GameStateController.GameState.Scores[0][0].Count);
                 Assert.Equal("g-local-player", UserController.LocalUser.GameServiceId);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void WithTheGameServiceRefusedAPurchaseAsksToConnect()
+        {
+            Fresh.Run(() =>
+            {
+                File.WriteAllText(Path.Combine(Application.persistentDataPath, "PlayGamesPlayer.txt"), ""); // no Google account on the phone
+                var host = EconomyTests.OnTheMap();
+                host.Command("click OpenBoosterStore");
+                host.Command("click PurchaseProduct");
+                host.Command("click Close");
+                host.Command("click Close");
+                Assert.Equal(new[] { "PostPurchaseConnectPopup" }, host.OpenPopups());
                 Assert.Empty(EngineLoop.Errors);
             });
         }

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using Host;
@@ -20,7 +21,7 @@ namespace Game.Tests
         {
             Fresh.Run(() =>
             {
-                ParseStore.Offline = true;
+                ParseStore.Error = 100;
                 var host = Play.Boot();
                 host.Command("wait 2");
 
@@ -37,13 +38,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheServersRequestLimitPlaysOfflineAndSaysSo()
+        {
+            Fresh.Run(() =>
+            {
+                File.WriteAllText(Path.Combine(Application.persistentDataPath, "ParseServer.json"), "{\"error\": 155}");
+                var host = Play.Boot();
+                host.Command("wait 2");
+
+                Assert.Equal("GenericTextPopup", host.OpenPopups()[0]);
+                Assert.Equal(new[] { "OFFLINE_Title", "OFFLINE_Body", "OFFLINE_Okay" }, host.TextsShown());
+                Assert.True(Reachability.ForcedOfflineMode);
+                Assert.Empty(ParseStore.Objects("_User"));
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
         public void OfflineModeLastsFifteenMinutesThenTheServerIsUsedAgain()
         {
             Fresh.Run(() =>
             {
-                ParseStore.Offline = true;
+                ParseStore.Error = 100;
                 Play.Boot();
-                ParseStore.Offline = false;
+                ParseStore.Error = 0;
 
                 EngineLoop.SendApplicationPause(true);
                 EngineLoop.Run(1f);
