@@ -21,7 +21,7 @@ namespace Host
         /// <summary>Virtual seconds let pass after each input, for the game to answer it.</summary>
         public float SettleTime = 1f;
 
-        public const string Help = "commands: click <Handler> [arg] | tap <object> [n] | type <field> <text> | drag x,y x,y ... | back | pause | resume | wait <seconds> | look | quit";
+        public const string Help = "commands: click <Handler> [arg] | tap <object> [n] | type <field> <text> | drag x,y x,y ... | turn | back | pause | resume | wait <seconds> | look | quit";
 
         /// <summary>Starts the game in its first scene (or the level editor's) and lets it run its first seconds.</summary>
         public void Boot(bool editor = false, float seconds = 5f)
@@ -55,6 +55,10 @@ namespace Host
                     return words.Length < 2 ? Help : Type(words[1], string.Join(" ", words.Skip(2)));
                 case "drag":
                     return Drag(words.Skip(1).Select(ParseCell).ToList());
+                case "turn":
+                    Screen.Turn();
+                    EngineLoop.Run(SettleTime);
+                    return Screen.width > Screen.height ? "turned to landscape" : "turned to portrait";
                 case "back":
                     Input.PressKey(KeyCode.Escape);
                     EngineLoop.Run(SettleTime);
@@ -168,22 +172,24 @@ namespace Host
             return "no field " + name;
         }
 
-        /// <summary>Draws a finger through grid cells, through the main camera onto the tiles.</summary>
+        /// <summary>Draws a finger through grid cells, through the main camera onto the tiles; with no puzzle grid (the map),
+        /// through screen points (pixels, origin bottom-left).</summary>
         private string Drag(List<IntVector2> cells)
         {
             if (cells.Count == 0 || Camera.main == null)
             {
                 return Help;
             }
+            bool grid = UnityEngine.Object.FindObjectOfType<Grid>() != null;
             Vector3 last = Vector3.zero;
             foreach (IntVector2 cell in cells)
             {
-                GridElement tile = Grid.Get(cell.x, cell.y);
-                if (tile == null)
+                GridElement tile = grid ? Grid.Get(cell.x, cell.y) : null;
+                if (grid && tile == null)
                 {
                     break;
                 }
-                last = EngineLoop.WorldToScreenPoint(Camera.main, tile.transform.position);
+                last = grid ? EngineLoop.WorldToScreenPoint(Camera.main, tile.transform.position) : new Vector3(cell.x, cell.y);
                 Input.SetMouse(last, true);
                 EngineLoop.Frame();
                 EngineLoop.Frame();

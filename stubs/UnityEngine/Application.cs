@@ -88,7 +88,7 @@ namespace UnityEngine
         public const int SystemSetting = -2;
     }
 
-    /// <summary>A portrait screen; only tests turn the device (internal setters).</summary>
+    /// <summary>A portrait screen until the device is turned (Turn).</summary>
     public static class Screen
     {
         public static int width { get; internal set; } = 1080;
@@ -98,6 +98,9 @@ namespace UnityEngine
         public static bool autorotateToPortraitUpsideDown { get; set; } = true;
         public static bool autorotateToLandscapeLeft { get; set; } = true;
         public static bool autorotateToLandscapeRight { get; set; } = true;
+
+        /// <summary>The stand-in's own: turns the device, portrait &lt;-&gt; landscape (width and height swap).</summary>
+        public static void Turn() => (width, height) = (height, width);
     }
 
     /// <summary>Kept in persistentDataPath/PlayerPrefs.json, written on every change.</summary>

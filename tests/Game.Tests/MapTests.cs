@@ -154,6 +154,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ADragScrollsTheMapOnToTheNextMap()
+        {
+            Fresh.Run(() =>
+            {
+                var host = Play.Boot();
+                MapPlay.Score(0, 1);
+                MapPlay.ToMap(host);
+                Transform camera = Camera.main.transform;
+                float start = camera.position.z;
+                Vector3 next = MapPlay.Nodes()[2].transform.position; // map 1's quest, beyond the top of the screen
+                Assert.True(EngineLoop.WorldToScreenPoint(Camera.main, next).y > Screen.height);
+
+                host.Command("drag 540,1800 540,1000 540,200");
+                Assert.True(camera.position.z > start + 10f);
+                Assert.InRange(EngineLoop.WorldToScreenPoint(Camera.main, next).y, 0f, Screen.height);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
         public void TheMapsButtonsOpenWhatTheyName()
         {
             Fresh.Run(() =>

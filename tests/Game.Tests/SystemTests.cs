@@ -5,6 +5,7 @@ using Host;
 using Parse;
 using ParseModule;
 using UnityEngine;
+using UnityEngine.UI;
 using UserInterface.System;
 using Xunit;
 
@@ -138,7 +139,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TurningTheDeviceReachesThePuzzleCamera()
+        public void TurningTheDeviceReLaysOutThePuzzleTheMapAndTheBestiary()
         {
             Fresh.Run(() =>
             {
@@ -149,16 +150,34 @@ namespace Game.Tests
                 host.Command("wait 5");
                 Assert.IsType<GameState>(StateMachine.State);
                 float portrait = Camera.main.orthographicSize;
+                Transform hud = UnityEngine.Object.FindObjectOfType<GameControl>().transform;
 
-                Screen.width = 1920;
-                Screen.height = 1080;
-                host.Command("wait 1");
+                host.Command("turn");
                 Assert.True(Camera.main.orthographicSize < portrait);
-
-                Screen.width = 1080;
-                Screen.height = 1920;
-                host.Command("wait 1");
+                Assert.Equal(Camera.main.orthographicSize * 2f, GameObject.Find("BG_Loader").transform.GetChild(0).localScale.y);
+                Assert.Equal(2, hud.Find("Moves").GetComponent<Text>().resizeTextMaxSize);
+                Assert.False(hud.Find("AnimalName").gameObject.activeSelf);
+                host.Command("turn");
                 Assert.Equal(portrait, Camera.main.orthographicSize);
+                Assert.Equal(1, hud.Find("Moves").GetComponent<Text>().resizeTextMaxSize);
+                Assert.True(hud.Find("AnimalName").gameObject.activeSelf);
+
+                host.Command("click Back");
+                MapPlay.Reach("Map");
+                host.Command("back");
+                var messages = (RectTransform)UnityEngine.Object.FindObjectOfType<MessageIconListener>().transform;
+                Assert.Equal((-109f, 1f), (messages.anchoredPosition.y, messages.localScale.x));
+                host.Command("turn");
+                Assert.Equal((0f, 1.775f), (messages.anchoredPosition.y, messages.localScale.x));
+
+                host.Command("click OpenBestiary");
+                MapPlay.Reach("Bestiary");
+                Transform book = UnityEngine.Object.FindObjectOfType<BestiaryControl>().transform;
+                Assert.False(book.Find("Pages").GetComponent<Animator>().GetBool("Portrait"));
+                Assert.Equal((0f, 1f), (book.Find("BookTabs/Portrait").GetComponent<CanvasGroup>().alpha, book.Find("BookTabs/Landscape").GetComponent<CanvasGroup>().alpha));
+                host.Command("turn");
+                Assert.True(book.Find("Pages").GetComponent<Animator>().GetBool("Portrait"));
+                Assert.Equal((1f, 0f), (book.Find("BookTabs/Portrait").GetComponent<CanvasGroup>().alpha, book.Find("BookTabs/Landscape").GetComponent<CanvasGroup>().alpha));
                 Assert.Empty(EngineLoop.Errors);
             });
         }
