@@ -79,7 +79,7 @@ namespace Game.Tests
                 GameHost host = BootOffline();
                 Assert.Equal("OFFLINEUSER", UserController.LocalUser.Username);
                 host.Command("wait 2");
-                while (host.OpenPopups().Count > 0) host.Command("click Close"); // the offline popups
+                Play.CloseAll(host); // the offline popups
                 host.Command("click DebugUnlock");
                 Pause(host);
                 Assert.Equal(3, MapPlay.Saved().GameState.Stars[0][1][4]);

@@ -52,19 +52,21 @@ namespace Game.Tests
             get { return UserController.LocalUser.GameState; }
         }
 
-        /// <summary>Opens a store and presses the buy button of one of its products (the host presses the last one only).</summary>
+        /// <summary>Opens a store and presses the buy button of one of its products.</summary>
         static void Buy(GameHost host, Action openStore, string productId)
         {
             openStore();
-            var field = typeof(ProductSlideControl).GetField("_data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            ProductSlideControl slide = UnityEngine.Object.FindObjectsOfType<ProductSlideControl>()
-                .Single(s => ((ProductSlideData)field.GetValue(s)).product.id == productId);
-            EngineLoop.Invoke(slide.PurchaseProduct);
+            host.Command("click PurchaseProduct " + Place(productId));
             host.Command("wait 1");
-            while (host.OpenPopups().Count > 0)
-            {
-                host.Command("click Close");
-            }
+            Play.CloseAll(host);
+        }
+
+        /// <summary>Where the open store lists a product, from 1.</summary>
+        static int Place(string productId)
+        {
+            var field = typeof(ProductSlideControl).GetField("_data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            return UnityEngine.Object.FindObjectsOfType<ProductSlideControl>().OrderBy(s => s.transform.GetSiblingIndex())
+                .Select(s => ((ProductSlideData)field.GetValue(s)).product.id).ToList().IndexOf(productId) + 1;
         }
 
         #endregion
@@ -332,7 +334,9 @@ namespace Game.Tests
                 var owned = UnityEngine.Object.FindObjectsOfType<ProductSlideControl>()
                     .Single(s => s.GetComponentsInChildren<Text>().Any(t => t.text == "BSTORE_MovesPercent"));
                 Assert.Contains("BSTORE_OwnedItem", owned.GetComponentsInChildren<Text>().Where(t => t.gameObject.activeInHierarchy).Select(t => t.text));
-                Assert.False(owned.GetComponentInChildren<Button>().interactable);
+                EngineLoop.Invoke(() => Bank.CreditBalance(30));
+                Assert.Equal("can't press PurchaseProduct", host.Command("click PurchaseProduct " + Place("foresthome.virtual.movesPercent")));
+                Assert.Equal(30, Bank.Gold);
                 Assert.Empty(EngineLoop.Errors);
             });
         }

@@ -21,6 +21,15 @@ namespace Game.Tests
             return host;
         }
 
+        /// <summary>Closes the open popups, top-most first; fails on one a finger can't close.</summary>
+        public static void CloseAll(GameHost host)
+        {
+            while (host.OpenPopups().Count > 0)
+            {
+                Assert.StartsWith("clicked", host.Command("click Close"));
+            }
+        }
+
         /// <summary>Runs frames until the condition holds; fails after <paramref name="seconds"/> of game time.</summary>
         public static void Until(Func<bool> condition, float seconds = 30f)
         {

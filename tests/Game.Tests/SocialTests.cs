@@ -82,7 +82,7 @@ namespace Game.Tests
                 Play.Until(() => UnityEngine.Object.FindObjectOfType<Reachability>() != null);
                 Reachability.TempOfflineMode();
                 Play.Until(() => UnityEngine.Object.FindObjectOfType<SplashControl>() != null);
-                while (host.OpenPopups().Count > 0) host.Command("click Close");
+                Play.CloseAll(host);
 
                 host.Command("click Connect");
                 Play.Until(() => host.OpenPopups().Contains("FacebookFailurePopup"));
@@ -315,7 +315,7 @@ namespace Game.Tests
                 host.Command("click ToggleFriends");
                 host.Command("click Send");
                 Assert.All(Friends.All, f => Assert.Equal(new[] { "LifeRequest" }, Friends.Inbox(f).Select(m => m.type)));
-                while (host.OpenPopups().Count > 0) host.Command("click Close");
+                Play.CloseAll(host);
 
                 // Map 0 finished: its roadblock stands on the map before map 1.
                 host.Command("tap Roadblock(Clone)");
@@ -422,7 +422,7 @@ namespace Game.Tests
                     Play.Until(() => StateMachine.State is MapState && EngineLoop.SceneName == "Map");
                     host.Command("wait 2");
                     shown.AddRange(host.OpenPopups().Where(p => p == "SelectFriendsPopup" || p == "InviteFriendsPopup"));
-                    while (host.OpenPopups().Count > 0) host.Command("click Close");
+                    Play.CloseAll(host);
                     host.Command("back");
                     Play.Until(() => UnityEngine.Object.FindObjectOfType<SplashControl>() != null);
                 }
@@ -552,7 +552,7 @@ namespace Game.Tests
             host.Command("click PlayNow");
             Play.Until(() => StateMachine.State is MapState && UnityEngine.Object.FindObjectOfType<QuestIcon>() != null);
             host.Command("wait 2");
-            while (host.OpenPopups().Count > 0) host.Command("click Close");
+            Play.CloseAll(host);
         }
 
         /// <summary>Taps a quest node of the map.</summary>

@@ -18,6 +18,7 @@ namespace Game.Tests
         {
             Fresh.Run(() =>
             {
+                Parse.ParseStore.Config["totemWinChance"] = 0; // no prize: a won spin token would stand for the one spent
                 var host = Play.Boot();
                 MapPlay.Score(0, 3);
                 EngineLoop.Invoke(() => GameStateController.UpdateVirtualGoods(GameStateController.VirtualGoodType.SpinToken, 1));
@@ -32,10 +33,6 @@ namespace Game.Tests
                 Assert.True(PlayerPrefs.HasKey("TotemTutorialComplete"));
                 Assert.False(Part("Tutorial").GetVisible());
                 Play.Until(() => !TotemMachine.Instance.spinning);
-                if (PopupMachine.IsPopupActive)
-                {
-                    CloseTheDisplayedPrize(host);
-                }
                 Assert.True(Part("Continue").GetVisible()); // no token left: only the way out
 
                 PullLever(host); // no token: the lever only creaks
@@ -162,7 +159,7 @@ namespace Game.Tests
         /// <summary>The player pulls the lever: its slider moved to the end.</summary>
         private static void PullLever(Host.GameHost host)
         {
-            host.Command("type Lever 1");
+            Assert.Equal("typed Lever", host.Command("type Lever 1"));
         }
     }
 }
