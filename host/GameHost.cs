@@ -176,14 +176,14 @@ namespace Host
         /// found by its object's name or the end of its path (Music/Volume).</summary>
         private string Type(string name, string text)
         {
-            foreach (Selectable field in Shown().Where(Reachable))
+            foreach (Selectable field in Shown())
             {
                 string path = "";
                 for (Transform t = field.transform; t != null; t = t.parent)
                 {
                     path = "/" + t.name + path;
                 }
-                if (!path.EndsWith("/" + name))
+                if (!path.EndsWith("/" + name) || !Reachable(field))
                 {
                     continue;
                 }

@@ -12,7 +12,6 @@ namespace UnityEngine.Events
         {
             public Object target;
             public MethodInfo method;
-            public bool fixedArgument;
             public object argument;
         }
 
@@ -23,11 +22,12 @@ namespace UnityEngine.Events
         public Object GetPersistentTarget(int index) => _calls[index].target;
 
         /// <summary>The stand-in's own: the argument the inspector gives the listener, null where the event passes its value.</summary>
-        public object GetPersistentArgument(int index) => _calls[index].fixedArgument ? _calls[index].argument : null;
+        public object GetPersistentArgument(int index) => _calls[index].argument;
 
-        internal void AddPersistentListener(Object target, MethodInfo method, bool fixedArgument, object argument)
+        /// <summary>A listener given its own argument, or none (null) where the event passes its value.</summary>
+        internal void AddPersistentListener(Object target, MethodInfo method, object argument)
         {
-            _calls.Add(new Call { target = target, method = method, fixedArgument = fixedArgument, argument = argument });
+            _calls.Add(new Call { target = target, method = method, argument = argument });
         }
 
         /// <summary>A copy for an instantiated object, its targets moved to the copies.</summary>
@@ -37,7 +37,7 @@ namespace UnityEngine.Events
             copy._calls = _calls.Select(c => new Call
             {
                 target = map.TryGetValue(c.target, out Object mapped) ? mapped : c.target,
-                method = c.method, fixedArgument = c.fixedArgument, argument = c.argument
+                method = c.method, argument = c.argument
             }).ToList();
             return copy;
         }
@@ -48,7 +48,7 @@ namespace UnityEngine.Events
             foreach (Call c in _calls.ToArray())
             {
                 if (c.target == null) continue;
-                object[] args = c.method.GetParameters().Length == 0 ? null : new[] { c.fixedArgument ? c.argument : value };
+                object[] args = c.method.GetParameters().Length == 0 ? null : new[] { c.argument ?? value };
                 c.method.Invoke(c.target, args);
             }
         }

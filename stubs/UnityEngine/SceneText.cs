@@ -297,9 +297,8 @@ namespace UnityEngine
                     .Where(m => m.Name == method && m.GetParameters().Length <= 1 && (argument == null || m.GetParameters().Length == 1))
                     .OrderBy(m => m.GetParameters().Length).FirstOrDefault();
                 if (found == null || target.destroyed) continue;
-                bool fixedArgument = argument != null;
-                object value = fixedArgument ? ParseValue(found.GetParameters()[0].ParameterType, argument, where) : null;
-                ((UnityEventBase)(member is FieldInfo f ? f.GetValue(comp) : ((PropertyInfo)member).GetValue(comp))).AddPersistentListener(target, found, fixedArgument, value);
+                object value = argument == null ? null : ParseValue(found.GetParameters()[0].ParameterType, argument, where);
+                ((UnityEventBase)(member is FieldInfo f ? f.GetValue(comp) : ((PropertyInfo)member).GetValue(comp))).AddPersistentListener(target, found, value);
                 return;
             }
             throw new FormatException(where + ": no public method '" + method + "' for " + comp.GetType().Name + "." + member.Name);
