@@ -107,28 +107,35 @@ namespace Host
                 return "can't press " + handler;
             }
             string target = Listeners(pressed, handler).First().Key.GetType().Name;
-            try
-            {
-                EngineLoop.Invoke(() => ((IPointerClickHandler)pressed).OnPointerClick(new PointerEventData(EventSystem.current)));
-            }
-            catch (TargetInvocationException e)
-            {
-                // As the engine does for a button's handler: logged, and the game goes on.
-                EngineLoop.Errors.Add(e.InnerException);
-                Debug.LogError(e.InnerException);
-            }
+            Send(() => ((IPointerClickHandler)pressed).OnPointerClick(new PointerEventData(EventSystem.current)));
             EngineLoop.Run(SettleTime);
             return "clicked " + target + "." + handler;
         }
 
-        /// <summary>The targets of a button's or toggle's listeners to <paramref name="handler"/>, with the argument each is
-        /// given (null: none, or the toggle's value).</summary>
+        /// <summary>Runs an input through to the handlers it is wired to.</summary>
+        private static void Send(Action input)
+        {
+            try
+            {
+                EngineLoop.Invoke(input);
+            }
+            catch (TargetInvocationException e)
+            {
+                // As the engine does for a handler of the UI: logged, and the game goes on.
+                EngineLoop.Errors.Add(e.InnerException);
+                Debug.LogError(e.InnerException);
+            }
+        }
+
+        /// <summary>The targets of a button's or toggle's listeners to <paramref name="handler"/> (or to the setter of a property
+        /// of that name), with the argument each is given (null: none, or the toggle's value).</summary>
         private static IEnumerable<KeyValuePair<UnityEngine.Object, string>> Listeners(Selectable selectable, string handler)
         {
             UnityEventBase wiring = selectable is Button ? (UnityEventBase)((Button)selectable).onClick : selectable is Toggle ? ((Toggle)selectable).onValueChanged : null;
             for (int i = 0; wiring != null && i < wiring.GetPersistentEventCount(); i++)
             {
-                if (wiring.GetPersistentMethodName(i) == handler && wiring.GetPersistentTarget(i) != null)
+                string method = wiring.GetPersistentMethodName(i);
+                if ((method == handler || method == "set_" + handler) && wiring.GetPersistentTarget(i) != null)
                 {
                     object argument = wiring.GetPersistentArgument(i);
                     yield return new KeyValuePair<UnityEngine.Object, string>(wiring.GetPersistentTarget(i),
@@ -172,8 +179,8 @@ namespace Host
                 .Select(c => c.gameObject).Distinct().OrderBy(g => HierarchyPath(g.transform), new PathOrder()).ToList();
         }
 
-        /// <summary>Types into an input field, or moves a slider to a value as a finger's drag does (pressed, moved, released),
-        /// found by its object's name or the end of its path (Music/Volume).</summary>
+        /// <summary>Types into an input field and ends the edit, or moves a slider to a value as a finger's drag does (pressed,
+        /// moved, released), found by its object's name or the end of its path (Music/Volume).</summary>
         private string Type(string name, string text)
         {
             foreach (Selectable field in Shown())
@@ -189,7 +196,9 @@ namespace Host
                 }
                 if (field is InputField)
                 {
-                    ((InputField)field).text = text;
+                    var input = (InputField)field;
+                    input.text = text;
+                    Send(() => input.onEndEdit.Invoke(input.text));
                 }
                 else if (field is Slider)
                 {

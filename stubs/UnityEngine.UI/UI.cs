@@ -124,9 +124,13 @@ namespace UnityEngine.UI
         }
     }
 
+    /// An end of editing is sent to what onEndEdit is wired to, with the text.
     public class InputField : Selectable
     {
+        public class SubmitEvent : UnityEvent<string> { }
+
         public string text { get; set => field = value ?? ""; } = "";
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
     }
 
     public class ScrollRect : UIBehaviour

@@ -21,8 +21,9 @@ namespace UnityEngine
     ///                                       ';' between vectors/colours, or of references), null to keep a reference null, the
     ///                                       name/path of an object in the same file for an object/component reference, or a
     ///                                       Resources path for an asset or a prefab. For an event (a button's onClick, a
-    ///                                       toggle's or slider's onValueChanged) the public method it is wired to, "Method" or
-    ///                                       "Method(argument)", on the nearest component from the object up, else in the file.
+    ///                                       toggle's or slider's onValueChanged, an input field's onEndEdit) the public method
+    ///                                       it is wired to, "Method" or "Method(argument)" (a property's setter "set_Name"), on
+    ///                                       the nearest component from the object up, else in the file.
     /// Building adds all objects and components first (Awake deferred), then fills the inspector references, then runs
     /// Awake/OnEnable (not for prefab templates).
     /// </summary>

@@ -183,6 +183,38 @@ namespace Game.Tests
                 Assert.Empty(EngineLoop.Errors);
             });
         }
+
+        [Fact]
+        public void TheLineIndexTypedIsTheLineDeleted()
+        {
+            Fresh.Run(() =>
+            {
+                GameHost host = Editor.Boot();
+                Editor.Do(host, "click InitialiseGrid", "click AddLine", "click AddStartPoint", "drag 0,2", "click AddEndPoint", "drag 4,2",
+                    "click AddSolutionPath", "drag 1,2", "drag 2,2", "drag 3,2", "drag 4,2",
+                    "click AddLine", "click AddStartPoint", "drag 2,0", "click AddEndPoint", "drag 2,4");
+                Editor.Type(host, "GlobalIndex", "0");
+                Editor.Do(host, "click DeleteLine", "click OpenSavePanel", "click ExportLevel");
+                Assert.Equal(new[] { "2,0 2,4" }, Editor.Exported().lineData.Select(Editor.Cells));
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void ALoadedLevelsLineIsSwitchedToFromTheGridToolsAndCleared()
+        {
+            Fresh.Run(() =>
+            {
+                GameHost host = Editor.Boot();
+                PuzzleData shipped = FileIO.Deserialize<PuzzleData>(File.ReadAllBytes(Path.Combine(System.AppContext.BaseDirectory, "Resources/Levels/level_0_0_0.bytes")), true);
+                IntVector2 square = shipped.lineData[1][1];
+                Editor.Do(host, "click LoadLevel", "click SwitchID", "drag " + square.x + "," + square.y, "click ClearPath", "click OpenSavePanel", "click ExportLevel");
+                List<IntVector2> line = shipped.lineData[1];
+                Assert.Equal(new[] { Editor.Cells(shipped.lineData[0]), Editor.Cells(new List<IntVector2> { line[0], line[line.Count - 1] }) },
+                    Editor.Exported().lineData.Select(Editor.Cells));
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
     }
 
     /// <summary>What the editor's tests share: its boot, a designer's typing and the level file exported.</summary>

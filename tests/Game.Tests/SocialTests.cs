@@ -297,6 +297,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALifeGoesToTheOneFriendWhoseRowIsPressed()
+        {
+            Fresh.Run(() =>
+            {
+                var host = Play.Boot();
+                Friends.Plays(Friends.Sam, 5);
+                Friends.Plays(Friends.Kit, 5);
+                Friends.Score(0, 700f, 5);
+                Friends.Connect(host);
+                Friends.ToMap(host);
+
+                host.Command("click OpenSendLives");
+                Assert.Equal("clicked FriendPanel.Selected", host.Command("click Selected 2"));
+                host.Command("click Send");
+                Assert.Empty(Friends.Inbox(Friends.Sam));
+                Assert.Equal(new[] { "Life" }, Friends.Inbox(Friends.Kit).Select(m => m.type));
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
         public void LivesAndARoadblockTicketAreAskedOfFriends()
         {
             Fresh.Run(() =>
@@ -365,6 +386,27 @@ namespace Game.Tests
                 host.Command("click Close");
                 host.Command("click OpenInvites"); // once only
                 Assert.Equal(56, ParseModule.WalletController.Currency);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void OnlyTheFriendWhoseRowIsPressedIsInvited()
+        {
+            Fresh.Run(() =>
+            {
+                var host = Play.Boot();
+                Friends.Invitable("Ivy Brookes", "Oli Ferndale");
+                Friends.Score(0, 700f, 5);
+                Friends.Connect(host);
+                Friends.ToMap(host);
+
+                host.Command("click OpenInvites");
+                Play.Until(() => host.TextsShown().Contains("Oli F."));
+                host.Command("click ToggleFriends"); // none chosen
+                host.Command("click Selected 4");
+                host.Command("click Send");
+                Assert.Equal(new[] { "Ivy Brookes" }, UserController.LocalUser.Social.ReferralsSent);
                 Assert.Empty(EngineLoop.Errors);
             });
         }
