@@ -359,14 +359,7 @@ namespace Game.Tests
             string device = Fresh.Device();
             Fresh.Run(device, () =>
             {
-                var host = Play.Boot();
-                Friends.Invitable("Ivy Brookes", "Oli Ferndale");
-                Friends.Score(0, 700f, 5);
-                Friends.Connect(host);
-                Friends.ToMap(host);
-
-                host.Command("click OpenInvites");
-                Play.Until(() => host.TextsShown().Contains("Oli F."));
+                GameHost host = Friends.InvitingFive();
                 host.Command("click Send"); // everyone is chosen at first
                 Assert.Contains("MSGSENT_Invitation", host.TextsShown());
                 Assert.Equal(new[] { "Lee Thornbury", "Ash Willowby", "Rowan Mossfield", "Ivy Brookes", "Oli Ferndale" }, UserController.LocalUser.Social.ReferralsSent);
@@ -395,14 +388,7 @@ namespace Game.Tests
         {
             Fresh.Run(() =>
             {
-                var host = Play.Boot();
-                Friends.Invitable("Ivy Brookes", "Oli Ferndale");
-                Friends.Score(0, 700f, 5);
-                Friends.Connect(host);
-                Friends.ToMap(host);
-
-                host.Command("click OpenInvites");
-                Play.Until(() => host.TextsShown().Contains("Oli F."));
+                GameHost host = Friends.InvitingFive();
                 host.Command("click ToggleFriends"); // none chosen
                 host.Command("click Selected 4");
                 host.Command("click Send");
@@ -597,7 +583,20 @@ namespace Game.Tests
             Play.CloseAll(host);
         }
 
-        /// <summary>Taps a quest node of the map.</summary>
+        /// <summary>On the map, connected, with two more people to invite (five): their invite popup opened and its list in.</summary>
+        public static GameHost InvitingFive()
+        {
+            var host = Play.Boot();
+            Invitable("Ivy Brookes", "Oli Ferndale");
+            Score(0, 700f, 5);
+            Connect(host);
+            ToMap(host);
+            host.Command("click OpenInvites");
+            Play.Until(() => host.TextsShown().Contains("Oli F."));
+            return host;
+        }
+
+        /// <summary>Taps a quest node of the map.
         public static void Tap(int quest)
         {
             QuestIcon node = UnityEngine.Object.FindObjectsOfType<QuestIcon>().OrderBy(q => q.transform.position.z).ElementAt(quest);
