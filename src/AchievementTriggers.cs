@@ -119,9 +119,9 @@ public class AchievementTriggers : MonoBehaviour {
 
 		if ( amount >= 2000 )
 			UnlockYoureAStar();
-		else if ( amount >= 1200 )
+		if ( amount >= 1200 )
 			UnlockShootForTheStars();
-		else if ( amount >= 200 )
+		if ( amount >= 200 )
 			UnlockStargazing();
 
 	}

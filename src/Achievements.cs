@@ -130,6 +130,7 @@ public static class Achievements
             {
                 if (result)
                 {
+                    UpdateAchivementProgress(achievement.id, finalProgress);
                     Debug.Log("Successfully reported progress");
                 }
                 else

@@ -128,6 +128,8 @@ public class FriendContentTilerDemo : MonoBehaviour {
                 int friendId = data[content].id;
                 AsyncWebDownloader.Instance.DownloadImage(friends[data[content].id].Link, (Texture2D pic) =>
                     {
+                        if (this == null)
+                            return;
                         SaveProfilePic( friendId , pic);
                     }
                 );

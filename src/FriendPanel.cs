@@ -48,7 +48,8 @@ public class FriendPanel : MonoBehaviour
     public void SetUp(FriendPanelData friend)
     {
         data = friend;
-        nameText.text = string.Format("{0} {1}.",FirstName(data.name),LastName(data.name)[0]);
+        string lastName = LastName(data.name);
+        nameText.text = lastName.Length > 0 ? string.Format("{0} {1}.",FirstName(data.name),lastName[0]) : data.name;
         socialNetworkId = data.socialNetworkId;
         Selected = data.selected;
         SetState();
@@ -62,6 +63,8 @@ public class FriendPanel : MonoBehaviour
     private string LastName(string name)
     {
         int firstNameLength = FirstName(name).Length + 1;
+        if (firstNameLength >= name.Length)
+            return string.Empty;
         return name.Substring(firstNameLength, name.Length - firstNameLength);
     }
 

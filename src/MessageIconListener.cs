@@ -23,6 +23,12 @@ public class MessageIconListener : MonoBehaviour
         UpdateIndicator(SocialConduit.MessageCount);
     }
 
+    private void OnDestroy()
+    {
+        if (PollMessages.Instance != null)
+            PollMessages.Instance.OnMessagesUpdated -= UpdateIndicator;
+    }
+
     public void UpdateIndicator(int count)
     {
         _indicator.text = count.ToString();

@@ -38,7 +38,7 @@ public class MiniScorePanel : MonoBehaviour
                 _mainContainer.SetActive(true);
             }
             _crownLeader = crownLeader;
-            return Spawn(highscores);
+            return Spawn(highscores ?? new List<MiniScoreData>());
         }
 
         SpawnConnect();

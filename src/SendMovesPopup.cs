@@ -9,7 +9,7 @@ public class SendMovesPopup : SelectFriendsPopup
 	{
 		Action<List<string>, Action<bool>> onSelect = delegate(List<string> selected, Action<bool> onSent)
 		{
-			SocialConduit.SendMessages(selected, new Message("Moves"), null);
+			SocialConduit.SendMessages(selected, new Message("Moves"), onSent);
 		};
 		SendMovesPopup sendMovesPopup = this;
 		ISocialUser[] friends2 = friends;

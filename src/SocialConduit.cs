@@ -238,7 +238,7 @@ public static class SocialConduit
 				}
 
 				if (callback != null)			
-					callback(!cancelled);
+					callback(string.IsNullOrEmpty(result.error) == true && cancelled == false);
 			}
 		);
 	}
@@ -264,7 +264,7 @@ public static class SocialConduit
 				}
 
 				if (callback != null)			
-					callback(!cancelled);
+					callback(string.IsNullOrEmpty(result.error) == true && cancelled == false);
 			}
 		);
 	}
@@ -340,7 +340,7 @@ public static class SocialConduit
 			friendRegister.Add(user.Id, user);
 			Friends.Add(new SocialPlayer(user));
 			friendIds.Add(user.Id);
-			friendByName.Add(user.Name, user);
+			friendByName[user.Name] = user;
 		}
 
 		FindNewFriends();
@@ -358,13 +358,13 @@ public static class SocialConduit
 			prevFriendIds = new List<string>();
 
 		newFriends = new List<string>();
-		if (prevFriendIds.Count == friendByName.Count)
+		if (prevFriendIds.Count == friendIds.Count)
 			return;
 
-		foreach(string str in friendByName.Keys)
+		foreach(string str in friendIds)
 		{
 			if (prevFriendIds.Contains(str) == false)
-				newFriends.Add(str);
+				newFriends.Add(friendRegister[str].Name);
 		}
 		FileIO.WriteToDisk(FileIO.Serialize(friendIds, false), "friendList.bytes", string.Empty);
 	}
@@ -384,7 +384,7 @@ public static class SocialConduit
 
 	public static void RetrieveInvitableFriends(Action<Result, ISocialUser[]> callback)
 	{
-		SocialNetwork.Service.RetrieveFriends((Result result, ISocialUser[] invFriends) =>
+		SocialNetwork.Service.RetrieveInvitableFriends((Result result, ISocialUser[] invFriends) =>
 			{		
 				if (callback != null)
 					callback(result, invFriends);
@@ -685,7 +685,7 @@ public static class SocialConduit
 
 	public static List<ISocialUser> RetreiveReferrals()
 	{
-		if (referralsUpdated == false)
+		if (referralsUpdated == false && newFriends != null)
 		{
 			UpdateReferrals();
 			referralsUpdated = true;

@@ -52,7 +52,8 @@ namespace SocialModule {
 					}
 
 
-					if (callback != null & _user == null)
+					_user = null;
+					if (callback != null)
 						callback(new Result(signedIn ? string.Empty : "Couldn't Sign in"), User);
 				}
 			);

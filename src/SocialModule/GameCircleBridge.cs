@@ -57,6 +57,7 @@ namespace SocialModule {
         {
             Social.localUser.Authenticate((signedIn) =>
                 {
+                    _user = null;
                     if(callback != null)
                         callback(new Result(signedIn ? string.Empty : "Couldn't Sign in"), User);
                 }

@@ -51,6 +51,7 @@ namespace SocialModule {
 
 		public void Login(Action<Result, ISocialUser> callback) {
 			Social.localUser.Authenticate((signedIn) => {
+				_user = null;
 				if(callback != null)
                     callback(new Result(signedIn ? string.Empty : "Couldn't Sign in"), User);
 			}

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using I2.Loc;
 using ParseModule;
 using SocialModule;
@@ -48,9 +49,9 @@ namespace UserInterface
 
             int age = -1;
 
-            if (!string.IsNullOrEmpty(SocialNetwork.Service.Birthday))
+            DateTime bday;
+            if (DateTime.TryParseExact(SocialNetwork.Service.Birthday, "MM/dd/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out bday))
             {
-                DateTime bday = DateTime.Parse(SocialNetwork.Service.Birthday);
                 age = DateTime.Now.Year - bday.Year;
             }
 

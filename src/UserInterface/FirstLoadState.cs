@@ -47,9 +47,9 @@ namespace UserInterface
 		private void SetAnalyticsDemographics()
 		{
 			int age = -1;
-			if (!string.IsNullOrEmpty(SocialModule.SocialNetwork.Service.Birthday))
+			global::System.DateTime date;
+			if (global::System.DateTime.TryParseExact(SocialModule.SocialNetwork.Service.Birthday, "MM/dd/yyyy", global::System.Globalization.CultureInfo.InvariantCulture, global::System.Globalization.DateTimeStyles.None, out date))
 			{
-				global::System.DateTime date = global::System.DateTime.Parse(SocialModule.SocialNetwork.Service.Birthday);
 				age = global::System.DateTime.Now.Year - date.Year;
 			}
 			LevelAnalytics.SetDemographicData(SocialModule.SocialNetwork.Service.Gender, age);

@@ -112,7 +112,7 @@ namespace Game.Tests
                 AchievementTriggers.UnlockQuickThinking(2f);
                 AchievementTriggers.UnlockAcresOfAcorns(10);
                 AchievementTriggers.UnlockSafePassage(2);
-                Assert.Equal(new[] { "Acres of Acorns", "Quick Thinking", "Safe Passage", "Shoot For The Stars" },
+                Assert.Equal(new[] { "Acres of Acorns", "Quick Thinking", "Safe Passage", "Shoot For The Stars", "Stargazing" }, // the lower star threshold too
                     AchievementList.achievements.Where(a => Progress(a.name) == 100).Select(a => a.name).OrderBy(n => n));
             });
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -148,6 +149,31 @@ namespace Game.Tests
             });
         }
 
+        [Fact]
+        public void AMonthFirstBirthdayIsReadOnAPhoneSetToBritishEnglish()
+        {
+            string device = Fresh.Device();
+            for (int start = 0; start < 2; start++) // connecting, then the next start signed in
+            {
+                Fresh.Run(device, () =>
+                {
+                    CultureInfo culture = CultureInfo.CurrentCulture;
+                    CultureInfo.CurrentCulture = new CultureInfo("en-GB");
+                    try
+                    {
+                        var host = Play.Boot();
+                        if (!FB.IsLoggedIn) Friends.Connect(host);
+                        Assert.Equal("35-44", PlayerPrefs.GetString("Analytics-AgeGroup"));
+                        Assert.Empty(EngineLoop.Errors);
+                    }
+                    finally
+                    {
+                        CultureInfo.CurrentCulture = culture;
+                    }
+                });
+            }
+        }
+
         #endregion
 
         #region J61 Game service
@@ -179,6 +205,7 @@ namespace Game.Tests
                 Assert.True(UnityEngine.Social.localUser.authenticated);
                 Assert.Equal(5, GameStateController.GameState.Scores[0][0].Count);
                 Assert.Equal("g-local-player", UserController.LocalUser.GameServiceId);
+                Assert.Equal("g-local-player", SocialModule.GameService.Service.User.Id); // not the player of the refused sign-in
                 Assert.Empty(EngineLoop.Errors);
             });
         }
@@ -318,6 +345,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void FriendsWithOneNameOrTheSameNameAreListed()
+        {
+            Fresh.Run(() =>
+            {
+                var host = Play.Boot();
+                Friends.Joined("Cher", "Sam Birchwood");
+                Friends.Score(0, 700f, 5);
+                Friends.Connect(host);
+                Friends.ToMap(host);
+
+                host.Command("click OpenSendLives");
+                Assert.Contains("Cher", host.TextsShown());
+                Assert.Equal(2, host.TextsShown().Count(t => t == "Sam B."));
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
         public void LivesAndARoadblockTicketAreAskedOfFriends()
         {
             Fresh.Run(() =>
@@ -379,6 +424,35 @@ namespace Game.Tests
                 host.Command("click Close");
                 host.Command("click OpenInvites"); // once only
                 Assert.Equal(56, ParseModule.WalletController.Currency);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void AFriendOfTheSameNameAsAnInvitedPersonIsNotTakenForThem()
+        {
+            string device = Fresh.Device();
+            Fresh.Run(device, () =>
+            {
+                var host = Play.Boot();
+                Friends.Invitable("Sam Birchwood"); // not the friend Sam who plays
+                Friends.Score(0, 700f, 5);
+                Friends.Connect(host);
+                Friends.ToMap(host);
+                host.Command("click OpenInvites");
+                Play.Until(() => host.TextsShown().Contains("Lee T."));
+                host.Command("click Send");
+                Assert.Contains("Sam Birchwood", UserController.LocalUser.Social.ReferralsSent);
+            });
+            Fresh.Run(device, () =>
+            {
+                var host = Play.Boot();
+                Friends.Joined("Ivy Brookes"); // someone else joins
+                Friends.Connect(host);
+                Friends.ToMap(host);
+                host.Command("click OpenInvites");
+                Assert.Empty(UserController.LocalUser.Social.ReferralsAccepted);
+                Assert.Contains("Sam Birchwood", UserController.LocalUser.Social.ReferralsSent);
                 Assert.Empty(EngineLoop.Errors);
             });
         }

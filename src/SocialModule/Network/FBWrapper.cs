@@ -138,7 +138,14 @@ namespace SocialModule.Network
                         RetrieveUser((assignUserResult, user) =>
                         {
                             result = assignUserResult;
-                            SyncPermissions(callBack);
+                            if (user != null)
+                            {
+                                SyncPermissions(callBack);
+                            }
+                            else if (callBack != null)
+                            {
+                                callBack(result);
+                            }
                         });
                     }
                     else
@@ -249,7 +256,7 @@ namespace SocialModule.Network
             {
                 return _friendRegister[id].Avatar;
             }
-            else if (id == UserId)
+            else if (id == UserId && User != null)
             {
                 return User.Avatar;
             }
@@ -274,7 +281,7 @@ namespace SocialModule.Network
 
         public void AskForPermission(string permission, Action<Result, bool> callBack = null)
         {
-            if (CheckPermissionState(permission) == PermissionState.Unassigned)
+            if (CheckPermissionState(permission) != PermissionState.Granted)
             {
                 FB.Login(permission, result =>
                 {
