@@ -17,7 +17,7 @@ public class AnimalBuilder : MonoBehaviour
             Vector3.zero, new Quaternion(0,180,0,0)) as GameObject;
         spawnedAnimal.transform.parent = gameObject.transform;
         spawnedAnimal.transform.localPosition = Vector3.zero;
-        spawnedAnimal.transform.localRotation = new Quaternion(0, customYRotation, 0, 0);
+        spawnedAnimal.transform.localRotation = Quaternion.Euler(0, customYRotation, 0);
         spawnedAnimal.transform.localScale = new Vector3(1, 1, 1);
         return spawnedAnimal;
     }

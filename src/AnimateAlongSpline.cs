@@ -39,8 +39,8 @@ public class AnimateAlongSpline : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
         lastPosition = mover.position;
-        // Without a curve, the speed multiplier is a flat 1.
-        if (AdditiveMotion == null) {
+        // Without a curve, or with the empty one the inspector leaves, the speed multiplier is a flat 1.
+        if (AdditiveMotion == null || AdditiveMotion.length == 0) {
             AdditiveMotion = new AnimationCurve(
                                 new Keyframe(0, 1f),
                                 new Keyframe(1, 1f));

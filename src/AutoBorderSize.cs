@@ -36,7 +36,7 @@ public class AutoBorderSize : UIBehaviour, ILayoutSelfController
 
   public void SetLayoutHorizontal()
   {
-    if (MainImage == null || MainRect == null)
+    if (MainImage == null || MainRect == null || MainImage.sprite == null)
     {
       return;
     }
@@ -47,7 +47,7 @@ public class AutoBorderSize : UIBehaviour, ILayoutSelfController
 
   public void SetLayoutVertical()
   {
-    if (MainImage == null || MainRect == null)
+    if (MainImage == null || MainRect == null || MainImage.sprite == null)
     {
       return;
     }

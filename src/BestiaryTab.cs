@@ -103,5 +103,9 @@ public class BestiaryTab : MonoBehaviour
             _notification.SetActive(true);
             _notification.transform.SetAsLastSibling();
         }
+        else
+        {
+            _notification.SetActive(false);
+        }
     }
 }

@@ -72,9 +72,9 @@ public class CloudBox : MonoBehaviour {
 
              
                 float cloudDist = Mathf.Max(_clouds[Furtherest].transform.position.z + spacing, cam.transform.position.z + cloudZoneLength);
-                // A respawn past the cutoff is skipped. The cloud stays put, and the rest of the
-                // list is not moved until the next frame.
-                if (cloudDist > _cuttoff) return;
+                // A respawn past the cutoff is skipped and the cloud stays put; the default cutoff
+                // of -1 sets no limit.
+                if (_cuttoff >= 0 && cloudDist > _cuttoff) continue;
 
                 _clouds[i].RandomSpawn(cloudZoneWidth, cloudDist);
 

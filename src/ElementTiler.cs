@@ -127,12 +127,10 @@ public class ElementTiler : MonoBehaviour {
 	/// </summary>
 	private float FindPanelHeight() {
 		// With layout-driven sizes, only an exact GridLayoutGroup type gives a height, e.g. cell
-		// 100 + spacing 20 = 120; any other layout type falls through to return 0.
-		if (panelDimensionsFromLayout) {
-			if (layout.GetType() == typeof(GridLayoutGroup)) {
-				GridLayoutGroup gridLayout = (GridLayoutGroup) layout;
-				return gridLayout.cellSize.y + gridLayout.spacing.y;
-			}
+		// 100 + spacing 20 = 120; with any other layout the template's own height is used.
+		if (panelDimensionsFromLayout && layout.GetType() == typeof(GridLayoutGroup)) {
+			GridLayoutGroup gridLayout = (GridLayoutGroup) layout;
+			return gridLayout.cellSize.y + gridLayout.spacing.y;
 		} else {
 			LayoutElement element = panelTemplate.GetComponent<LayoutElement>();
 			if (element != null) {
@@ -142,8 +140,6 @@ public class ElementTiler : MonoBehaviour {
 				return panelTemplate.GetComponent<RectTransform>().rect.height;
 			}
 		}
-
-		return 0;
 	}
 
 	/// <summary>
@@ -206,16 +202,16 @@ public class ElementTiler : MonoBehaviour {
 	/// </summary>
 	/// <param name="page"></param>
 	public void JumpToPage(int page) {
-		// Lists the current children starting at index _currentPos modulo the child count and
-		// wrapping round. It then places entry (i + page) % panels at sibling i and asks the
-		// updater to show row i + page in that panel. Example: 6 panels and page 8 put entry 2
-		// first, showing row 8.
+		// Lists the current children in creation order: after _currentPos forward tiles, panel i
+		// sits at sibling (i - _currentPos) modulo the child count. It then places panel
+		// (i + page) % panels at sibling i and asks the updater to show row i + page in that
+		// panel. Example: 6 panels and page 8 put panel 2 first, showing row 8.
 		int panels = scrollingWindow.childCount;
 		List<Transform> children = new List<Transform>();
 
 		// Record siblings to swap with according to diff
 		for (int i = 0; i < panels; ++i) {
-			int child = (i + _currentPos) % panels;
+			int child = (i + panels - _currentPos % panels) % panels;
 			children.Add(scrollingWindow.GetChild(child));
 		}
 
@@ -232,14 +228,16 @@ public class ElementTiler : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Each forward tile in a top-down list moves the first child to the end. Moving the last child
-	/// to the front _currentPos % _panelAmount times undoes those moves; for example, position 8
-	/// with 6 panels takes 2 moves.
+	/// Each forward tile in a top-down list moves the first child to the end, and in a bottom-pivot
+	/// list the last child to the front. Moving the other way _currentPos % _panelAmount times
+	/// undoes those moves; for example, position 8 with 6 panels takes 2 moves. A list set up
+	/// without rows has no panels to move.
 	/// </summary>
 	private void RestoreInitialChildOrder() {
-		int tiled = _currentPos % _panelAmount;
+		int tiled = _panelAmount > 0 ? _currentPos % _panelAmount : 0;
 		for (int i = 0; i < tiled; ++i) {
-			scrollingWindow.GetChild(_panelAmount - 1).SetAsFirstSibling();
+			if (_topDownList) scrollingWindow.GetChild(_panelAmount - 1).SetAsFirstSibling();
+			else scrollingWindow.GetChild(0).SetAsLastSibling();
 		}
 	}
 

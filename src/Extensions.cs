@@ -137,19 +137,19 @@ static class Extensions
 	}
 	
 	//Quick extension for setting vector.x
-	public static void X(this Vector3 v, float x)
+	public static void X(this ref Vector3 v, float x)
 	{
 		v.x = x;
 	}
 	
 	//Quick extension for setting vector.y
-	public static void Y(this Vector3 v, float y)
+	public static void Y(this ref Vector3 v, float y)
 	{
 		v.y = y;
 	}
 	
 	//Quick extension for setting vector.z
-	public static void Z(this Vector3 v, float z)
+	public static void Z(this ref Vector3 v, float z)
 	{
 		v.z = z;
 	}

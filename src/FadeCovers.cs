@@ -5,6 +5,7 @@ public class FadeCovers : MonoBehaviour
 {
 	public Material[] covers;
 	public GameObject coversParent;
+	private Coroutine _fadeOut;
 
 	// Use this for initialization
 	void Start () 
@@ -16,13 +17,14 @@ public class FadeCovers : MonoBehaviour
 
 	public void CoversOn()
 	{
+		if (_fadeOut != null) StopCoroutine(_fadeOut);
 		coversParent.SetActive(true);
 		StartCoroutine(FadeSideCoversIn(0.25f));
 	}
 	
 	public void CoversOff()
 	{
-		StartCoroutine(FadeSideCoversOut(0.25f));
+		_fadeOut = StartCoroutine(FadeSideCoversOut(0.25f));
 	}
 
 	// Sequences

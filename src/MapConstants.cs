@@ -116,7 +116,7 @@ public static class MapConstants
 
         while (quest > 0)
         {
-            puzzle += PuzzleAmount(map, quest);
+            puzzle += PuzzleAmount(map, quest - 1);
             --quest;
         }
 

@@ -13,6 +13,7 @@ using UnityEngine;
 public class RoadblockUpdater : MonoBehaviour
 {
     public WorldMapDecorator decorator;
+    private bool _unlockQueued;
 
     public IEnumerator Start()
     {
@@ -20,10 +21,10 @@ public class RoadblockUpdater : MonoBehaviour
         {
             SubscribeToRoadBlockEvents();
             yield return null;
-            // Either exactly three completed roadblock quests or exactly three helping friends
-            // unlock the roadblock on load.
-            if (ParseModule.GameStateController.GameState.RbQuestsCompleted == 3 ||
-                ParseModule.GameStateController.GameState.RbFriendIDs.Count == 3)
+            // Three or more completed roadblock quests or helping friends unlock the roadblock on
+            // load.
+            if (ParseModule.GameStateController.GameState.RbQuestsCompleted >= 3 ||
+                ParseModule.GameStateController.GameState.RbFriendIDs.Count >= 3)
             {
                 UnlockRoadBlock();
             }
@@ -52,8 +53,12 @@ public class RoadblockUpdater : MonoBehaviour
         if (ParseModule.GameStateController.GameState.RbFriendIDs.Count >= 3)
         {
             // The unlock is deferred until no popup is showing, so it never plays underneath an
-            // open popup.
-            StartCoroutine(YieldWhilePopup(UnlockRoadBlock));
+            // open popup; further help meanwhile queues no second unlock.
+            if (!_unlockQueued)
+            {
+                _unlockQueued = true;
+                StartCoroutine(YieldWhilePopup(UnlockRoadBlock));
+            }
         }
         else
         {
@@ -80,6 +85,7 @@ public class RoadblockUpdater : MonoBehaviour
 
     void UnlockRoadBlock()
     {
+        _unlockQueued = false;
         WorldMapTiler.Instance.CenterMapOnPosition();
         var roadBlockIcon = WorldMapTiler.Instance.FindActiveRoadblock();
         ParseModule.GameStateController.UpdateCompletedRoadblocks(

@@ -173,8 +173,8 @@ public class Scroller : MonoBehaviour {
 		
 		// Android and PC edge of scroller bounces
 		if (!infiniteScroll) {
-			// For finite scrollers, leaving the range 0 to _contentBounds.y ends the lerp at once.
-			if (newPos < 0 || newPos > _contentBounds.y) { 
+			// For finite scrollers, leaving the allowed range ends the lerp at once.
+			if (newPos < _contentBounds.x || newPos > _contentBounds.y) { 
 				_progression = 1; 
 			}
 		}
@@ -325,11 +325,12 @@ public class Scroller : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Only _contentHeight changes here; _contentBounds keeps its earlier value.
+	/// Re-reads the content height a frame later and the allowed range with it.
 	/// </summary>
 	public void UpdateContentHeight() {
 		StartCoroutine(WaitFrameThenAction(() => {
 			_contentHeight		= content.rect.height;
+			_contentBounds		= FindContentBounds();
 		}));
 	}
 	

@@ -27,10 +27,9 @@ public class ScrollingMaterialManager : MonoBehaviour
 		if (_materials.ContainsKey(mat) == false)
 			return;
 
-		mat.material.mainTextureOffset = Vector2.zero;
-
 		if (_materials[mat] == 1)
 		{
+			mat.material.mainTextureOffset = Vector2.zero;
 			_materials.Remove(mat);
 		}
 		else

@@ -2,8 +2,8 @@
  * One chunk of the world map. SpawnNodes puts a quest icon at every position marker except the
  * last, which gets a roadblock icon. It tags each icon with its map and index and sets up the
  * goblin path. Cloud chunks are only moved to their map's depth. SpawnDailyChest picks one chest
- * marker from the day of the month, and the chest starts open if that index was stored as the last
- * opened chest.
+ * marker from the day of the month, and the chest starts open if today was stored as the day the
+ * last chest was opened.
  */
 using System;
 using ParseModule;
@@ -75,6 +75,8 @@ public class WorldChunk : MonoBehaviour
         // The local calendar day picks the marker; for example, day 17 with 3 markers gives index
         // 2.
         var chestIndex = DateTime.Now.Day % chestMarkers.Length;
+        // Days since the calendar's start, so that the chest opens again on each new day.
+        var today = (int)(DateTime.Now.Date.Ticks / TimeSpan.TicksPerDay);
         var chestResource = Resources.Load<GameObject>("Chest");
 
         var m = chestMarkers[chestIndex];
@@ -86,14 +88,14 @@ public class WorldChunk : MonoBehaviour
             return;
         }
 
-        if (chestIndex == GameStateController.GameState.LastDailyChestIndex)
+        if (today == GameStateController.GameState.LastDailyChestIndex)
         {
             treasureChest.SetOpen();
         }
         else
         {
-            // The index is stored only when the player actually opens the chest.
-            treasureChest.SetOnOpen(() => GameStateController.SetLastDailyChestIndex(chestIndex));
+            // The day is stored only when the player actually opens the chest.
+            treasureChest.SetOnOpen(() => GameStateController.SetLastDailyChestIndex(today));
         }
     }
 }

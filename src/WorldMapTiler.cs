@@ -22,7 +22,8 @@ public class WorldMapTiler : MonoBehaviour {
   WorldChunk[] _chunks = new WorldChunk[_LOADED_CHUNKS];
   GameObject questNodePrefab, roadblockNodePrefab, completedRoadblockNodePrefab;
 
-  int _mapToLoad = -1;
+  // The map each chunk slot waits for; a load finished for a map its slot no longer waits for is dropped.
+  int[] _mapToLoad = new int[_LOADED_CHUNKS];
 
   public WorldMapDecorator decorator;
 
@@ -171,10 +172,10 @@ public class WorldMapTiler : MonoBehaviour {
   }
 
   void AsyncLoadChunk(int chunkIndex, int indexInLoaded) {
-    _mapToLoad = chunkIndex;
+    _mapToLoad[indexInLoaded] = chunkIndex;
     string chunkFile = ChunkUncovered(chunkIndex) ? "Chunk" + chunkIndex : "ChunkClouded";
     AsyncLoadAsset<GameObject>(chunkFile, chunk => {
-      if (chunkIndex != _mapToLoad)
+      if (chunkIndex != _mapToLoad[indexInLoaded])
         return;
       Destroy(_chunks[indexInLoaded].gameObject);
       GameObject newChunk = Instantiate(chunk);

@@ -28,6 +28,8 @@ namespace UnityEngine
             Array.Sort(_keys, (a, b) => a.time.CompareTo(b.time));
         }
 
+        public int length => _keys.Length;
+
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
             => new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Host;
@@ -75,6 +76,8 @@ namespace Game.Tests
                 host.Command("click PlayLevel");
                 MapPlay.Reach("Game");
                 Assert.Equal(new LevelData(0, 0, 1), ((GameState)StateMachine.State).LevelData);
+                // the animals stand on the grid as their models face, unturned
+                Assert.All(UnityEngine.Object.FindObjectsOfType<PathObject>(), p => Assert.Equal(Quaternion.identity, p.thisTransform.GetChild(0).localRotation));
 
                 Assert.Equal("can't press Back", host.Command("click Back")); // under the lesson's popup
                 host.Command("click Close");
@@ -151,6 +154,57 @@ namespace Game.Tests
 
                 Assert.Contains("Application.OpenURL: https://www.facebook.com/ExampleGameStudio", MapPlay.Logged(() => host.Command("click FacebookPage")));
                 Assert.DoesNotContain("FinishedAllPopup", host.OpenPopups());
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void HelpStoredPastThreeUnlocksTheRoadblockAsTheMapLoads()
+        {
+            Fresh.Run(() =>
+            {
+                // a stage won and three friends' help, kept from another device
+                var host = Play.Boot();
+                MapPlay.Score(0, 3, 3, 3, 3, 3);
+                MapPlay.Score(1, 3, 3, 3, 3, 3);
+                EngineLoop.Invoke(() => GameStateController.GameState.RbFriendIDs = new List<string> { "Quest", Friends.Sam, Friends.Kit, Friends.Jo });
+                MapPlay.ToMap(host);
+
+                Play.Until(() => UnityEngine.Object.FindObjectOfType<RoadBlockIcon>() == null);
+                Assert.Equal(1, GameStateController.GameState.RoadblocksCompleted);
+                Assert.Empty(GameStateController.GameState.RbFriendIDs);
+                Assert.Equal(new LevelData(1, 0, 0), StorageMediator.UnlockedProgress);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void HelpAcceptedPastThreeUnderAPopupUnlocksTheRoadblockOnce()
+        {
+            Fresh.Run(() =>
+            {
+                var host = Play.Boot();
+                foreach (string friend in Friends.All) Friends.Plays(friend, 5);
+                MapPlay.Score(0, 3, 3, 3, 3, 3);
+                MapPlay.Score(1, 3, 3, 3, 3, 3);
+                Friends.Connect(host);
+                foreach (string friend in new[] { Friends.Sam, Friends.Kit, Friends.Jo }) Friends.Sends(friend, "Unlock");
+                Friends.ToMap(host);
+                // two of the roadblock's stages won since the help came in, as a won stage records them
+                EngineLoop.Invoke(() =>
+                {
+                    GameStateController.UpdateFriendIDs("Quest");
+                    GameStateController.UpdateFriendIDs("Quest");
+                });
+
+                host.Command("click OpenMessages");
+                host.Command("click AcceptAll"); // the help reaches three, four and five under the popup
+                Assert.Single(UnityEngine.Object.FindObjectsOfType<RoadBlockIcon>());
+                host.Command("click Okay");
+                Play.Until(() => UnityEngine.Object.FindObjectOfType<RoadBlockIcon>() == null);
+                host.Command("wait 3");
+                Assert.Equal(1, GameStateController.GameState.RoadblocksCompleted);
+                Assert.Equal(new LevelData(1, 0, 0), StorageMediator.UnlockedProgress);
                 Assert.Empty(EngineLoop.Errors);
             });
         }

@@ -113,6 +113,37 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ClearingThePopupsClosesEachAndAFadeLiesOverAWaitOverlay()
+        {
+            Fresh.Run(() =>
+            {
+                var host = Play.Boot();
+                // a message popup over a wait overlay
+                EngineLoop.Invoke(() =>
+                {
+                    AsyncOverlay.Open(string.Empty);
+                    PopupMachine.Spawn(new GenericTextPopup("Title", "Body", "Okay"), true);
+                });
+                host.Command("wait 1");
+                Assert.Equal(new[] { "AsyncOverlay", "GenericTextPopup" }, host.OpenPopups());
+                EngineLoop.Invoke(PopupMachine.ClearAll);
+                host.Command("wait 1");
+                Assert.Empty(host.OpenPopups());
+
+                // the screen changes while a wait overlay is up: its fade goes over the overlay
+                EngineLoop.Invoke(() =>
+                {
+                    AsyncOverlay.Open(string.Empty);
+                    StateMachine.LoadNewState(new BestiaryState());
+                });
+                Play.Until(() => GameObject.Find("FadeOverlay") != null);
+                Transform fade = GameObject.Find("FadeOverlay").transform;
+                Assert.Equal(fade.parent.childCount - 1, fade.GetSiblingIndex());
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
         public void TheOptionsSetMusicAndEffectsAndKeepThem()
         {
             Fresh.Run(() =>

@@ -279,7 +279,7 @@ namespace UserInterface.System
 		/// <param name="useParent"></param>
 		/// <returns></returns>
 		public static T Add<T>(T toAdd, Transform useParent, 
-			string toName = null, bool lastSibling = false) where T : MonoBehaviour
+			string toName = null, bool lastSibling = true) where T : MonoBehaviour
 		{
 			GameObject newGO = AddGameObject(toAdd.gameObject, useParent.transform, toName, lastSibling);
 			if (newGO == null)

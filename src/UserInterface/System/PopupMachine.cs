@@ -207,7 +207,7 @@ namespace UserInterface.System
     /// </summary>
     public static void ClearAll()
     {
-      for (int ind = 0; ind < _activePopups.Count; ind++)
+      for (int ind = _activePopups.Count - 1; ind >= 0; ind--)
       {
         if (_activePopups[ind] == null)
         {
