@@ -23,7 +23,7 @@ public class AnimalIntroduction : MonoBehaviour
         if (_intro == null) return;
         StopCoroutine(_intro);
         _intro = null;
-        Camera.main.transform.position = new Vector3(0, _camStartPos.y, _camStartPos.z);
+        Camera.main.transform.position = new Vector3(_camStartPos.x, _camStartPos.y, _camStartPos.z);
         Camera.main.orthographicSize = _camSize;
         TutorialSequencer.NewPointer();
         GridInput.Instance.StopInput(false);

@@ -15,7 +15,7 @@ public class CameraShake : MonoBehaviour
     
     public void StartShake(float time, float amount)
     {
-        originalPos = camTransform.position;
+        originalPos = camTransform.localPosition;
         StartCoroutine(StartShakeCycle(time, amount));
         shake = true;
     }

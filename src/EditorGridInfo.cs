@@ -282,7 +282,7 @@ public class EditorGridInfo : MonoBehaviour
             ClearSolutionPath();
         }
 
-        int previousId = CheckMultiEndBacktrack(localLine.endpoint);
+        int previousId = CheckMultiEndBacktrack(localLine.endpoint, id);
 
         if (localLine.startPoint)
         {
@@ -312,12 +312,12 @@ public class EditorGridInfo : MonoBehaviour
         Lines.Remove(id);
 	}
 
-    public int CheckMultiEndBacktrack(EditorGridSquare hitSquare)
+    public int CheckMultiEndBacktrack(EditorGridSquare hitSquare, int lineId)
     {
         foreach (int key in Lines.Keys)
         {
             var localLine = Lines[key];
-            if (localLine.endpoint == hitSquare && localLine.lineId != globalIndex)
+            if (localLine.endpoint == hitSquare && localLine.lineId != lineId)
             {
                 return localLine.lineId;
             }
@@ -541,7 +541,7 @@ public class EditorGridInfo : MonoBehaviour
 		var levelData = new PuzzleData
 		{
 			gridSize = Grid.GridSize,
-			moves = UsedIds.Count + 2,
+			moves = Lines.Values.Count(line => line.startPoint != null && line.endpoint != null) + 2,
 			time = 15,
 			spriteIds = FetchSpriteIdValues()
 		};
@@ -551,10 +551,15 @@ public class EditorGridInfo : MonoBehaviour
 
 		foreach (int key in Lines.Keys)
 		{
+			if (Lines[key].startPoint == null || Lines[key].endpoint == null)
+			{
+				continue;
+			}
+
 			lines.Add(Lines[key].ConstructLine());
             foreach (var item in Lines[key].GetCollectionPoints())
 			{
-				collectionItems.Add(item);
+				collectionItems.Add(new CollectionItem { id = lines.Count - 1, position = item.position });
 			}
 		}
 
@@ -587,15 +592,20 @@ public class EditorGridInfo : MonoBehaviour
         var idList = new List<int>();
         foreach (int key in Lines.Keys)
         {
-            if (CheckMultiEndBacktrack(Lines[key].endpoint) != -99)
+            if (Lines[key].startPoint == null || Lines[key].endpoint == null)
             {
-                if (CheckMultiEndBacktrack(Lines[key].endpoint) > Lines[key].lineId)
+                continue;
+            }
+
+            if (CheckMultiEndBacktrack(Lines[key].endpoint, Lines[key].lineId) != -99)
+            {
+                if (CheckMultiEndBacktrack(Lines[key].endpoint, Lines[key].lineId) > Lines[key].lineId)
                 {
                     idList.Add(GetIntValue(spriteIdObjects[key].text));
                 }
                 else
                 {
-                    idList.Add(GetIntValue(spriteIdObjects[CheckMultiEndBacktrack(Lines[key].endpoint)].text));
+                    idList.Add(GetIntValue(spriteIdObjects[CheckMultiEndBacktrack(Lines[key].endpoint, Lines[key].lineId)].text));
                 }
                 continue;
             }

@@ -190,7 +190,7 @@ public class Grid : MonoBehaviour
         for (var i = 0; i < _gridElements.Length; i++)
         {
 
-            var spawnPos = new IntVector2(i % _gridSize.x,Mathf.FloorToInt(i / (float)_gridSize.y));
+            var spawnPos = new IntVector2(i % _gridSize.x,Mathf.FloorToInt(i / (float)_gridSize.x));
 
             _gridElements[i] = GridElement.Dispense(blankSprite, _defaultTileSize, spawnPos);
             _gridElements[i].node.SpritePos.parent = transform;
@@ -205,7 +205,7 @@ public class Grid : MonoBehaviour
 
         for (var i = 0; i < _gridElements.Length; i++)
         {
-            var p = new IntVector2(i % _gridSize.x, Mathf.FloorToInt(i / (float)_gridSize.y));
+            var p = new IntVector2(i % _gridSize.x, Mathf.FloorToInt(i / (float)_gridSize.x));
 
             _gridElements[i].node.SpritePos.name = string.Format("Tile_{0}-{1}", p.x, p.y);
             _gridElements[i].node.SpritePos.localPosition = new Vector3(t.x + p.x * _defaultTileSize.x, -t.y - p.y * _defaultTileSize.y);

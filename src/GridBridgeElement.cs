@@ -281,7 +281,7 @@ public class GridBridgeElement : IGridElement
 
     public void ClearOutput (GridElement element)
     {
-        GetInputDirection (element);
+        if (element != null) GetInputDirection (element);
         
         if (_isHorizontalMode) _horizontalBridge.ClearOutput (null);
         else _verticalBridge.ClearOutput (null);

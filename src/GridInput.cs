@@ -274,7 +274,7 @@ public class GridInput : MonoBehaviour
         while (checkElement.node.GridPosition != targetElement.node.GridPosition)
         {
             if (Mathf.Abs(checkElement.node.GridPosition.x - targetElement.node.GridPosition.x) >
-                Mathf.Abs(targetElement.node.GridPosition.y - targetElement.node.GridPosition.y))
+                Mathf.Abs(checkElement.node.GridPosition.y - targetElement.node.GridPosition.y))
             {
                 checkElement = Grid.Get(checkElement.node.GridPosition.x + deltaX, (checkElement.node.GridPosition.y));
             }

@@ -94,8 +94,8 @@ public class GridNodeInitialiser : MonoBehaviour {
     public void AddBlankPoint(GridElement gridPoint)
     {
         IntVector2 temp = gridPoint.node.GridPosition;
-        gridPoint.node.SpritePos = gridPoint.transform;
         gridPoint.node = new GridBlockedElement();
+        gridPoint.node.SpritePos = gridPoint.transform;
         gridPoint.node.Init();
         gridPoint.node.Sprite =
             gridPoint.gameObject.GetComponent<SpriteRenderer>();

@@ -7,6 +7,7 @@ public class PathObject : MonoBehaviour
     private bool _movementActive;
     private bool _walk;
     private GridElement _lastTile;
+    private Coroutine _moveIcon;
     private int _thisId;
     private Animation _animation;
 	private int _gridBounds;
@@ -81,7 +82,7 @@ public class PathObject : MonoBehaviour
     {
         if (_pathQue.Count > 0 && !_movementActive)
         {
-            StartCoroutine(MoveIcon());
+            _moveIcon = StartCoroutine(MoveIcon());
         }
     }
 
@@ -236,13 +237,17 @@ public class PathObject : MonoBehaviour
 
         if (_movementActive)
         {
+            StopCoroutine(_moveIcon);
             _movementActive = false;
+            walking = false;
+            _animation.CrossFade("Idle", 0.2f);
         }
 
         _pathQue.Clear();
         _depthPending = false;
         _bridgeClearElement = null;
         _endPointReached = false;
+        _lastTile = element.node.GetTileInput(element);
 
         if (element.node.GetType() == typeof(GridBridgeElement) && _runningUnder == false)
         {

@@ -341,7 +341,7 @@ public class Puzzle : MonoBehaviour
             {
                 string stringTimer;
 
-                int finalTimer = Mathf.FloorToInt(TimeLimit - _timer);
+                int finalTimer = Mathf.Max(0, Mathf.FloorToInt(TimeLimit - _timer));
 
 				if(finalTimer == 3 && !_soundStarted)
 				{

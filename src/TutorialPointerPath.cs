@@ -113,7 +113,7 @@ public class TutorialPointerPath : MonoBehaviour
 
     public void LoadNewPoints(List<Vector3> points)
     {
-        _points = points;
+        _points = new List<Vector3>(points);
     }
 
     public void LoadNewPoints(List<Transform> points)

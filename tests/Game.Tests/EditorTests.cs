@@ -86,6 +86,71 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void DeletedAndUnfinishedLinesLeaveAnExportThatLoadsBack()
+        {
+            string shipped = Path.Combine(System.AppContext.BaseDirectory, "Resources/Levels/level_0_0_0.bytes");
+            byte[] original = File.ReadAllBytes(shipped);
+            try
+            {
+                Fresh.Run(() =>
+                {
+                    // Line 0 deleted, line 1 with its food kept, a new line 0 with a start only.
+                    GameHost host = Editor.Boot();
+                    Editor.Do(host, "click InitialiseGrid", "click AddLine", "click AddStartPoint", "drag 0,0", "click AddEndPoint", "drag 2,0",
+                        "click AddSolutionPath", "drag 1,0", "drag 2,0", "click AddLine", "click AddStartPoint", "drag 0,2", "click AddEndPoint", "drag 3,2",
+                        "click AddSolutionPath", "drag 1,2", "drag 2,2", "drag 3,2", "click AddCollectionPoint", "drag 1,2");
+                    Editor.Type(host, "GlobalIndex", "0");
+                    Editor.Do(host, "click DeleteLine", "click AddLine", "click AddStartPoint", "drag 0,4", "click OpenSavePanel");
+                    Editor.Type(host, "spriteIdObjects1", "3");
+                    Editor.Do(host, "click ExportLevel");
+
+                    PuzzleData level = Editor.Exported();
+                    Assert.Equal(new[] { "0,2 1,2 2,2 3,2" }, level.lineData.Select(Editor.Cells));
+                    Assert.Equal(new CollectionItem { id = 0, position = new IntVector2(1, 2) }, Assert.Single(level.collectionItems));
+                    Assert.Equal(new List<int> { 3 }, level.spriteIds);
+                    Assert.Equal(3, level.moves);
+                    Assert.Empty(EngineLoop.Errors);
+                    File.Copy(Directory.GetFiles(Application.persistentDataPath, "level_*.bytes")[0], shipped, true);
+                });
+                Fresh.Run(() =>
+                {
+                    GameHost host = Editor.Boot();
+                    Editor.Do(host, "click LoadLevel");
+                    Assert.Equal("0,2 1,2 2,2 3,2", Editor.Cells(Editor.Info.Lines[0].ConstructLine()));
+                    Assert.Equal(new[] { Editor.Square(1, 2) }, Editor.Info.Lines[0].collectionPoints);
+                    Assert.Empty(EngineLoop.Errors);
+                });
+            }
+            finally
+            {
+                File.WriteAllBytes(shipped, original);
+            }
+        }
+
+        [Fact]
+        public void AGridWiderThanHighPutsEachSquareWhereItsCoordinatesSay()
+        {
+            Fresh.Run(() =>
+            {
+                GameHost host = Editor.Boot();
+                Editor.Type(host, "Width", "3");
+                Editor.Type(host, "Height", "5");
+                Editor.Do(host, "click InitialiseGrid", "click AddLine", "click AddStartPoint", "drag 0,1", "click AddEndPoint", "drag 2,4",
+                    "click AddSolutionPath", "drag 1,1", "drag 2,1", "drag 2,2", "drag 2,3", "drag 2,4", "click OpenSavePanel", "click ExportLevel");
+
+                PuzzleData level = Editor.Exported();
+                Assert.Equal(new IntVector2(3, 5), level.gridSize);
+                Assert.Equal(new[] { "0,1 1,1 2,1 2,2 2,3 2,4" }, level.lineData.Select(Editor.Cells));
+                Assert.All(Enumerable.Range(0, 15).Select(i => new IntVector2(i % 3, i / 3)), cell =>
+                {
+                    Assert.Equal(cell, Grid.Get(cell).node.GridPosition);
+                    Assert.Equal("Tile_" + cell.x + "-" + cell.y, Grid.Get(cell).name);
+                });
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
         public void PathsTakeNeighboursOnlyAndPointsFreeSquaresOnly()
         {
             Fresh.Run(() =>
@@ -128,6 +193,12 @@ namespace Game.Tests
                 Assert.Equal(new[] { "0,0 1,0 2,0 2,1", "2,3 2,2 2,1" }, level.lineData.Select(Editor.Cells));
                 Assert.Equal(new List<int> { 4, 4 }, level.spriteIds);
                 Assert.Empty(level.collectionItems);
+
+                // The same with the first line selected.
+                File.Delete(Directory.GetFiles(Application.persistentDataPath, "level_*.bytes")[0]);
+                Editor.Do(host, "click CloseSavePanel", "click SwitchID", "drag 0,0", "click OpenSavePanel", "click ExportLevel");
+                Assert.Equal(0, Editor.Info.globalIndex);
+                Assert.Equal(new List<int> { 4, 4 }, Editor.Exported().spriteIds);
                 Assert.Empty(EngineLoop.Errors);
             });
         }

@@ -89,6 +89,11 @@ namespace Game.Tests
             });
         }
 
+        static PathObject Animal(int line)
+        {
+            return Object.FindObjectsOfType<PathObject>().Single(p => p.GetId() == line);
+        }
+
         static ParseModule.LocalData.GameState Saved()
         {
             return GameStateController.GameState;
@@ -265,6 +270,45 @@ namespace Game.Tests
             });
         }
 
+        [Fact]
+        public void AnAnimalPutBackByABacktrackWalksOnFromThereFacingAlongItsLine()
+        {
+            Fresh.Run(() =>
+            {
+                // Line A drawn round in a loop; a straight jump runs back over its last cell but one and on into B's side,
+                // in one frame, while the animal still walks: it is put back there and walks on, one walk at a time.
+                GameHost host = Open(0, 0, 0);
+                List<IntVector2> a = Line(0), b = Line(1);
+                Drag(host, new[] { a[0], a[1], a[6], a[5], a[2] });
+                Drag(host, new[] { a[2], b[5] });
+                EngineLoop.Run(3f);
+                Assert.Equal(a[5], Node(b[2]).TileInputs[0].node.GridPosition);
+                // Its last walk ends a fifteenth of a cell short, as every walk does; one cut short ends a third short.
+                Vector3 at = Animal(0).transform.position, tile = Grid.Get(b[2]).transform.position;
+                float off = Mathf.Abs(at.x - tile.x) + Mathf.Abs(at.y - tile.y);
+                Assert.True(off < 0.1f, "the animal stands " + off + " from its cell");
+
+                // Line A drawn on round a corner; once its animal is there, back two cells and on: the animal, put back,
+                // faces the way its line comes into that cell, not back where it stood.
+                Load(0, 0, 0);
+                a = Line(0);
+                b = Line(1);
+                Drag(host, new[] { a[0], a[1], a[6], b[1], b[2] });
+                EngineLoop.Run(3f);
+                Drag(host, new[] { b[2], b[1], a[6], a[5] });
+                EngineLoop.Run(3f);
+                PathRotation turns = GridPathObjects.Instance.AnimalRotations[0];
+                float[] along = new Dictionary<PathObject.TilePosition, float[]>
+                {
+                    { PathObject.TilePosition.Above, turns.UpRotation }, { PathObject.TilePosition.Below, turns.DownRotation },
+                    { PathObject.TilePosition.Left, turns.LeftRotation }, { PathObject.TilePosition.Right, turns.RightRotation }
+                }[PathObject.GetTilePosition(a[1], a[6])];
+                Quaternion facing = Animal(0).GetComponentInChildren<Animation>().transform.rotation;
+                Assert.True(Mathf.Abs(Quaternion.Dot(facing, Quaternion.Euler(along[0], along[1], along[2]))) > 0.999f, "the animal faces " + facing.eulerAngles);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
         #endregion
 
         #region J22 Moves, time, losing
@@ -321,6 +365,24 @@ namespace Game.Tests
                 Assert.Null(Node(a[2]).TileInputs[0]);
 
                 Play.Until(() => host.OpenPopups().Contains("RoadblockLosePopup"), 10f);
+                Assert.Contains("0:00", host.TextsShown());
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void AGoblinStrikeThatCostsMoreTimeThanIsLeftLosesTheLevel()
+        {
+            Fresh.Run(() =>
+            {
+                // As a roadblock of eleven lines: 77 s, a strike every 7 s. The first strike undoes the line begun; each
+                // later one, with no line begun, costs a tenth of the 77 s, 7 s, and the sixth comes with 6 s left.
+                GameHost host = Open(0, -1, 0);
+                host.Command("click Close");
+                Puzzle.Instance.TimeLimit = 77;
+                Drag(host, Line(0).Take(2));
+
+                Play.Until(() => host.OpenPopups().Contains("RoadblockLosePopup"), 50f);
                 Assert.Contains("0:00", host.TextsShown());
                 Assert.Empty(EngineLoop.Errors);
             });
