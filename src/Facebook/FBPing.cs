@@ -25,7 +25,7 @@ namespace Facebook
 
                     Ping pingReply = new Ping(addr);
 
-                    for (; !pingReply.isDone && waitTime < 4000; waitTime++)
+                    for (; !pingReply.isDone && waitTime < 4000; waitTime += 10)
                     {
                         Thread.Sleep(10);
                     }

@@ -57,16 +57,12 @@ namespace ParseModule
 
             if ( serverAnnouncement.ContainsKey( "fullScreen" ) && serverAnnouncement.Get<ParseFile>( "fullScreen" ) != null )
             {
-                Instance.StartCoroutine( Instance.FetchTexture( "fullScreen", serverAnnouncement, result => { localAnnouncement.fullScreen = result; } ) );
-                while ( localAnnouncement.fullScreen == null )
-                { yield return null; }
+                yield return Instance.StartCoroutine( Instance.FetchTexture( "fullScreen", serverAnnouncement, result => { localAnnouncement.fullScreen = result; } ) );
             }
 
             if ( serverAnnouncement.ContainsKey( "popImage" ) && serverAnnouncement.Get<ParseFile>( "popImage" ) != null )
             {
-                Instance.StartCoroutine( Instance.FetchTexture( "popImage", serverAnnouncement, result => { localAnnouncement.popImage = result; } ) );
-                while ( localAnnouncement.popImage == null )
-                { yield return null; }
+                yield return Instance.StartCoroutine( Instance.FetchTexture( "popImage", serverAnnouncement, result => { localAnnouncement.popImage = result; } ) );
             }
 
             _cachedAnnouncement = localAnnouncement;
@@ -83,8 +79,11 @@ namespace ParseModule
             WWW www = new WWW( parseObject.Get<ParseFile>( uri ).Url.AbsoluteUri );
             yield return www;
 
+            if ( www.error != null )
+            { yield break; }
+
             Texture2D tex = new Texture2D( 1024, 1024, TextureFormat.RGB24, false );
-            tex.LoadRawTextureData( www.bytes );
+            tex.LoadImage( www.bytes );
             tex.Apply();
 
             result.Invoke( tex );

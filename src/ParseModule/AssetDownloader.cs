@@ -93,7 +93,14 @@ namespace ParseModule
                 yield return www;
 
                 if ( www.error != null )
-                { throw new Exception( "Bundle Download Exception : Error loading asset bundle. " + www.error ); }
+                {
+                    if ( Log.Validate( Log.Type.Server, Log.Verbosity.Error ) )
+                    { Debug.LogError( "Bundle Download Exception : Error loading asset bundle. " + www.error ); }
+
+                    // Check from the start again, so the bundles not saved are fetched at the next check
+                    LastDownloadCheck = new AssetDownloaderData( DateTime.MinValue );
+                    break;
+                }
                 else
                 {
                     if ( Log.Validate( Log.Type.Server, Log.Verbosity.Info ) )

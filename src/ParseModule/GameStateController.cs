@@ -366,6 +366,9 @@ namespace ParseModule {
                     LifeTracker.Instance.AddLife(amount);
                     break;
             }
+            GameState.Changes++;
+
+            UserController.Save(callback, false);
         }
 
         /// <summary> Sets the time the Gate Challenge was purchased. </summary>

@@ -300,16 +300,23 @@ namespace ParseModule
 
         public static void SendToMainThread(Action action)
         {
-            Instance._actions.Add(action);
+            lock (Instance._actions)
+            {
+                Instance._actions.Add(action);
+            }
         }
 
         private void Update()
         {
-            if (_actions.Count <= 0) return;
-            for (int i = 0; i < _actions.Count; i++)
+            while (_actions.Count > 0)
             {
-                _actions[i].Invoke();
-                _actions.RemoveAt(i);
+                Action action;
+                lock (_actions)
+                {
+                    action = _actions[0];
+                    _actions.RemoveAt(0);
+                }
+                action.Invoke();
             }
         }
     }

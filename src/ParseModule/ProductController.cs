@@ -144,9 +144,11 @@ namespace ParseModule {
 																};
 
                 Server.CloudCall("fetchClassData", dictionary, (ServerResult<IList<ServerData.FiatProduct>> result) => {
-                    IList<ServerData.FiatProduct> serverProducts = result.payload;
-                    FiatProducts = PopulateFiatProducts(serverProducts);
-                    LocalFiatListVersion = ConfigController.Config.FiatProductListVersion;
+                    if (result.isSuccessful) {
+                        IList<ServerData.FiatProduct> serverProducts = result.payload;
+                        FiatProducts = PopulateFiatProducts(serverProducts);
+                        LocalFiatListVersion = ConfigController.Config.FiatProductListVersion;
+                    }
 
                     if (callback != null) {
                         callback();
@@ -169,9 +171,11 @@ namespace ParseModule {
 								};
 
                 Server.CloudCall("fetchClassData", dictionary, (ServerResult<IList<ServerData.VirtualProduct>> result) => {
-                    IList<ServerData.VirtualProduct> serverProducts = result.payload;
-                    VirtualProducts = PopulateVirtualProducts(serverProducts);
-                    LocalVirtualListVersion = ConfigController.Config.VirtualProductListVersion;
+                    if (result.isSuccessful) {
+                        IList<ServerData.VirtualProduct> serverProducts = result.payload;
+                        VirtualProducts = PopulateVirtualProducts(serverProducts);
+                        LocalVirtualListVersion = ConfigController.Config.VirtualProductListVersion;
+                    }
 
                     if (callback != null) {
                         callback();

@@ -108,7 +108,7 @@ namespace ParseModule
             {
                 ConfigController.RetrieveConfig(_loginCompleteCallback);
             }
-            else
+            else if(_loginCompleteCallback != null)
             {
                 _loginCompleteCallback();
             }
@@ -475,10 +475,17 @@ namespace ParseModule
             {
                 Server.LoginWithFacebook(userId, accessToken, accessTokenExpiry, (ServerResult loginResult) =>
                 {
-                    LocalUser.SocialNetworkId = userId;
-                    ServerUser = Server.FetchCurrentUser();
+                    if(loginResult.isSuccessful)
+                    {
+                        LocalUser.SocialNetworkId = userId;
+                        ServerUser = Server.FetchCurrentUser();
                 
-                    Save(callback, true, true);
+                        Save(callback, true, true);
+                    }
+                    else
+                    {
+                        callback();
+                    }
                 });
             });
         }
@@ -497,14 +504,21 @@ namespace ParseModule
             {
                 Server.LoginWithFacebook(userId, accessToken, accessTokenExpiry, (ServerResult loginResult) =>
                 {
-                    ServerUser = Server.FetchCurrentUser();
-                    LocalUser.Password = VerifyPassword(ServerUser.Username);
+                    if(loginResult.isSuccessful)
+                    {
+                        ServerUser = Server.FetchCurrentUser();
+                        LocalUser.Password = VerifyPassword(ServerUser.Username);
                     
-                    FetchUserData(() => 
-                        {
-                            SupportController.RecordSystemInfo(callback);
-                        }
-                    );
+                        FetchUserData(() => 
+                            {
+                                SupportController.RecordSystemInfo(callback);
+                            }
+                        );
+                    }
+                    else
+                    {
+                        callback();
+                    }
                 });
             });
         }
@@ -517,10 +531,17 @@ namespace ParseModule
                 {
                     Server.LoginWithFacebook(userId, accessToken, accessTokenExpiry, (ServerResult loginResult) =>
                         {
-                            ServerUser = Server.FetchCurrentUser();
-                            LocalUser.Password = VerifyPassword(ServerUser.Username);
+                            if(loginResult.isSuccessful)
+                            {
+                                ServerUser = Server.FetchCurrentUser();
+                                LocalUser.Password = VerifyPassword(ServerUser.Username);
 
-                            FetchUserData(callback);
+                                FetchUserData(callback);
+                            }
+                            else
+                            {
+                                callback();
+                            }
                         }
                     );
                 }
@@ -547,9 +568,12 @@ namespace ParseModule
                         ServerUser = Server.FetchCurrentUser();
                         Save(callback, true, true);
                     }
-                    else if(Log.Validate(Log.Type.Server, Log.Verbosity.Error))
+                    else
                     {
-                        Debug.LogError("UserController - OverwriteGameServiceAccount() : User Login Failed");
+                        if(Log.Validate(Log.Type.Server, Log.Verbosity.Error))
+                        { Debug.LogError("UserController - OverwriteGameServiceAccount() : User Login Failed"); }
+
+                        callback();
                     }
                 });
             });
@@ -581,9 +605,12 @@ namespace ParseModule
                             }
                         );
                     }
-                    else if(Log.Validate(Log.Type.Server, Log.Verbosity.Error))
+                    else
                     {
-                        Debug.LogError("UserController - OverwriteGameServiceAccount() : User Login Failed");        
+                        if(Log.Validate(Log.Type.Server, Log.Verbosity.Error))
+                        { Debug.LogError("UserController - RetrieveGameServiceAccount() : User Login Failed"); }
+
+                        callback();
                     }
                 });
             });
@@ -609,6 +636,7 @@ namespace ParseModule
                         {
                             _loginCompleteCallback = callback;
                             RegisterWithServer(LoginComplete);
+                            return;
                         }
                         else if(forceServerSave == false)
                         {
@@ -772,6 +800,10 @@ namespace ParseModule
                                     {
                                         LogoutAndRegister(callback);
                                     }
+                                    else
+                                    {
+                                        callback();
+                                    }
                                 }
                             });
                         }
@@ -839,6 +871,15 @@ namespace ParseModule
 
             Server.CloudCall("fetchUserData", parameters, (ServerResult<ServerData.User> result) =>
             {
+                if(result.isSuccessful == false)
+                {
+                    if(callback != null)
+                    {
+                        callback();
+                    }
+                    return;
+                }
+
                 ServerUser.SocialNetworkId = result.payload.SocialNetworkId;
                 ServerUser.GameServiceId   = result.payload.GameServiceId;
                 ServerUser.ModifiedAt      = result.payload.ModifiedAt;

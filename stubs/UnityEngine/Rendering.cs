@@ -47,7 +47,20 @@ namespace UnityEngine
 
         public void Apply() { }
 
-        public void LoadRawTextureData(byte[] data) { rawData = data; }
+        /// As Unity: the data must hold every pixel of the texture's size and format.
+        public void LoadRawTextureData(byte[] data)
+        {
+            if (data.Length < _width * _height * (format == TextureFormat.Alpha8 ? 1 : format == TextureFormat.RGB24 ? 3 : 4))
+                throw new Exception("LoadRawTextureData: not enough data provided (will result in overread).");
+            rawData = data;
+        }
+
+        /// Not decoded: keeps the PNG or JPG bytes; false for empty data.
+        public bool LoadImage(byte[] data)
+        {
+            rawData = data;
+            return data.Length > 0;
+        }
     }
 
     public class Cubemap : Texture

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using Host;
 using Parse;
 using ParseModule;
@@ -12,7 +14,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The player's account: sign-up, the local save, server saves and the next start (JOBS J70).</summary>
+    /// <summary>The player's account: sign-up, the local save, server saves, the next start and a change of account cut off midway (JOBS J70).</summary>
     public class AccountTests
     {
         #region Helpers
@@ -42,6 +44,19 @@ namespace Game.Tests
             EngineLoop.SendApplicationPause(true);
             host.Command("wait 1");
             EngineLoop.SendApplicationPause(false);
+        }
+
+        /// <summary>The connection is back and the fifteen minutes of offline mode have passed.</summary>
+        static void BackOnline()
+        {
+            ParseStore.Error = 0;
+            typeof(Reachability).GetField("_offlineModeStart", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, DateTime.UtcNow.AddMinutes(-16));
+        }
+
+        /// <summary>The connection drops.</summary>
+        static void Offline()
+        {
+            ParseStore.Error = 100;
         }
 
         #endregion
@@ -183,6 +198,161 @@ namespace Game.Tests
                 Pause(host);
                 Assert.NotEqual(saved, ServerUser()["modifiedAt"]);
                 Assert.NotEmpty((List<object>)ParseStore.Follow(ServerUser()["gameState"])["stars"]);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void LinkingTheGameServiceOnceTheConnectionIsBackSignsAnOfflineAccountUpAndEndsOnce()
+        {
+            Fresh.Run(() =>
+            {
+                File.WriteAllText(Path.Combine(Application.persistentDataPath, "PlayGamesPlayer.txt"), ""); // refused at the start
+                GameHost host = BootOffline();
+                host.Command("wait 2");
+                Play.CloseAll(host); // the offline popups
+
+                BackOnline();
+                File.WriteAllText(Path.Combine(Application.persistentDataPath, "PlayGamesPlayer.txt"), "g-local-player");
+                host.Command("click OpenOptions");
+                string log = MapPlay.Logged(() =>
+                {
+                    host.Command("click GameServiceTap");
+                    host.Command("wait 2");
+                });
+
+                Assert.Single(Regex.Matches(log, "Checked Game Service"));
+                Assert.Equal("g-local-player", ServerUser()["gameServiceId"]);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void AServerUserMadeWithoutItsPartsIsGivenThemFromTheDevice()
+        {
+            Fresh.Run(() =>
+            {
+                Play.Boot();
+                ParseModule.ServerData.User user = new ParseModule.ServerData.User().Populate(UserController.LocalUser);
+
+                Assert.Equal(30, user.Wallet.Currency);
+                Assert.Equal(3, user.GameState.Hints);
+                Assert.NotNull(user.Social);
+                Assert.NotNull(user.Support);
+            });
+        }
+
+        [Fact]
+        public void TheConnectionLostWhileTakingOrOverwritingTheGameServicesAccountLetsTheStartGoOn()
+        {
+            Fresh.Run(() =>
+            {
+                // An empty phone takes the account of its game service's player at the start.
+                Friends.Account(null, "g-local-player", 200f);
+                EngineLoop.ShowLogs = false;
+                var host = new GameHost();
+                host.Boot(seconds: 0f);
+                Play.Until(() => ParseStore.Objects("_User").Count == 2); // its own account signed up
+                Play.Until(() => ParseStore.Objects("_User").Count == 1); // and given up for the other
+                Offline();
+
+                Play.Until(() => UnityEngine.Object.FindObjectOfType<SplashControl>() != null);
+                Assert.Empty(GameStateController.GameState.Scores);
+                Assert.Empty(EngineLoop.Errors);
+            });
+            string device = Fresh.Device();
+            Fresh.Run(device, () =>
+            {
+                File.WriteAllText(Path.Combine(Application.persistentDataPath, "PlayGamesPlayer.txt"), ""); // not signed in yet
+                GameHost host = Play.Boot();
+                host.Command("click DebugUnlock");
+                Friends.Account(null, "g-local-player", 200f);
+                EngineLoop.SendApplicationPause(true);
+            });
+            Fresh.Run(device, () =>
+            {
+                // Signed in now: the phone keeps its own progress over the other account.
+                File.Delete(Path.Combine(Application.persistentDataPath, "PlayGamesPlayer.txt"));
+                var host = new GameHost();
+                host.Boot(seconds: 0.1f);
+                Play.Until(() => host.OpenPopups().Contains("ConflictPopup"));
+                string own = UserController.LocalUser.Username;
+                host.SettleTime = 0f;
+                host.Command("click UseLocal");
+                Play.Until(() => Friends.User(own) == null);
+                Offline();
+
+                Play.Until(() => UnityEngine.Object.FindObjectOfType<SplashControl>() != null);
+                Assert.Equal(own, UserController.LocalUser.Username);
+                Assert.Equal(3, GameStateController.GameState.Stars[0][1][4]);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void TheConnectionLostMidwayThroughAFacebookAccountChangeEndsItWithoutACrash()
+        {
+            for (int cut = 0; cut < 2; cut++)
+            {
+                int afterLogin = cut;
+                Fresh.Run(() =>
+                {
+                    // An empty device takes the Facebook's account: lost once its own is deleted, or once logged in.
+                    GameHost host = Play.Boot();
+                    Friends.Account(Friends.Me, null, 400f);
+                    string own = UserController.LocalUser.Username;
+                    host.SettleTime = 0f;
+                    host.Command("click Connect");
+                    Play.Until(() => afterLogin == 1 ? ParseUser.CurrentUser.Username == "UOTHERPHONE400" : Friends.User(own) == null);
+                    Offline();
+
+                    Play.Until(() => !host.OpenPopups().Contains("FacebookConnectPopup"));
+                    Assert.Equal(own, UserController.LocalUser.Username);
+                    Assert.Empty(GameStateController.GameState.Scores);
+                    Assert.Empty(EngineLoop.Errors);
+                });
+            }
+            Fresh.Run(() =>
+            {
+                // A device linked to another Facebook switches to this one's account: lost once logged out.
+                ParseStore.Config["configRefreshInterval"] = 24;
+                GameHost host = Play.Boot();
+                Friends.Account(Friends.Me, null, 400f);
+                EngineLoop.Invoke(() =>
+                {
+                    ParseUser.CurrentUser["authData"] = new Dictionary<string, object> { { "facebook", new Dictionary<string, object> { { "id", Friends.Sam } } } };
+                    UserController.LocalUser.SocialNetworkId = Friends.Sam;
+                });
+                host.SettleTime = 0f;
+                host.Command("click Connect");
+                Play.Until(() => ParseUser.CurrentUser == null);
+                Offline();
+
+                Play.Until(() => !host.OpenPopups().Contains("FacebookConnectPopup"));
+                Assert.Equal(Friends.Sam, UserController.LocalUser.SocialNetworkId);
+
+                BackOnline();
+                Pause(host); // its save signs the device's progress up again
+                Assert.Equal(UserController.LocalUser.Username, ParseUser.CurrentUser.Username);
+                Assert.Empty(EngineLoop.Errors);
+            });
+            Fresh.Run(() =>
+            {
+                // A device with progress keeps it over the Facebook's account: lost once its own is deleted.
+                GameHost host = Play.Boot();
+                Friends.Account(Friends.Me, null, 300f);
+                Friends.Score(0, 700f, 5);
+                host.Command("click Connect");
+                Play.Until(() => host.OpenPopups().Contains("ConflictPopup"));
+                string own = UserController.LocalUser.Username;
+                host.SettleTime = 0f;
+                host.Command("click UseLocal");
+                Play.Until(() => Friends.User(own) == null);
+                Offline();
+
+                Play.Until(() => host.OpenPopups().Count == 0);
+                Assert.True(string.IsNullOrEmpty(UserController.LocalUser.SocialNetworkId));
+                Assert.Equal(700f, GameStateController.GameState.Scores[0][0][4]);
                 Assert.Empty(EngineLoop.Errors);
             });
         }

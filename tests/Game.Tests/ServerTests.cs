@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Host;
 using Parse;
 using ParseModule;
@@ -12,7 +14,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>The server's data: game state, remote config, product lists, announcements and support records (JOBS J71-J75).</summary>
+    /// <summary>The server's data: game state, remote config, product lists, announcements, support records and asset bundles (JOBS J71-J76).</summary>
     public class ServerTests
     {
         #region Helpers
@@ -155,6 +157,53 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AGoodGivenWithACallbackIsSavedAndTheCallbackRuns()
+        {
+            Fresh.Run(() =>
+            {
+                Play.Boot();
+                bool given = false;
+                EngineLoop.Invoke(() => GameStateController.UpdateVirtualGoods(GameStateController.VirtualGoodType.Hint, 2, () => given = true));
+
+                Assert.True(given);
+                Assert.Equal(5, MapPlay.Saved().GameState.Hints);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void ServerAnswersSentFromOtherThreadsAreEachRunOnceOnTheGamesThread()
+        {
+            Fresh.Run(() =>
+            {
+                Play.Boot();
+                int ran = 0;
+                for (int burst = 0; burst < 8; burst++)
+                {
+                    var go = new ManualResetEventSlim();
+                    Task[] senders = Enumerable.Range(0, 2).Select(_ => Task.Factory.StartNew(() =>
+                    {
+                        go.Wait();
+                        for (int i = 0; i < 20000; i++)
+                        {
+                            ThreadManager.SendToMainThread(() => ran++);
+                            Thread.SpinWait(20);
+                        }
+                    }, TaskCreationOptions.LongRunning)).ToArray();
+                    go.Set();
+                    while (!Task.WaitAll(senders, 0))
+                    {
+                        EngineLoop.Frame();
+                    }
+                }
+                EngineLoop.Run(1f);
+
+                Assert.Equal(8 * 2 * 20000, ran);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
         public void FriendQueriesAnswerEachFriendsScoresAndStars()
         {
             Fresh.Run(() =>
@@ -291,6 +340,19 @@ namespace Game.Tests
                 Assert.False(FileIO.FileExists("VirtualProductList.bytes"));
                 Assert.Empty(EngineLoop.Errors);
             });
+            Fresh.Run(() =>
+            {
+                // The config names the newer list, and the connection drops as the lists are fetched.
+                NewerBoosterList(7);
+                File.WriteAllText(Path.Combine(Application.persistentDataPath, "PlayGamesPlayer.txt"), "");
+                Start();
+                Play.Until(() => FileIO.FileExists("LastConfigFetch", string.Empty));
+                ParseStore.Error = 100;
+                Play.Until(() => UnityEngine.Object.FindObjectOfType<SplashControl>() != null);
+                Assert.True(ProductController.VirtualProducts.Count > 1);
+                Assert.False(FileIO.FileExists("VirtualProductList.bytes"));
+                Assert.Empty(EngineLoop.Errors);
+            });
         }
 
         #endregion
@@ -366,13 +428,29 @@ namespace Game.Tests
         {
             Fresh.Run(() =>
             {
-                Announce(1, "Pictures", picture: new ParseFile("banner.png", new byte[] { 1, 2, 3 }));
+                Announce(1, "Pictures", picture: new ParseFile("banner.png", Convert.FromBase64String(
+                    "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==")));
                 GameHost host = Play.Boot();
                 var popup = UnityEngine.Object.FindObjectOfType<AnnouncementPopupControl>();
                 Assert.True(popup.fullScreenButton.gameObject.activeSelf);
                 Assert.NotNull(popup.fullScreenButton.image.sprite);
                 Assert.True(popup.imageButton.gameObject.activeSelf);
                 Assert.NotNull(popup.imageButton.image.sprite);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        [Fact]
+        public void AnAnnouncementWhosePicturesFailToDownloadIsShownWithoutThem()
+        {
+            Fresh.Run(() =>
+            {
+                Announce(1, "Pictures", picture: new ParseFile("banner.png", new Uri(Path.Combine(Application.persistentDataPath, "gone.png"))));
+                GameHost host = Play.Boot();
+                Assert.Equal(new[] { "AnnouncementPopup" }, host.OpenPopups());
+                var popup = UnityEngine.Object.FindObjectOfType<AnnouncementPopupControl>();
+                Assert.False(popup.fullScreenButton.gameObject.activeSelf);
+                Assert.False(popup.imageButton.gameObject.activeSelf);
                 Assert.Empty(EngineLoop.Errors);
             });
         }
@@ -406,6 +484,32 @@ namespace Game.Tests
             {
                 Play.Boot();
                 Assert.Single(User.Support.Devices);
+                Assert.Empty(EngineLoop.Errors);
+            });
+        }
+
+        #endregion
+
+        #region J76 asset bundles
+
+        [Fact]
+        public void ABundleThatFailsToDownloadEndsTheCheckAndIsFetchedAtTheNextOne()
+        {
+            Fresh.Run(() =>
+            {
+                Play.Boot();
+                string bundle = Path.Combine(Application.persistentDataPath, "server-forest.unity3d");
+                ParseStore.Add("AssetLibrary", new Dictionary<string, object> { { "name", "forest" }, { "androidBundle", new ParseFile("forest.unity3d", new Uri(bundle)) } });
+                int checks = 0;
+                EngineLoop.Invoke(() => AssetDownloader.CheckForUpdates(() => checks++));
+                Play.Until(() => checks == 1);
+                Assert.False(AssetDownloader.isDownloading);
+                Assert.False(FileIO.FileExists("forest.unity3d", string.Empty));
+
+                File.WriteAllBytes(bundle, new byte[] { 1, 2, 3 }); // the server answers again
+                EngineLoop.Invoke(() => AssetDownloader.CheckForUpdates(() => checks++));
+                Play.Until(() => checks == 2);
+                Assert.True(FileIO.FileExists("forest.unity3d", string.Empty));
                 Assert.Empty(EngineLoop.Errors);
             });
         }

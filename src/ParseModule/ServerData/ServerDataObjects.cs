@@ -77,10 +77,10 @@ namespace ParseModule.ServerData
             Email = localUser.Email;
             SocialNetworkId = localUser.SocialNetworkId;
             GameServiceId = localUser.GameServiceId;
-            Social = Social.Populate(localUser.Social);
-            GameState = GameState.Populate(localUser.GameState);
-            Wallet = Wallet.Populate(localUser.Wallet);
-            Support = Support.Populate(localUser.Support);
+            Social = (Social ?? new Social()).Populate(localUser.Social);
+            GameState = (GameState ?? new GameState()).Populate(localUser.GameState);
+            Wallet = (Wallet ?? new Wallet()).Populate(localUser.Wallet);
+            Support = (Support ?? new Support()).Populate(localUser.Support);
 
             return this;
         }
