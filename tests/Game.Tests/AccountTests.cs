@@ -59,6 +59,17 @@ namespace Game.Tests
             ParseStore.Error = 100;
         }
 
+        /// <summary>The conflict popup's choice of the device's own progress, run until its server account is deleted; gives its username.</summary>
+        static string KeepOwnUntilItsAccountIsDeleted(GameHost host)
+        {
+            Play.Until(() => host.OpenPopups().Contains("ConflictPopup"));
+            string own = UserController.LocalUser.Username;
+            host.SettleTime = 0f;
+            host.Command("click UseLocal");
+            Play.Until(() => Friends.User(own) == null);
+            return own;
+        }
+
         #endregion
 
         [Fact]
@@ -275,11 +286,7 @@ namespace Game.Tests
                 File.Delete(Path.Combine(Application.persistentDataPath, "PlayGamesPlayer.txt"));
                 var host = new GameHost();
                 host.Boot(seconds: 0.1f);
-                Play.Until(() => host.OpenPopups().Contains("ConflictPopup"));
-                string own = UserController.LocalUser.Username;
-                host.SettleTime = 0f;
-                host.Command("click UseLocal");
-                Play.Until(() => Friends.User(own) == null);
+                string own = KeepOwnUntilItsAccountIsDeleted(host);
                 Offline();
 
                 Play.Until(() => UnityEngine.Object.FindObjectOfType<SplashControl>() != null);
@@ -343,11 +350,7 @@ namespace Game.Tests
                 Friends.Account(Friends.Me, null, 300f);
                 Friends.Score(0, 700f, 5);
                 host.Command("click Connect");
-                Play.Until(() => host.OpenPopups().Contains("ConflictPopup"));
-                string own = UserController.LocalUser.Username;
-                host.SettleTime = 0f;
-                host.Command("click UseLocal");
-                Play.Until(() => Friends.User(own) == null);
+                string own = KeepOwnUntilItsAccountIsDeleted(host);
                 Offline();
 
                 Play.Until(() => host.OpenPopups().Count == 0);
