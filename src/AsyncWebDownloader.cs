@@ -34,5 +34,6 @@ public class AsyncWebDownloader : MonoBehaviour {
         else {
             callback(null);
         }
+        www.Dispose();
     }
 }

@@ -80,10 +80,11 @@ namespace ParseModule
             yield return www;
 
             if ( www.error != null )
-            { yield break; }
+            { www.Dispose(); yield break; }
 
             Texture2D tex = new Texture2D( 1024, 1024, TextureFormat.RGB24, false );
             tex.LoadImage( www.bytes );
+            www.Dispose();
             tex.Apply();
 
             result.Invoke( tex );

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     /// file:// URLs and plain paths are read at once; http(s) is a real GET in the background
     /// (short timeout). A coroutine that yields it resumes when it is done.
-    public class WWW : YieldInstruction
+    public class WWW : YieldInstruction, IDisposable
     {
         static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
@@ -68,6 +68,9 @@ namespace UnityEngine
         public Texture2D texture => _texture ??= new Texture2D(1, 1) { name = url ?? "", rawData = bytes };
 
         public AssetBundle assetBundle => _assetBundle ??= new AssetBundle { name = url ?? "" };
+
+        /// Lets go of the downloaded bytes; a texture already taken keeps its own.
+        public void Dispose() => _bytes = new byte[0];
     }
 
     public class WWWForm
