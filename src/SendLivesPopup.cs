@@ -26,8 +26,6 @@ public class SendLivesPopup : SelectFriendsPopup
 			}
 		};
 		GameObject uiAccent = Resources.Load<GameObject>("SendLifeAccent");
-		SendLivesPopup sendLivesPopup = this;
-		GameObject uiAccent2 = uiAccent;
-		sendLivesPopup._data = new SelectFriendData(onSelect, "SLIFE_Title", "SLIFE_Tagline", "GENSF_Button", uiAccent2, friends, false, (string id) => MessageTimeGating.CanSendMessage(id, "Life"), "Life");
+		_data = new SelectFriendData(onSelect, "SLIFE_Title", "SLIFE_Tagline", "GENSF_Button", uiAccent, friends, false, (string id) => MessageTimeGating.CanSendMessage(id, "Life"), "Life");
 	}
 }

@@ -11,8 +11,6 @@ public class SendMovesPopup : SelectFriendsPopup
 		{
 			SocialConduit.SendMessages(selected, new Message("Moves"), onSent);
 		};
-		SendMovesPopup sendMovesPopup = this;
-		ISocialUser[] friends2 = friends;
-		sendMovesPopup._data = new SelectFriendData(onSelect, "SMVS_Title", "SMVS_Tagline", "GENSF_Button", null, friends2, false, null, string.Empty);
+		_data = new SelectFriendData(onSelect, "SMVS_Title", "SMVS_Tagline", "GENSF_Button", null, friends, false, null, string.Empty);
 	}
 }
