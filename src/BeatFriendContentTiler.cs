@@ -118,9 +118,8 @@ public class BeatFriendContentTiler : MonoBehaviour
     private void SaveProfilePic(int friend, Texture2D picture)
     {
         friend %= data.Length;
-        var _sprite = SpriteTools.SpriteFromTexture(picture);
+        Sprite spriteProfile = SpriteTools.SpriteFromTexture(picture);
         friends[friend].Avatar = picture;
-        Sprite spriteProfile = _sprite;
         data[friend].profile = spriteProfile;
         data[friend].profileRetrievalStatus = 1;
         UpdatePanelPictures();
@@ -136,8 +135,7 @@ public class BeatFriendContentTiler : MonoBehaviour
     {
         for (int i = 0; i < data.Length; i++)
         {
-            var dat = data[i];
-            dat.selected = state;
+            data[i].selected = state;
         }
 
         for (int i = 0; i < panels.Length; i++)
