@@ -35,12 +35,11 @@ public class SelectFriendsPopupControl : AnimatedPopupControl
 		this._title.text = ScriptLocalization.Get(data.titleCode, false);
 		this._tagline.text = ScriptLocalization.Get(data.tagline, false);
 		this._send.text = ScriptLocalization.Get(data.buttonText, false);
-		this._send.text = ScriptLocalization.Get(data.buttonText, false);
 		this._tiler.SetUp(data.friendPool, data.downloadImages, false, data.friendEnabledCheck);
 		if (data.UiAccent != null)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(data.UiAccent);
-			gameObject.transform.SetParent(this._accentParent, false);
+			GameObject accent = UnityEngine.Object.Instantiate<GameObject>(data.UiAccent);
+			accent.transform.SetParent(this._accentParent, false);
 		}
 		this._data = data;
 	}
