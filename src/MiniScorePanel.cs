@@ -63,8 +63,7 @@ public class MiniScorePanel : MonoBehaviour
 
         for (int i = 0; i < data.Count; i++)
         {
-            MiniScoreData testData = data[i];
-            controls.Add(SpawnScore(testData, prefab));
+            controls.Add(SpawnScore(data[i], prefab));
         }
 
         return controls;
