@@ -51,7 +51,7 @@ namespace UserInterface.MessageSlide
 
             if (_pic != null)
             {
-                if (!!data.pic)
+                if (data.pic)
                 {
                     _pic.sprite = data.pic;
                 }
