@@ -88,16 +88,15 @@ public static class AnalyticsEventHandler
     {
         Debug.Log("AnalyticsEventHandler() : Level Complete Event");
 
-        IDictionary<string, object> c = dict;
         // The dictionary must hold level, score, timeTaken, usedMoves and stars, boxed as int,
         // float, float, int and int. A missing key throws KeyNotFoundException, and any other
         // boxed type throws InvalidCastException. Example: level 3 with score 120 becomes design
         // event "Level 3:Score" with value 120.
-        Analytics.Event("Level " + (int) c["level"], "Score", (float) c["score"]);
-        Analytics.Event("Level " + (int) c["level"], "Time Taken", (float) c["timeTaken"]);
+        Analytics.Event("Level " + (int) dict["level"], "Score", (float) dict["score"]);
+        Analytics.Event("Level " + (int) dict["level"], "Time Taken", (float) dict["timeTaken"]);
         // These int values widen implicitly to the float? value parameter.
-        Analytics.Event("Level " + (int) c["level"], "Used Moves", (int) c["usedMoves"]);
-        Analytics.Event("Level " + (int) c["level"], "Stars", (int) c["stars"]);
+        Analytics.Event("Level " + (int) dict["level"], "Used Moves", (int) dict["usedMoves"]);
+        Analytics.Event("Level " + (int) dict["level"], "Stars", (int) dict["stars"]);
     }
 
     private static void OnRewardGiven(string name)
