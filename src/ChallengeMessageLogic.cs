@@ -20,13 +20,13 @@ public class ChallengeMessageLogic : MessageLogic
         var title = MessageTitle;
         var pic = linkedMessage.sender.Avatar.SpriteFromTexture();
         LevelData level;
-        bool casted = ParseLevelData(linkedMessage.message.payload, out level);
+        bool parsed = ParseLevelData(linkedMessage.message.payload, out level);
         level.challenger = linkedMessage.sender.Id;
-        string levelRep = casted ? GetLevelRepresentation(level) : "a level";
+        string levelRep = parsed ? GetLevelRepresentation(level) : "a level";
         var subtitle = string.Format(ScriptLocalization.Get("MSGS_ChallengeSubtext"), FirstName(linkedMessage.sender.Name), levelRep);
 
         Action<bool> onAccept = delegate(bool acceptAll) {
-            if (acceptAll || !casted || StorageMediator.Progress.CompareTo(level) < 0)
+            if (acceptAll || !parsed || StorageMediator.Progress.CompareTo(level) < 0)
                 return;
             PopupMachine.ClearAll();
             StateMachine.LoadNewState(new GameState(level));
