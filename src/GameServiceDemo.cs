@@ -51,7 +51,7 @@ public class GameServiceDemo : MonoBehaviour {
 
     public void UpdateAchievement()
     {
-        double progressInt = int.Parse(progression.text);
-        GameService.Service.ReportProgress(achievementId.text, progressInt);
+        double progress = int.Parse(progression.text);
+        GameService.Service.ReportProgress(achievementId.text, progress);
     }
 }
