@@ -51,8 +51,7 @@ public static class Achievements
                 _playerAchievements.Clear();
                 for (int i = 0; i < achievements.Length; i++)
                 {
-                    var achiev = achievements[i];
-                    _playerAchievements.Add(achiev);
+                    _playerAchievements.Add(achievements[i]);
                 }
             }
             else
