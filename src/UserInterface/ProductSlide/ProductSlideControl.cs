@@ -43,10 +43,10 @@ namespace UserInterface.ProductSlide
 			switch (data.product.displayStatus)
 			{
 			case ProductDisplayStatus.Popular:
-				gameObject = Resources.Load<GameObject>("StoreIcons/Popular");
+				gameObject = Resources.Load<GameObject>(POPULAR_RESOURCE);
 				break;
 			case ProductDisplayStatus.BestValue:
-				gameObject = Resources.Load<GameObject>("StoreIcons/BestValue");
+				gameObject = Resources.Load<GameObject>(BESTVALUE_RESOURCE);
 				break;
 			default:
 				gameObject = null;

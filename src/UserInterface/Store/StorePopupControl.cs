@@ -65,13 +65,13 @@ namespace UserInterface.Store
 			ProductSlideControl productSlideControl;
 			UiState uiState = StateMachine.State as UiState;
 			ProductSlideControl productSlideControl2;
-			if (uiState != null && ((productSlideControl2 = (uiState.GetResource("StoreSlide") as ProductSlideControl)) != null))
+			if (uiState != null && ((productSlideControl2 = (uiState.GetResource(_SLIDE_RESOURCE) as ProductSlideControl)) != null))
 			{
 				productSlideControl = productSlideControl2;
 			}
 			else
 			{
-				productSlideControl = Resources.Load<ProductSlideControl>("StoreSlide");
+				productSlideControl = Resources.Load<ProductSlideControl>(_SLIDE_RESOURCE);
 			}
 			for (int i = 0; i < products.Count; i++)
 			{
