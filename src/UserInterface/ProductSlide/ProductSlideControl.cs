@@ -24,12 +24,12 @@ namespace UserInterface.ProductSlide
 				}
 			}
 			this.SpawnMiscIcon(data);
-			bool flag = data.currency == Currency.Fiat;
-			this.UseLargeText(flag);
+			bool isFiat = data.currency == Currency.Fiat;
+			this.UseLargeText(isFiat);
 			string price = data.product.GetPrice();
 			this._price.text = price;
 			this._priceSmall.text = price;
-			this.UseFiatPrice(flag || data.product.currency == Currency.Advertisment);
+			this.UseFiatPrice(isFiat || data.product.currency == Currency.Advertisment);
 			if (data.product.IsConsumed())
 			{
 				this.SetButtonPurchased();
@@ -39,27 +39,27 @@ namespace UserInterface.ProductSlide
 
 		private void SpawnMiscIcon(ProductSlideData data)
 		{
-			GameObject gameObject;
+			GameObject iconPrefab;
 			switch (data.product.displayStatus)
 			{
 			case ProductDisplayStatus.Popular:
-				gameObject = Resources.Load<GameObject>(POPULAR_RESOURCE);
+				iconPrefab = Resources.Load<GameObject>(POPULAR_RESOURCE);
 				break;
 			case ProductDisplayStatus.BestValue:
-				gameObject = Resources.Load<GameObject>(BESTVALUE_RESOURCE);
+				iconPrefab = Resources.Load<GameObject>(BESTVALUE_RESOURCE);
 				break;
 			default:
-				gameObject = null;
+				iconPrefab = null;
 				break;
 			}
-			if (gameObject == null)
+			if (iconPrefab == null)
 			{
 				return;
 			}
-			GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-			if (gameObject2 != null)
+			GameObject icon = UnityEngine.Object.Instantiate<GameObject>(iconPrefab);
+			if (icon != null)
 			{
-				gameObject2.transform.SetParent(base.transform, false);
+				icon.transform.SetParent(base.transform, false);
 			}
 		}
 

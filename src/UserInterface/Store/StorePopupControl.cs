@@ -51,45 +51,43 @@ namespace UserInterface.Store
 
 		private void Spawn(List<ProductSlideData> products)
 		{
-			bool flag;
+			bool useScroll;
 			if (products.Count > this._showScrollWhenAbove)
 			{
 				this._scrollMain.SetActive(true);
-				flag = true;
+				useScroll = true;
 			}
 			else
 			{
 				this._scrollMain.SetActive(false);
-				flag = false;
+				useScroll = false;
 			}
-			ProductSlideControl productSlideControl;
+			ProductSlideControl prefab = null;
 			UiState uiState = StateMachine.State as UiState;
-			ProductSlideControl productSlideControl2;
-			if (uiState != null && ((productSlideControl2 = (uiState.GetResource(_SLIDE_RESOURCE) as ProductSlideControl)) != null))
+			if (uiState != null)
 			{
-				productSlideControl = productSlideControl2;
+				prefab = uiState.GetResource(_SLIDE_RESOURCE) as ProductSlideControl;
 			}
-			else
+			if (prefab == null)
 			{
-				productSlideControl = Resources.Load<ProductSlideControl>(_SLIDE_RESOURCE);
+				prefab = Resources.Load<ProductSlideControl>(_SLIDE_RESOURCE);
 			}
 			for (int i = 0; i < products.Count; i++)
 			{
-				this.SpawnProduct(products[i], productSlideControl, flag);
+				this.SpawnProduct(products[i], prefab, useScroll);
 			}
 		}
 
 		private void SpawnProduct(ProductSlideData data, ProductSlideControl prefab, bool useScroll)
 		{
-			ProductSlideControl productSlideControl = UnityEngine.Object.Instantiate<ProductSlideControl>(prefab);
-			if (productSlideControl == null)
+			ProductSlideControl slide = UnityEngine.Object.Instantiate<ProductSlideControl>(prefab);
+			if (slide == null)
 			{
 				Debug.LogError("Could not create slide prefab", this);
 				return;
 			}
-			Transform transform = productSlideControl.transform;
-			transform.SetParent((!useScroll) ? this._container : this._scrollContainer, false);
-			productSlideControl.SetData(data);
+			slide.transform.SetParent(useScroll ? this._scrollContainer : this._container, false);
+			slide.SetData(data);
 		}
 
 		public void OpenGoldStore()
