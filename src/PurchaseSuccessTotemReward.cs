@@ -32,9 +32,8 @@ public class PurchaseSuccessTotemReward : MonoBehaviour {
 	}
 	
 	public void SetType(int type) {
-		int idx = type;
 		for (int i=0; i < _icons.Length; i++) {
-			_icons[i].SetActive(i == idx);
+			_icons[i].SetActive(i == type);
 		}
 	}
 }

@@ -231,7 +231,6 @@ public class TotemMachine : MonoBehaviour {
 
 		float degradeRate = 1f / time;
 		float index = 0f;
-		index = 0;
 		float currentTime = 0f;
 		while (index < 1f) {
 			index += degradeRate * Time.deltaTime;
@@ -257,8 +256,6 @@ public class TotemMachine : MonoBehaviour {
 		topFocus.material = Slots.GetMatGlowById (Slots.slotPrize.SlotItemId);
 		middleFocus.material = Slots.GetMatGlowById (Slots.slotPrize.SlotItemId);
 		lowFocus.material = Slots.GetMatGlowById (Slots.slotPrize.SlotItemId);
-		Material mat = Slots.GetMatGlowById (Slots.slotPrize.SlotItemId);
-
 	}
 
 	//helper class

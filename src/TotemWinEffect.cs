@@ -42,7 +42,6 @@ public class TotemWinEffect : MonoBehaviour
 		// fps.
 		float degradeRate = 1f / time;
 		float index = 0;
-		index = 0;
 		while (index < 1) {
 			index += degradeRate * Time.deltaTime;
 			// Lerp clamps index to 1, so an overshoot on the last frame still lands exactly on
@@ -61,7 +60,6 @@ public class TotemWinEffect : MonoBehaviour
 	{
 		float degradeRate = 1f / time;
 		float index = 0;
-		index = 0;
 		while (index < 1) {
 			index += degradeRate * Time.deltaTime;
 			float lerp = Mathf.Lerp (targetAlpha, 0f, index);
