@@ -8,8 +8,6 @@ using UserInterface.System;
 using UnityEngine;
 
 public class DailyPopupSpawner : MonoBehaviour {
-    static System.Action<Popup, System.Action> sf;
-
 	// Use this for initialization
 	void Start () {
         var service = SocialNetwork.Service;
