@@ -14,9 +14,9 @@ public class TotemLever : MonoBehaviour
 	private bool _isInit = false;
 	private bool _hasSpunOnce = false;
 
-	public void Init (Slider plug)
+	public void Init (Slider slider)
 	{
-		animSlider = plug;
+		animSlider = slider;
 		_isInit = true;
 
 		animSlider.maxValue = animation["Lever"].length;
