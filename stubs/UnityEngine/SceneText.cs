@@ -309,7 +309,8 @@ namespace UnityEngine
 
         #region Inspector references
 
-        /// <summary>Fills the null inspector fields of <paramref name="target"/> (DESIGN.md "Inspector references").</summary>
+        /// <summary>Fills the null inspector fields of <paramref name="target"/>: a reference with an object of the build or a blank
+        /// placeholder, an array or list empty, a serializable class with a new one, filled in turn.</summary>
         static void FillFields(BuildSet set, object target, Type type, GameObject holder, int depth)
         {
             if (target is Component c && c.destroyed) return;
