@@ -10,8 +10,8 @@ namespace UnityEngine
         {
             get
             {
-                foreach (Component c in Life.LiveComponents(typeof(Camera)))
-                    if (((Camera)c).enabled && c.gameObject.tag == "MainCamera") return (Camera)c;
+                foreach (Camera c in Life.LiveComponents(typeof(Camera)))
+                    if (c.enabled && c.gameObject.tag == "MainCamera") return c;
                 return null;
             }
         }
@@ -139,9 +139,8 @@ namespace UnityEngine
             hitInfo = default;
             float best = maxDistance;
             bool hit = false;
-            foreach (Component c in Life.LiveComponents(typeof(Collider)))
+            foreach (Collider col in Life.LiveComponents(typeof(Collider)))
             {
-                var col = (Collider)c;
                 if (!col.enabled || !col.Intersect(ray, out float d) || d > best) continue;
                 best = d;
                 hit = true;
