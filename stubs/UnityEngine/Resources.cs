@@ -47,7 +47,7 @@ namespace UnityEngine
                 if (template != null)
                     return type == typeof(Object) || type == typeof(GameObject) ? template : template.GetComponent(type);
             }
-            if (type == typeof(Object) || type.IsAssignableFrom(typeof(TextAsset)) || type == typeof(TextAsset))
+            if (type == typeof(Object) || type.IsAssignableFrom(typeof(TextAsset)))
             {
                 TextAsset text = Text(path);
                 if (text != null) return text;
