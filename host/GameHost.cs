@@ -131,7 +131,7 @@ namespace Host
         /// of that name), with the argument each is given (null: none, or the toggle's value).</summary>
         private static IEnumerable<KeyValuePair<UnityEngine.Object, string>> Listeners(Selectable selectable, string handler)
         {
-            UnityEventBase wiring = selectable is Button ? (UnityEventBase)((Button)selectable).onClick : selectable is Toggle ? ((Toggle)selectable).onValueChanged : null;
+            UnityEventBase wiring = selectable is Button button ? button.onClick : selectable is Toggle toggle ? toggle.onValueChanged : null;
             for (int i = 0; wiring != null && i < wiring.GetPersistentEventCount(); i++)
             {
                 string method = wiring.GetPersistentMethodName(i);
@@ -194,17 +194,16 @@ namespace Host
                 {
                     continue;
                 }
-                if (field is InputField)
+                if (field is InputField input)
                 {
-                    var input = (InputField)field;
                     input.text = text;
                     Send(() => input.onEndEdit.Invoke(input.text));
                 }
-                else if (field is Slider)
+                else if (field is Slider slider)
                 {
                     Input.SetMouse(Input.mousePosition, true);
                     EngineLoop.Frame();
-                    EngineLoop.Invoke(() => ((Slider)field).value = float.Parse(text, CultureInfo.InvariantCulture));
+                    EngineLoop.Invoke(() => slider.value = float.Parse(text, CultureInfo.InvariantCulture));
                     EngineLoop.Frame();
                     Input.SetMouse(Input.mousePosition, false);
                 }
