@@ -93,7 +93,7 @@ namespace ParseModule {
         public static void FacebookSignUpBonus(Action callback = null) {
             if (Social.FacebookSignUpBonus == 0) {
                 Social.FacebookSignUpBonus = 1;
-                UserController.LocalUser.Wallet.Currency += 6;
+                UserController.LocalUser.Wallet.Currency += Constants.FACEBOOK_CURRENCY_BONUS;
                 AchievementTriggers.UnlockConnected();
             }
             UserController.Save(callback, true, true);

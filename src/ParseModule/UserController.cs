@@ -236,10 +236,10 @@ namespace ParseModule
                 GameState          = new LocalData.GameState 
                 { 
                     RevealLocationBooster   = 0,
-                    Hints                   = 3,
-                    Lives                   = 5, 
-                    MaxLives                = 5,
-                    SpinTokens              = 0, 
+                    Hints                   = Constants.INITIAL_HINTS,
+                    Lives                   = Constants.INITIAL_LIVES, 
+                    MaxLives                = Constants.INITIAL_MAX_LIVES,
+                    SpinTokens              = Constants.INITIAL_SPIN_TOKENS, 
                     Scores                  = new List<List<List<float>>>(), 
                     Stars                   = new List<List<List<int>>>(),
                     Attempts                = new List<List<List<int>>>(),
@@ -253,7 +253,7 @@ namespace ParseModule
                 }, 
                 Wallet             = new LocalData.Wallet 
                 { 
-                    Currency         = 30, 
+                    Currency         = Constants.INITIAL_CURRENCY, 
                     FiatReceipts     = new List<string>(), 
                     VirtualReceipts  = new List<string>()
                 },
