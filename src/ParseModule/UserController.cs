@@ -190,22 +190,22 @@ namespace ParseModule
                         if(Log.Validate(Log.Type.Server, Log.Verbosity.Info))
                         { Debug.Log("UserController - VerifyUsername() - Username unique, sign up!"); }
 
-                        _password = VerifyPassword(username);
+                        _password = DerivePassword(username);
                         callback();                        
                     }
                 });
             }
         }
-        private static string VerifyPassword(string stringToVerify)
+        private static string DerivePassword(string username)
         {
             StringBuilder passwordStringBuilder = new StringBuilder();
 
-            int stringSeed = 0;
-            for (int i = 0; i < stringToVerify.Length; i++)
+            int seed = 0;
+            for (int i = 0; i < username.Length; i++)
             {
-                stringSeed += stringToVerify[i];
+                seed += username[i];
             }
-            UnityEngine.Random.seed = stringSeed;
+            UnityEngine.Random.seed = seed;
 
             for (int i = 0; i < _USERNAME_LENGTH; i++)
             {
@@ -507,7 +507,7 @@ namespace ParseModule
                     if(loginResult.isSuccessful)
                     {
                         ServerUser = Server.FetchCurrentUser();
-                        LocalUser.Password = VerifyPassword(ServerUser.Username);
+                        LocalUser.Password = DerivePassword(ServerUser.Username);
                     
                         FetchUserData(() => 
                             {
@@ -534,7 +534,7 @@ namespace ParseModule
                             if(loginResult.isSuccessful)
                             {
                                 ServerUser = Server.FetchCurrentUser();
-                                LocalUser.Password = VerifyPassword(ServerUser.Username);
+                                LocalUser.Password = DerivePassword(ServerUser.Username);
 
                                 FetchUserData(callback);
                             }
@@ -561,7 +561,7 @@ namespace ParseModule
 
             Server.CloudCall("deleteObject", deleteParameters, (ServerResult result) => 
             {
-                Server.LoginUser(username, VerifyPassword(username), (ServerResult loginResult) => 
+                Server.LoginUser(username, DerivePassword(username), (ServerResult loginResult) => 
                 {
                     if(loginResult.isSuccessful)
                     {
@@ -592,12 +592,12 @@ namespace ParseModule
 
             Server.CloudCall("deleteObject", deleteParameters, (ServerResult result) => 
             {
-                Server.LoginUser(username, VerifyPassword(username), (ServerResult loginResult) => 
+                Server.LoginUser(username, DerivePassword(username), (ServerResult loginResult) => 
                 {
                     if(loginResult.isSuccessful)
                     {
                         ServerUser = Server.FetchCurrentUser();
-                        LocalUser.Password = VerifyPassword(ServerUser.Username);
+                        LocalUser.Password = DerivePassword(ServerUser.Username);
                     
                         FetchUserData(()=> 
                             {
@@ -641,7 +641,7 @@ namespace ParseModule
                         else if(forceServerSave == false)
                         {
                             // Server User data will only be saved out if local user has changes and is outdated.
-                            System.TimeSpan serverSaveThreshold = System.TimeSpan.FromSeconds((double)ConfigController.Config.UserSaveInterval);
+                            System.TimeSpan serverSaveThreshold = System.TimeSpan.FromSeconds(ConfigController.Config.UserSaveInterval);
 
                             if(System.DateTime.UtcNow - ServerUser.ModifiedAt > serverSaveThreshold)
                             {
@@ -780,12 +780,12 @@ namespace ParseModule
                             if(Log.Validate(Log.Type.Server, Log.Verbosity.Error))
                             { Debug.LogError("UserController - Load() : Invalid Session Token, Log In."); }
 
-                            Server.LoginUser(LocalUser.Username, VerifyPassword(LocalUser.Username), (ServerResult loginResult) =>
+                            Server.LoginUser(LocalUser.Username, DerivePassword(LocalUser.Username), (ServerResult loginResult) =>
                             {
                                 if(loginResult.isSuccessful)
                                 {
                                     ServerUser = Server.FetchCurrentUser();
-                                    LocalUser.Password = VerifyPassword(ServerUser.Username);
+                                    LocalUser.Password = DerivePassword(ServerUser.Username);
 
                                     FetchUserData(callback);
                                 }

@@ -3,7 +3,7 @@ namespace UnityEngine
 {
     /// Deterministic: the same seed gives the same sequence, on every machine and in every version.
     /// Save files (JsonPackWrapper.ObfuscateBytes, seed 1313), level data and the derived account passwords
-    /// (UserController.VerifyPassword) depend on this sequence, so once level files ship IT MUST NEVER CHANGE.
+    /// (UserController.DerivePassword) depend on this sequence, so once level files ship IT MUST NEVER CHANGE.
     ///
     /// Algorithm: xorshift128 (Marsaglia) over four uint words.
     ///   seeding:  x = (uint)seed; y = x * 1812433253 + 1; z = y * 1812433253 + 1; w = z * 1812433253 + 1

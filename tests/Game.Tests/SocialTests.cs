@@ -564,7 +564,7 @@ namespace Game.Tests
         public static void Account(string facebookId, string gameServiceId, float score)
         {
             string name = "UOTHERPHONE" + score;
-            MethodInfo derive = typeof(UserController).GetMethod("VerifyPassword", BindingFlags.NonPublic | BindingFlags.Static);
+            MethodInfo derive = typeof(UserController).GetMethod("DerivePassword", BindingFlags.NonPublic | BindingFlags.Static);
             var user = new ParseModule.ServerData.User
             {
                 Social = new ParseModule.ServerData.Social(), Wallet = new ParseModule.ServerData.Wallet(),
