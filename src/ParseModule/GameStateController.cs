@@ -95,8 +95,7 @@ namespace ParseModule {
 
             Server.CloudCall("fetchUsersProgress", dictionary,
                 (ServerResult<IList<int>> result) => {
-                                var gotIt = result.payload;
-                                callback(gotIt);
+                                callback(result.payload);
                             }
                 );
         }
@@ -135,12 +134,12 @@ namespace ParseModule {
             // Check if requested data has been unlocked first
             if (GameState.Progress.CompareTo(new LevelData(mapId, questId)) < 0) return 0;
 
-            float averageStars = 0;
+            float totalScore = 0;
             var puzzleAmount = MapConstants.PuzzleAmount(mapId, questId);
             for (int puzzleId = 0; puzzleId < puzzleAmount; puzzleId++) {
-                averageStars += RetrieveUserScore(new LevelData(mapId, questId, puzzleId));
+                totalScore += RetrieveUserScore(new LevelData(mapId, questId, puzzleId));
             }
-            return Mathf.RoundToInt(averageStars / puzzleAmount);
+            return Mathf.RoundToInt(totalScore / puzzleAmount);
         }
 
         /// <summary> Retrieves the number of maps the user has scores recorded for. </summary>
@@ -215,12 +214,12 @@ namespace ParseModule {
         /// <param name="questId">Quest identifier.</param>
         public static int RetrieveUserAverageStarCount(int mapId, int questId) {
             if ((mapId < GameState.Stars.Count) && (questId < GameState.Stars[mapId].Count)) {
-                int averageStars = 0;
+                int totalStars = 0;
                 var puzzleAmount = MapConstants.PuzzleAmount(mapId, questId);
                 for (int puzzleId = 0; puzzleId < puzzleAmount; puzzleId++) {
-                    averageStars += RetrieveUserStarCount(new LevelData(mapId, questId, puzzleId));
+                    totalStars += RetrieveUserStarCount(new LevelData(mapId, questId, puzzleId));
                 }
-                return averageStars / puzzleAmount;
+                return totalStars / puzzleAmount;
             }
             // default case if map or quest does not exist //
             return 0;
@@ -453,13 +452,13 @@ namespace ParseModule {
             if (StorageMediator.Progress.CompareTo(new LevelData(0, 0, -1)) == 0) return 0;
 
             List<float> row = GameState.Scores[GameState.Progress.map][GameState.Progress.quest];
-            int totalScore = 0;
+            int completed = 0;
             foreach (float score in row) {
                 if (score > 0) {
-                    totalScore++;
+                    completed++;
                 }
             }
-            return totalScore;
+            return completed;
         }
 
         public static LevelData NextIncompleteLevel(LevelData data) {

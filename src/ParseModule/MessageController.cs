@@ -22,7 +22,7 @@ namespace ParseModule {
                 };
 
                 Server.CloudCall("fetchMessages", dictionary, (ServerResult<IList<string>> result) => {
-                    List<Message> message;
+                    List<Message> messages;
 
                     if (result.isSuccessful) {
                         // Messages were successfully fetched from server.
@@ -30,17 +30,16 @@ namespace ParseModule {
                             Debug.Log("MessageController : FetchMessages() - Success.");
                         }
 
-                        IList<string> payloadList = result.payload;
-                        message = FileIO.DeserializeList<Message>(new List<string>(payloadList));
+                        messages = FileIO.DeserializeList<Message>(new List<string>(result.payload));
                     } else {
                         // Messages failed to fetch, no messages to receive or error.
                         if (Log.Validate(Log.Type.Server, Log.Verbosity.Warning)) {
                             Debug.LogWarning("MessageController : FetchMessages() - Failed with " + result.error);
                         }
-                        message = new List<Message>();
+                        messages = new List<Message>();
                     }
 
-                    callback(message);
+                    callback(messages);
                 });
             } else {
                 if (Log.Validate(Log.Type.Server, Log.Verbosity.Warning)) {
