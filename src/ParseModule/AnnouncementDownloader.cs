@@ -71,12 +71,12 @@ namespace ParseModule
             { callback.Invoke(); }
         }
 
-        private IEnumerator FetchTexture( string uri, Parse.ParseObject parseObject, Action<Texture2D> result )
+        private IEnumerator FetchTexture( string key, Parse.ParseObject parseObject, Action<Texture2D> result )
         {
             if ( Log.Validate( Log.Type.Server, Log.Verbosity.Entry ) )
             { Debug.Log( "AnnouncementDownloader() : Retrieve Parse File." ); }
 
-            WWW www = new WWW( parseObject.Get<ParseFile>( uri ).Url.AbsoluteUri );
+            WWW www = new WWW( parseObject.Get<ParseFile>( key ).Url.AbsoluteUri );
             yield return www;
 
             if ( www.error != null )
@@ -110,9 +110,9 @@ namespace ParseModule
 
                 if ( result.isSuccessful && result.payload != null )
                 {
-                    List<string> temp = Load();
-                    temp.Add( result.payload.ObjectId );
-                    Save( temp );
+                    List<string> readIds = Load();
+                    readIds.Add( result.payload.ObjectId );
+                    Save( readIds );
 
                     Assemble( result.payload, callback );
                 }

@@ -48,8 +48,7 @@ namespace ParseModule
                 List<string> assetsToUpdate = new List<string>( result.payload );
 
                 // Record time stamp before potentially downloading asset bundles
-                AssetDownloaderData temp = new AssetDownloaderData( DateTime.UtcNow );
-                LastDownloadCheck = temp;
+                LastDownloadCheck = new AssetDownloaderData( DateTime.UtcNow );
 
                 if ( assetsToUpdate.Count > 0 )
                 { Download( assetsToUpdate, callback ); }
