@@ -181,7 +181,7 @@ public class Reachability : MonoBehaviour
 	private void InitialPing()
 	{
 		_initialServerCheck = false;
-		float _timeOut = 0f;  // Used to leave if host cannot be found
+		float waited = 0f;  // Used to leave if host cannot be found
 
 		try
 		{
@@ -208,9 +208,9 @@ public class Reachability : MonoBehaviour
 		if (_pingInProgress)
 		{
 			// Blocking wait, no coroutine
-			while (!_ping.isDone && _timeOut < _TIME_OUT)
+			while (!_ping.isDone && waited < _TIME_OUT)
 			{
-				_timeOut += 0.1f;
+				waited += 0.1f;
 				System.Threading.Thread.Sleep(100);
 			}
 
@@ -255,10 +255,10 @@ public class Reachability : MonoBehaviour
 		{
 			if(_instance._debugMode || Log.Validate (Log.Type.Server, Log.Verbosity.Warning))
 				Debug.LogWarning ("Reachability : IsOfflineMode()");
-			TimeSpan _interval = TimeSpan.FromSeconds (_FORCE_OFFLINE_INTERVAL);
+			TimeSpan interval = TimeSpan.FromSeconds (_FORCE_OFFLINE_INTERVAL);
 			if (_offlineModeStart == DateTime.MinValue)
 				return true;
-			if (DateTime.UtcNow - _offlineModeStart > _interval)
+			if (DateTime.UtcNow - _offlineModeStart > interval)
 			{
 				ForcedOfflineMode = false;
 				_offlineModeStart = DateTime.MinValue;

@@ -15,15 +15,15 @@ namespace ParseModule
     internal interface IServer
     {
         /// <summary>
-        /// T1 is the type of the value looked up under param; T2 is the ParseObject subtype handed
+        /// T1 is the type of the value looked up under field; T2 is the ParseObject subtype handed
         /// to the callback.
         /// </summary>
-        void FetchParseObject<T1, T2>(string className, string param, T1 value, Action<ServerResult<T2>> callback) where T2 : ParseObject;
+        void FetchParseObject<T1, T2>(string className, string field, T1 value, Action<ServerResult<T2>> callback) where T2 : ParseObject;
         /// <summary>
         /// Takes a list of values instead of one, and the callback receives a list of objects.
         /// </summary>
-        void FetchParseObjects<T1, T2>(string className, string param, List<T1> value, Action<ServerResult<IList<T2>>> callback) where T2 : ParseObject;
-        void CountParseObject<T>(string className, string param, T value, Action<ServerResult<int>> callback);
+        void FetchParseObjects<T1, T2>(string className, string field, List<T1> value, Action<ServerResult<IList<T2>>> callback) where T2 : ParseObject;
+        void CountParseObject<T>(string className, string field, T value, Action<ServerResult<int>> callback);
         /// <summary>
         /// Objects and users each have two save overloads; the callback-free form gives the caller
         /// no way to learn the outcome.

@@ -615,7 +615,7 @@ namespace ParseModule
 		
 		public void CloudCall<T> (string functionName, IDictionary<string, object> dict, Action<ServerResult<IList<T>>> callback)
 		{		
-			Action<Task<IList<T>>> originalCallBack = task =>
+			Action<Task<IList<T>>> continuation = task =>
 			{
 				ServerResult<IList<T>> serverResult = new ServerResult<IList<T>>();
 				if (task.IsFaulted)
@@ -641,7 +641,7 @@ namespace ParseModule
 				}
 			};
 
-			ParseCloud.CallFunctionAsync<IList<T>>(functionName, dict).ContinueWith(originalCallBack);
+			ParseCloud.CallFunctionAsync<IList<T>>(functionName, dict).ContinueWith(continuation);
 		}
 		
 		#endregion

@@ -47,8 +47,8 @@ namespace Serialization
         /// <typeparam name="T"> the object type that the user wishes to deserialize </typeparam>
         public T Deserialize<T>(byte[] bytes, bool secure = false)
         {
-            byte[] obfuscated = secure ? ObfuscateBytes(bytes, false) : bytes;
-            string json = DeserializeBytes<string>(obfuscated);
+            byte[] packed = secure ? ObfuscateBytes(bytes, false) : bytes;
+            string json = DeserializeBytes<string>(packed);
             return FastJson.Deserialize<T>(json);
         }
 
