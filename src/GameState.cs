@@ -9,7 +9,7 @@ public class GameState : UiState
 	private const string _RB_TUT_PREF = "FHRoadblockTutShown";
 	private const int _REQUIRED_STARS_ROADBLOCK = 3;
 
-	private GameControl _spawn;
+	private GameControl _gameControl;
 	private LevelData _levelData;
 
 	private bool _overrideLoad;
@@ -72,7 +72,7 @@ public class GameState : UiState
 		PrespawnWinPopup();
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
-		_spawn = SpawnedUi.GetComponent<GameControl>();
+		_gameControl = SpawnedUi.GetComponent<GameControl>();
 
 		if (IsRoadblock())
 		{
@@ -100,10 +100,10 @@ public class GameState : UiState
 		else
 			isLoaded = loader.LoadRoadblock(_levelData.map, _levelData.level);
 
-		if (_spawn != null)
+		if (_gameControl != null)
 		{
-			_spawn.SetLevelData(_levelData);
-			_spawn.AnimalNameText(string.Empty, false);
+			_gameControl.SetLevelData(_levelData);
+			_gameControl.AnimalNameText(string.Empty, false);
 		}
 
 		if (!isLoaded)
@@ -150,8 +150,8 @@ public class GameState : UiState
 			_lifeReturned = true;
 		}
 
-		if (_spawn != null)
-			_spawn.HideUi();
+		if (_gameControl != null)
+			_gameControl.HideUi();
 
 		if (_levelData.quest < 0)
 		{
@@ -227,23 +227,23 @@ public class GameState : UiState
 		}
 		else
 		{
-			_spawn.UpdateRoadblockLifeDisplay();
+			_gameControl.UpdateRoadblockLifeDisplay();
 			PopupMachine.Spawn(new RoadblockLosePopup(_levelData), true);
 		}
 	}
 
 	public void SetPickupHeld(bool booster, string text)
 	{
-		if (_spawn != null)
-			_spawn.SetBoosterActive(booster, text);
+		if (_gameControl != null)
+			_gameControl.SetBoosterActive(booster, text);
 	}
 
 	public void UpdateMovesText(string text)
 	{
 		if (!IsRoadblock())
-			_spawn.UpdateGameText(text);
+			_gameControl.UpdateGameText(text);
 		else
-			_spawn.UpdateTimeText(text);
+			_gameControl.UpdateTimeText(text);
 
 	}
 
@@ -265,50 +265,50 @@ public class GameState : UiState
 		starPositions[0] = scoreThresholds[0]*0.01f;
 		starPositions[1] = scoreThresholds[1]*0.01f;
 		starPositions[2] = 1.0f;
-		_spawn.UpdatebarStars(starPositions);
+		_gameControl.UpdatebarStars(starPositions);
 	}
 
 	public void ShowFillError(bool show = true)
 	{
-			_spawn.ShowFillError(show);
+			_gameControl.ShowFillError(show);
 	}
 
 	// Same as above but has the food text specifically
 	public void ShowFoodError(bool show = true)
 	{
-		_spawn.ShowFillError(show, true);
+		_gameControl.ShowFillError(show, true);
 	}
 
 	public void ShowDrawText()
 	{
-		_spawn.ShowDrawNowText();
+		_gameControl.ShowDrawNowText();
 	}
 
-	public void ShowTapToContinue(bool dir)
+	public void ShowTapToContinue(bool show)
 	{
-		_spawn.ShowTapToContinue(dir);
+		_gameControl.ShowTapToContinue(show);
 	}
 
 	public void HideHintButton(bool validate = true)
 	{
 		if (!validate)
 		{
-			_spawn.HideHintButton();
+			_gameControl.HideHintButton();
 			return;
 		}
 
 		if (_levelData.map <= 0 && _levelData.quest <= 0 && _levelData.level <= 2)
-			_spawn.HideHintButton();
+			_gameControl.HideHintButton();
 	}
 
 	public void EnableHintTutorial()
 	{
-		_spawn.EnableHintTutorial();
+		_gameControl.EnableHintTutorial();
 	}
 
 	public void ShowAnimalNameText(string animalName, bool visible = true)
 	{
-		_spawn.AnimalNameText(animalName, visible);
+		_gameControl.AnimalNameText(animalName, visible);
 	}
 
 	public void LineCompleted()
@@ -322,6 +322,6 @@ public class GameState : UiState
 
 	public void UpdateGoblinBar(float value)
 	{
-		_spawn.UpdateGoblinBar(value);
+		_gameControl.UpdateGoblinBar(value);
 	}
 }
