@@ -281,8 +281,8 @@ public class Puzzle : MonoBehaviour
     public float GetEmptyAmount()
     {
         IntVector2 size = Grid.GridSize;
-        int countTo = 0;
-        int countFrom = 0;
+        int emptyTiles = 0;
+        int filledTiles = 0;
         
         for (int x = 0; x < size.x; x++)
         {
@@ -291,23 +291,23 @@ public class Puzzle : MonoBehaviour
                 IGridElement element = Grid.Get( x, y ).node;
                 if (element.GetType() == typeof(GridEmptyElement))
                 {
-                    countTo++;
-                    GridEmptyElement element2 = element as GridEmptyElement;
-                    if (element2 != null && element2.CompletedElement)
-                        countFrom++;
+                    emptyTiles++;
+                    GridEmptyElement emptyElement = element as GridEmptyElement;
+                    if (emptyElement != null && emptyElement.CompletedElement)
+                        filledTiles++;
                 }
             }
         }
 
-        _completedSquares = (float)countFrom / countTo;
-        return (float)countFrom / countTo;
+        _completedSquares = (float)filledTiles / emptyTiles;
+        return (float)filledTiles / emptyTiles;
     }
 
     private TileFilled GetTileFillData()
     {
         IntVector2 size = Grid.GridSize;
-        int countTo = 0;
-        int countFrom = 0;
+        int emptyTiles = 0;
+        int filledTiles = 0;
 
         for (int x = 0; x < size.x; x++)
         {
@@ -316,15 +316,15 @@ public class Puzzle : MonoBehaviour
                 IGridElement element = Grid.Get(x, y).node;
                 if (element.GetType() == typeof(GridEmptyElement))
                 {
-                    countTo++;
-                    GridEmptyElement element2 = element as GridEmptyElement;
-                    if (element2 != null && element2.CompletedElement)
-                        countFrom++;
+                    emptyTiles++;
+                    GridEmptyElement emptyElement = element as GridEmptyElement;
+                    if (emptyElement != null && emptyElement.CompletedElement)
+                        filledTiles++;
                 }
             }
         }
 
-        return new TileFilled() {filled = countFrom, required = countTo};
+        return new TileFilled() {filled = filledTiles, required = emptyTiles};
     }
 
     public void HaltGoblinTimer()
@@ -736,8 +736,8 @@ public class Puzzle : MonoBehaviour
         {
             case "GridEmptyElement":
             case "GridCollectionElement":
-                var element2 = element.node as GridEmptyElement;
-                if (element2 != null && element2.CompletedElement)
+                var emptyElement = element.node as GridEmptyElement;
+                if (emptyElement != null && emptyElement.CompletedElement)
                     _lineLengths[element.node.GetCurrentLineID()] += 1;
                 break;
         }
