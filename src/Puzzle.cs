@@ -178,8 +178,7 @@ public class Puzzle : MonoBehaviour
 
 		UpdateMovesText();
 		StartCoroutine(CheckintroStatus());
-		float stage = (float) requiredPoints;
-		pitchJump = 0.5f / stage;
+		pitchJump = 0.5f / requiredPoints;
 		TuteLevel = isTuteLevel;
 
 		_hintsUsed = 0;
@@ -704,15 +703,13 @@ public class Puzzle : MonoBehaviour
         foreach (int i in _lineLengths)
             score += i;
 
-        int size2 = size.x * size.y;
+        int tileCount = size.x * size.y;
         
-        float emptyAmount = score;
-
         if ( _completedSquares > ( ScoreThresholds[0] ) * 0.01)
             _starRating = 1;
         if (_completedSquares > (ScoreThresholds[1]) * 0.01)
             _starRating = 2;
-        if (size2 - nonBlank <= emptyAmount)
+        if (tileCount - nonBlank <= score)
             _starRating = 3;
 
         float timer = _timer + (_hintsUsed * _hintPenalty) + 1;
@@ -906,8 +903,7 @@ public class Puzzle : MonoBehaviour
                 IGridElement node = element.node;
                 if (node.GetType() == typeof(GridStartElement))
                 {
-                    GridElement temp = element;
-                    _startPoints.Add(temp);
+                    _startPoints.Add(element);
                 }
             }
         }
@@ -923,7 +919,7 @@ public class Puzzle : MonoBehaviour
         else if (lastTime > 4)
         {
             int penalty = Mathf.FloorToInt(TimeLimit * 0.1f);
-            _timer += (float)penalty;
+            _timer += penalty;
         }
     }
 
