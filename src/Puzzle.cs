@@ -637,7 +637,7 @@ public class Puzzle : MonoBehaviour
         if (_puzzleData.isTutorial == "hint_pop")
         {
             ScoreHolder score = StorageMediator.GetScore(data.map, data.quest, data.level);
-            if (score.score <= 0 && ParseModule.UserController.LocalUser.GameState.Hints == 3)
+            if (score.score <= 0 && ParseModule.UserController.LocalUser.GameState.Hints == Constants.INITIAL_HINTS)
                 UserInterface.System.PopupMachine.Spawn(new TutorialHintPopup(), false);
         }
     }
