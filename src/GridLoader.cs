@@ -98,7 +98,7 @@ public class GridLoader : MonoBehaviour {
 		// Done at the top so random does not get affected, code downwards needs to be the same
 		DistortPuzzle.Distort(ref puzzle);
 
-		int width = puzzle.gridSize.x*puzzle.gridSize.y;
+		int tileCount = puzzle.gridSize.x*puzzle.gridSize.y;
 
         GridSprites.Instance.InitialiseSprites(puzzle.spriteIds);
 		AudioPool.Instance.CreateEffectList(puzzle.spriteIds);
@@ -125,7 +125,7 @@ public class GridLoader : MonoBehaviour {
 		}
 
         bool isTutorial = !string.IsNullOrEmpty(puzzle.isTutorial);
-		Puzzle.Instance.InitPuzzle(puzzle, puzzle.lineData.Count, puzzle.moves, width, isTutorial, timeLimit); // lines, moves, size
+		Puzzle.Instance.InitPuzzle(puzzle, puzzle.lineData.Count, puzzle.moves, tileCount, isTutorial, timeLimit); // lines, moves, size
         
         for (int i = 0; i < puzzle.lineData.Count; i++) {
             int spriteId = puzzle.spriteIds[i];
@@ -194,19 +194,19 @@ public class GridLoader : MonoBehaviour {
 
     private void SetEmptyPoints(PuzzleData puzzle)
     {
-        int[] puz = new int[puzzle.gridSize.x * puzzle.gridSize.y];
+        int[] onLine = new int[puzzle.gridSize.x * puzzle.gridSize.y];
 
         for (int i = 0; i < puzzle.lineData.Count; i++)
         {
             for (int j = 0; j < puzzle.lineData[i].Count; j++)
             {
-                puz[TranslateIndex(puzzle.lineData[i][j], puzzle.gridSize.y)] = 1;
+                onLine[TranslateIndex(puzzle.lineData[i][j], puzzle.gridSize.y)] = 1;
             }
         }
 
-        for (int i = 0; i < puz.Length; i++)
+        for (int i = 0; i < onLine.Length; i++)
         {
-            if (puz[i] == 0)
+            if (onLine[i] == 0)
             {
                 GridNodeInitialiser.Instance.AddBlankPoint(grid[i]);
             }
@@ -218,16 +218,16 @@ public class GridLoader : MonoBehaviour {
         Dictionary<IntVector2, int> end = new Dictionary<IntVector2, int>();
         for (int z = 0; z < puzzle.lineData.Count; z++)
         {
-            IntVector2 temp = puzzle.lineData[z][puzzle.lineData[z].Count - 1];
-            if (!end.ContainsKey(temp))
+            IntVector2 endPosition = puzzle.lineData[z][puzzle.lineData[z].Count - 1];
+            if (!end.ContainsKey(endPosition))
             {
-                end.Add(temp, z);
+                end.Add(endPosition, z);
             }
             else
             {
-                GridNodeInitialiser.Instance.AddMultiEndPoint(grid[TranslateIndex(temp, puzzle.gridSize.y)], end[temp], z, puzzle.spriteIds[z]);
-                AddToEndPointList(z, grid[TranslateIndex(temp, puzzle.gridSize.y)]);
-                AddToEndPointList(end[temp], grid[TranslateIndex(temp, puzzle.gridSize.y)]);
+                GridNodeInitialiser.Instance.AddMultiEndPoint(grid[TranslateIndex(endPosition, puzzle.gridSize.y)], end[endPosition], z, puzzle.spriteIds[z]);
+                AddToEndPointList(z, grid[TranslateIndex(endPosition, puzzle.gridSize.y)]);
+                AddToEndPointList(end[endPosition], grid[TranslateIndex(endPosition, puzzle.gridSize.y)]);
             }
         }
     }
