@@ -17,13 +17,13 @@ public class GridNodeInitialiser : MonoBehaviour {
     }
 
     public void AddPoint(int id, GridElement gridPoint, IGridElement element, int spriteId) {
-        IntVector2 temp = gridPoint.node.GridPosition;
+        IntVector2 gridPosition = gridPoint.node.GridPosition;
 
         gridPoint.node = element;
         gridPoint.node.Sprite =
             gridPoint.gameObject.GetComponent<SpriteRenderer>();
 
-        gridPoint.node.GridPosition = temp;
+        gridPoint.node.GridPosition = gridPosition;
         GridStartElement startNode = element as GridStartElement;
         startNode.SpriteId = spriteId;
 
@@ -36,12 +36,12 @@ public class GridNodeInitialiser : MonoBehaviour {
 
     public void AddCollectionPoint(int id, GridElement gridPoint, IGridElement element, int spriteId)
     {
-        IntVector2 temp = gridPoint.node.GridPosition;
+        IntVector2 gridPosition = gridPoint.node.GridPosition;
         gridPoint.node = element;
         gridPoint.node.Sprite =
             gridPoint.gameObject.GetComponent<SpriteRenderer>();
 
-        gridPoint.node.GridPosition = temp;
+        gridPoint.node.GridPosition = gridPosition;
         gridPoint.node.SpriteId = spriteId;
         gridPoint.node.Init();
         gridPoint.node.LineIds[0] = id;
@@ -54,12 +54,12 @@ public class GridNodeInitialiser : MonoBehaviour {
 
     public void AddEndElement(int id, GridElement gridPoint, IGridElement element, List<GridElement> requiredPoints, int spriteId)
     {
-        IntVector2 temp = gridPoint.node.GridPosition;
+        IntVector2 gridPosition = gridPoint.node.GridPosition;
         gridPoint.node = element;
         gridPoint.node.Sprite =
             gridPoint.gameObject.GetComponent<SpriteRenderer>();
 
-        gridPoint.node.GridPosition = temp;
+        gridPoint.node.GridPosition = gridPosition;
         gridPoint.node.SpriteId = spriteId;
         
         gridPoint.node.SpritePos = gridPoint.transform;
@@ -78,7 +78,7 @@ public class GridNodeInitialiser : MonoBehaviour {
 
     public void AddMultiEndPoint(GridElement gridPoint, int id1, int id2, int spriteId)
     {
-        IntVector2 temp = gridPoint.node.GridPosition;
+        IntVector2 gridPosition = gridPoint.node.GridPosition;
         gridPoint.node = new GridMultiEndElement();
         gridPoint.node.SpriteId = spriteId;
         gridPoint.node.SpritePos = gridPoint.transform;
@@ -87,20 +87,20 @@ public class GridNodeInitialiser : MonoBehaviour {
         gridPoint.node.LineIds[1] = id2;
         gridPoint.node.Sprite =
             gridPoint.gameObject.GetComponent<SpriteRenderer>();
-        gridPoint.node.GridPosition = temp;
+        gridPoint.node.GridPosition = gridPosition;
         gridPoint.node.UpdateGraphic();
     }
 
     public void AddBlankPoint(GridElement gridPoint)
     {
-        IntVector2 temp = gridPoint.node.GridPosition;
+        IntVector2 gridPosition = gridPoint.node.GridPosition;
         gridPoint.node = new GridBlockedElement();
         gridPoint.node.SpritePos = gridPoint.transform;
         gridPoint.node.Init();
         gridPoint.node.Sprite =
             gridPoint.gameObject.GetComponent<SpriteRenderer>();
         gridPoint.node.Sprite.sprite = null;
-        gridPoint.node.GridPosition = temp;
+        gridPoint.node.GridPosition = gridPosition;
         gridPoint.node.UpdateGraphic();
     }
 
@@ -108,9 +108,9 @@ public class GridNodeInitialiser : MonoBehaviour {
     {
         GameObject bridgeLocation = Instantiate(Resources.Load<GameObject>("GameExtras/BridgeTemplate"), new Vector3(gridPoint.transform.position.x, gridPoint.transform.position.y, -1.0f), Quaternion.identity) as GameObject;
         GameObject horizontalLocation = Instantiate(Resources.Load<GameObject>("GameExtras/BridgeTemplate"), new Vector3(gridPoint.transform.position.x, gridPoint.transform.position.y, -1.5f), Quaternion.identity) as GameObject;
-        IntVector2 temp = gridPoint.node.GridPosition;
+        IntVector2 gridPosition = gridPoint.node.GridPosition;
         gridPoint.node = new GridBridgeElement();
-        gridPoint.node.GridPosition = temp;
+        gridPoint.node.GridPosition = gridPosition;
         gridPoint.node.Sprite =
             gridPoint.gameObject.GetComponent<SpriteRenderer>();
 		GridBridgeElement bridgePoint = gridPoint.node as GridBridgeElement;
@@ -122,9 +122,9 @@ public class GridNodeInitialiser : MonoBehaviour {
 
     public void AddEmptyElement(GridElement gridPoint)
     {
-        IntVector2 temp = gridPoint.node.GridPosition;
+        IntVector2 gridPosition = gridPoint.node.GridPosition;
         gridPoint.node = new GridEmptyElement();
-        gridPoint.node.GridPosition = temp;
+        gridPoint.node.GridPosition = gridPosition;
         gridPoint.node.Init();
         gridPoint.node.Sprite =
             gridPoint.gameObject.GetComponent<SpriteRenderer>();
