@@ -80,14 +80,11 @@ public class EditorGridInfo : MonoBehaviour
 			var result = new List<CollectionItem>();
 			foreach (EditorGridSquare editorGridSquare in collectionPoints)
 			{
-				CollectionItem v;
-				v = new CollectionItem
+				result.Add(new CollectionItem
 				{
 					id = editorGridSquare.lineId,
 					position = editorGridSquare.gridPosition
-				};
-
-				result.Add(v);
+				});
 			}
 
 			return result;
@@ -459,54 +456,54 @@ public class EditorGridInfo : MonoBehaviour
 
         if(previousSquare)
         {
-            var intVar = new IntVector2(currentSquare.gridPosition.x - 1, currentSquare.gridPosition.y);
-            if (intVar.x >= 0 && intVar != previousSquare.gridPosition)
+            var neighbour = new IntVector2(currentSquare.gridPosition.x - 1, currentSquare.gridPosition.y);
+            if (neighbour.x >= 0 && neighbour != previousSquare.gridPosition)
             {
-                possibleSquares.Add(intVar);
+                possibleSquares.Add(neighbour);
             }
 
-            intVar = new IntVector2(currentSquare.gridPosition.x + 1, currentSquare.gridPosition.y);
-            if (intVar.x <= Grid.GridSize.x - 1 && intVar != previousSquare.gridPosition)
+            neighbour = new IntVector2(currentSquare.gridPosition.x + 1, currentSquare.gridPosition.y);
+            if (neighbour.x <= Grid.GridSize.x - 1 && neighbour != previousSquare.gridPosition)
             {
-                possibleSquares.Add(intVar);
+                possibleSquares.Add(neighbour);
             }
 
-            intVar = new IntVector2(currentSquare.gridPosition.x, currentSquare.gridPosition.y - 1);
-            if (intVar.y >= 0 && intVar != previousSquare.gridPosition)
+            neighbour = new IntVector2(currentSquare.gridPosition.x, currentSquare.gridPosition.y - 1);
+            if (neighbour.y >= 0 && neighbour != previousSquare.gridPosition)
             {
-                possibleSquares.Add(intVar);
+                possibleSquares.Add(neighbour);
             }
 
-            intVar = new IntVector2(currentSquare.gridPosition.x, currentSquare.gridPosition.y + 1);
-            if (intVar.y <= Grid.GridSize.y - 1 && intVar != previousSquare.gridPosition)
+            neighbour = new IntVector2(currentSquare.gridPosition.x, currentSquare.gridPosition.y + 1);
+            if (neighbour.y <= Grid.GridSize.y - 1 && neighbour != previousSquare.gridPosition)
             {
-                possibleSquares.Add(intVar);
+                possibleSquares.Add(neighbour);
             }
         }
 		else
 		{
-			var intVar = new IntVector2(currentSquare.gridPosition.x - 1, currentSquare.gridPosition.y);
-			if (intVar.x >= 0 )
+			var neighbour = new IntVector2(currentSquare.gridPosition.x - 1, currentSquare.gridPosition.y);
+			if (neighbour.x >= 0 )
 			{
-				possibleSquares.Add(intVar);
+				possibleSquares.Add(neighbour);
 			}
 
-			intVar = new IntVector2(currentSquare.gridPosition.x + 1, currentSquare.gridPosition.y);
-			if (intVar.x <= Grid.GridSize.x - 1 )
+			neighbour = new IntVector2(currentSquare.gridPosition.x + 1, currentSquare.gridPosition.y);
+			if (neighbour.x <= Grid.GridSize.x - 1 )
 			{
-				possibleSquares.Add(intVar);
+				possibleSquares.Add(neighbour);
 			}
 
-			intVar = new IntVector2(currentSquare.gridPosition.x, currentSquare.gridPosition.y - 1);
-			if (intVar.y >= 0 )
+			neighbour = new IntVector2(currentSquare.gridPosition.x, currentSquare.gridPosition.y - 1);
+			if (neighbour.y >= 0 )
 			{
-				possibleSquares.Add(intVar);
+				possibleSquares.Add(neighbour);
 			}
 
-			intVar = new IntVector2(currentSquare.gridPosition.x, currentSquare.gridPosition.y + 1);
-			if (intVar.y <= Grid.GridSize.y - 1 )
+			neighbour = new IntVector2(currentSquare.gridPosition.x, currentSquare.gridPosition.y + 1);
+			if (neighbour.y <= Grid.GridSize.y - 1 )
 			{
-				possibleSquares.Add(intVar);
+				possibleSquares.Add(neighbour);
 			}			
 		}
 
