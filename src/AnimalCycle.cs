@@ -62,9 +62,8 @@ public class AnimalCycle : MonoBehaviour
 
         animals[_index].SetActive(true);
 
-        Transform talBase = baseMarkers[baseIndex].transform;
-        animalParent.localPosition = talBase.localPosition;
-        animalParent.localPosition = talBase.localPosition;
+        Transform baseMarker = baseMarkers[baseIndex].transform;
+        animalParent.localPosition = baseMarker.localPosition;
     }
 
     public void UpdateAnimal(int index)
@@ -81,9 +80,8 @@ public class AnimalCycle : MonoBehaviour
         baseIndex %= bases.Length;
         bases[baseIndex].SetActive(true);
 
-        Transform talBase = baseMarkers[baseIndex].transform;
-        animalParent.localPosition = talBase.localPosition;
-        animalParent.localPosition = talBase.localPosition;
+        Transform baseMarker = baseMarkers[baseIndex].transform;
+        animalParent.localPosition = baseMarker.localPosition;
     }
 
     private void OnMouseDown()
@@ -120,10 +118,10 @@ public class AnimalCycle : MonoBehaviour
     {
         Debug.Log("About to play legacy animation");
         anim.CrossFade("Home");
-        StartCoroutine(ResumeIde(anim));
+        StartCoroutine(ResumeIdle(anim));
     }
 
-    private IEnumerator ResumeIde(Animation anim)
+    private IEnumerator ResumeIdle(Animation anim)
     {
         while (anim.isPlaying)
         {
