@@ -171,14 +171,12 @@ public class GridHorizontalBridge : IGridElement
 
     public bool CheckSelfCollision(GridElement element)
     {
-        var check = (TileInputs[0] != null && TileOutputs[0] != null && element.node.GetCurrentLineID() == this.LineIds[0]);
-        return check;
+        return (TileInputs[0] != null && TileOutputs[0] != null && element.node.GetCurrentLineID() == this.LineIds[0]);
     }
 
     public bool CheckOtherCollision(GridElement element)
     {
-        var check = (TileInputs[0] != null && element.node.GetCurrentLineID() != this.LineIds[0]);
-        return check;
+        return (TileInputs[0] != null && element.node.GetCurrentLineID() != this.LineIds[0]);
     }
 
     /// <summary>

@@ -186,7 +186,7 @@ public class GridStartElement : IGridElement
         Sprite.sprite = GridSprites.Instance.GetSprite(SpriteId, SpriteDefinitions.SpriteTypes.Source);
         TileInputs[0] = null;
         TileOutputs[0] = null;
-        var t = GridSprites.Instance.GetSprite(SpriteId, SpriteDefinitions.SpriteTypes.Source);
+        GridSprites.Instance.GetSprite(SpriteId, SpriteDefinitions.SpriteTypes.Source);
     }
     /// <summary>
     /// Reset all inputs back into the start element

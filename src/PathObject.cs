@@ -90,8 +90,7 @@ public class PathObject : MonoBehaviour
     {
         _movementActive = true;
         var element = _pathQue.Dequeue();
-		var movePos = new Vector3();
-		movePos = element.transform.position;
+		var movePos = element.transform.position;
 
         if (element.node.GetType() == typeof(GridBridgeElement))
         {
