@@ -272,9 +272,9 @@ public class GameControl : UiControl
 		Puzzle.Instance.EmptyChanged -= UpdateBar;
 	}
 
-	public void ShowTapToContinue(bool dir)
+	public void ShowTapToContinue(bool show)
 	{
-		_tapToContinue.SetActive(dir);
+		_tapToContinue.SetActive(show);
 	}
 
 	public void HideUi(bool hide = true)

@@ -48,8 +48,8 @@ public class GoblinTimer : MonoBehaviour {
         goblin.transform.localScale = new Vector3(camScale, camScale, camScale);
 
         float worldY = -2.57f; //This is a value tuned from unity.
-        float temp = (5 - Grid.GridSize.y) * 0.25f; //(NormalGameSize - CurrentGameSize) * 0.25f. This will calculate how much to offset the goblin. 0.25 is the grid size.
-        worldY = temp + worldY;
+        float gridOffset = (5 - Grid.GridSize.y) * 0.25f; //(NormalGameSize - CurrentGameSize) * 0.25f. This will calculate how much to offset the goblin. 0.25 is the grid size.
+        worldY = gridOffset + worldY;
 
         Vector3 worldPoint = new Vector3(0, worldY, -3);
         goblin.transform.position = worldPoint;
