@@ -5,7 +5,7 @@ public class GridPickup : MonoBehaviour
 {
 	public IGridPickup node;
     private SpriteRenderer sprite;
-	private float _duration;
+	private float _timeRemaining;
     
 	public void Init (GridElement element, IGridPickup pickup, float time)
 	{
@@ -29,7 +29,7 @@ public class GridPickup : MonoBehaviour
 
     public float TimeRemaining()
     {
-        return _duration;
+        return _timeRemaining;
     }
 
     private IEnumerator DurationTimer(float duration)
@@ -40,7 +40,7 @@ public class GridPickup : MonoBehaviour
         while (duration > 0)
         {
             duration -= Time.deltaTime;
-            _duration = duration;
+            _timeRemaining = duration;
 
             newColor.a -= rate * Time.deltaTime;
             sprite.color = newColor;
