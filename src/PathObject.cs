@@ -109,17 +109,17 @@ public class PathObject : MonoBehaviour
 
             if (inputPosition == TilePosition.Above || inputPosition == TilePosition.Below)
             {
-                var _belowTile = Grid.Get(element.node.GridPosition.x, element.node.GridPosition.y + 1);
-                var _aboveTile = Grid.Get(element.node.GridPosition.x, element.node.GridPosition.y - 1);
+                var belowTile = Grid.Get(element.node.GridPosition.x, element.node.GridPosition.y + 1);
+                var aboveTile = Grid.Get(element.node.GridPosition.x, element.node.GridPosition.y - 1);
 
                 if (inputPosition == TilePosition.Above)
                 {
-                    SetBridgeDepth(false, _belowTile);
+                    SetBridgeDepth(false, belowTile);
                 }
 
                 if (inputPosition == TilePosition.Below)
                 {
-                    SetBridgeDepth(false, _aboveTile);
+                    SetBridgeDepth(false, aboveTile);
                 }
             }
         }
@@ -219,17 +219,17 @@ public class PathObject : MonoBehaviour
 
             if (inputPosition == TilePosition.Above || inputPosition == TilePosition.Below)
             {
-                var _belowTile = Grid.Get(element.node.GridPosition.x, element.node.GridPosition.y + 1);
-                var _aboveTile = Grid.Get(element.node.GridPosition.x, element.node.GridPosition.y - 1);
+                var belowTile = Grid.Get(element.node.GridPosition.x, element.node.GridPosition.y + 1);
+                var aboveTile = Grid.Get(element.node.GridPosition.x, element.node.GridPosition.y - 1);
 
                 if (inputPosition == TilePosition.Above)
                 {
-                    SetBridgeDepth(false, _belowTile);
+                    SetBridgeDepth(false, belowTile);
                 }
 
                 if (inputPosition == TilePosition.Below)
                 {
-                    SetBridgeDepth(false, _aboveTile);
+                    SetBridgeDepth(false, aboveTile);
                 }
             }
         }

@@ -58,10 +58,10 @@ public class Pickups : MonoBehaviour
 		{
 			for (int y = 0; y < gridSize.y; y++)
 			{
-				GridElement Element = Grid.Get(x, y);
-				if (Element.node.GetType() == typeof(GridEmptyElement))
+				GridElement element = Grid.Get(x, y);
+				if (element.node.GetType() == typeof(GridEmptyElement))
 				{
-					emptyElements.Add(Element);
+					emptyElements.Add(element);
 				}
 			}
 		}
