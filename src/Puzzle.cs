@@ -178,8 +178,7 @@ public class Puzzle : MonoBehaviour
 
 		UpdateMovesText();
 		StartCoroutine(CheckintroStatus());
-		float stage = (float) requiredPoints;
-		pitchJump = 0.5f / stage;
+		pitchJump = 0.5f / requiredPoints;
 		TuteLevel = isTuteLevel;
 
 		_hintsUsed = 0;
@@ -281,8 +280,8 @@ public class Puzzle : MonoBehaviour
     public float GetEmptyAmount()
     {
         IntVector2 size = Grid.GridSize;
-        int countTo = 0;
-        int countFrom = 0;
+        int emptyTiles = 0;
+        int filledTiles = 0;
         
         for (int x = 0; x < size.x; x++)
         {
@@ -291,23 +290,23 @@ public class Puzzle : MonoBehaviour
                 IGridElement element = Grid.Get( x, y ).node;
                 if (element.GetType() == typeof(GridEmptyElement))
                 {
-                    countTo++;
-                    GridEmptyElement element2 = element as GridEmptyElement;
-                    if (element2 != null && element2.CompletedElement)
-                        countFrom++;
+                    emptyTiles++;
+                    GridEmptyElement emptyElement = element as GridEmptyElement;
+                    if (emptyElement != null && emptyElement.CompletedElement)
+                        filledTiles++;
                 }
             }
         }
 
-        _completedSquares = (float)countFrom / countTo;
-        return (float)countFrom / countTo;
+        _completedSquares = (float)filledTiles / emptyTiles;
+        return (float)filledTiles / emptyTiles;
     }
 
     private TileFilled GetTileFillData()
     {
         IntVector2 size = Grid.GridSize;
-        int countTo = 0;
-        int countFrom = 0;
+        int emptyTiles = 0;
+        int filledTiles = 0;
 
         for (int x = 0; x < size.x; x++)
         {
@@ -316,15 +315,15 @@ public class Puzzle : MonoBehaviour
                 IGridElement element = Grid.Get(x, y).node;
                 if (element.GetType() == typeof(GridEmptyElement))
                 {
-                    countTo++;
-                    GridEmptyElement element2 = element as GridEmptyElement;
-                    if (element2 != null && element2.CompletedElement)
-                        countFrom++;
+                    emptyTiles++;
+                    GridEmptyElement emptyElement = element as GridEmptyElement;
+                    if (emptyElement != null && emptyElement.CompletedElement)
+                        filledTiles++;
                 }
             }
         }
 
-        return new TileFilled() {filled = countFrom, required = countTo};
+        return new TileFilled() {filled = filledTiles, required = emptyTiles};
     }
 
     public void HaltGoblinTimer()
@@ -638,7 +637,7 @@ public class Puzzle : MonoBehaviour
         if (_puzzleData.isTutorial == "hint_pop")
         {
             ScoreHolder score = StorageMediator.GetScore(data.map, data.quest, data.level);
-            if (score.score <= 0 && ParseModule.UserController.LocalUser.GameState.Hints == 3)
+            if (score.score <= 0 && ParseModule.UserController.LocalUser.GameState.Hints == Constants.INITIAL_HINTS)
                 UserInterface.System.PopupMachine.Spawn(new TutorialHintPopup(), false);
         }
     }
@@ -704,15 +703,13 @@ public class Puzzle : MonoBehaviour
         foreach (int i in _lineLengths)
             score += i;
 
-        int size2 = size.x * size.y;
+        int tileCount = size.x * size.y;
         
-        float emptyAmount = score;
-
         if ( _completedSquares > ( ScoreThresholds[0] ) * 0.01)
             _starRating = 1;
         if (_completedSquares > (ScoreThresholds[1]) * 0.01)
             _starRating = 2;
-        if (size2 - nonBlank <= emptyAmount)
+        if (tileCount - nonBlank <= score)
             _starRating = 3;
 
         float timer = _timer + (_hintsUsed * _hintPenalty) + 1;
@@ -736,8 +733,8 @@ public class Puzzle : MonoBehaviour
         {
             case "GridEmptyElement":
             case "GridCollectionElement":
-                var element2 = element.node as GridEmptyElement;
-                if (element2 != null && element2.CompletedElement)
+                var emptyElement = element.node as GridEmptyElement;
+                if (emptyElement != null && emptyElement.CompletedElement)
                     _lineLengths[element.node.GetCurrentLineID()] += 1;
                 break;
         }
@@ -906,8 +903,7 @@ public class Puzzle : MonoBehaviour
                 IGridElement node = element.node;
                 if (node.GetType() == typeof(GridStartElement))
                 {
-                    GridElement temp = element;
-                    _startPoints.Add(temp);
+                    _startPoints.Add(element);
                 }
             }
         }
@@ -923,7 +919,7 @@ public class Puzzle : MonoBehaviour
         else if (lastTime > 4)
         {
             int penalty = Mathf.FloorToInt(TimeLimit * 0.1f);
-            _timer += (float)penalty;
+            _timer += penalty;
         }
     }
 
