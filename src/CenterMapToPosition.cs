@@ -78,10 +78,10 @@ public class CenterMapToPosition : MonoBehaviour {
         while (p < 1) {
             // Mathf.Lerp clamps p, so the final frame sets the alpha exactly to the target.
             p = (Time.time - startTime) / 0.5f;
-            float a = Mathf.Lerp(from, to, p);
-            Color newAlpha = button.color;
-            newAlpha.a = a;
-            button.color = newAlpha;
+            float alpha = Mathf.Lerp(from, to, p);
+            Color color = button.color;
+            color.a = alpha;
+            button.color = color;
             yield return null;
         }
     }

@@ -67,11 +67,11 @@ public class FitMapToScreen : MonoBehaviour {
         // Mathf.Lerp clamps t, so aspects up to 0.75 keep the initial height and wider screens
         // lower the camera. An aspect of 1.5 gives t 0.5 and half the initial height.
         float t = _MINIMUM_PORTRAIT_ASPECT_RATIO / aspectRatio;
-        float delTaY = transform.position.y;
+        float currentY = transform.position.y;
         float destY = Mathf.Lerp(0, initialCameraPosition.y, t);
         // Shifting z by the change in DetermineCamZ keeps fixed the spot where the lower edge of
         // the view meets the plane y = 0.
-        float delZ = DetermineCamZ(delTaY) - DetermineCamZ(destY);
+        float delZ = DetermineCamZ(currentY) - DetermineCamZ(destY);
         Vector3 dest = transform.position;
 
         dest.y = destY;
@@ -86,9 +86,9 @@ public class FitMapToScreen : MonoBehaviour {
     private float DetermineCamZ(float y) {
         // This is the angle from straight down to the view's lower edge. Its tangent times the
         // height gives the horizontal distance to where that edge meets y = 0.
-        float halfFov = (90 - transform.localEulerAngles.x - GetComponent<Camera>().fieldOfView / 2);
+        float edgeAngle = (90 - transform.localEulerAngles.x - GetComponent<Camera>().fieldOfView / 2);
 
-        return Mathf.Tan(-halfFov * Mathf.Deg2Rad) * y;
+        return Mathf.Tan(-edgeAngle * Mathf.Deg2Rad) * y;
     }
 
 }

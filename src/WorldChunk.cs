@@ -79,9 +79,9 @@ public class WorldChunk : MonoBehaviour
         var today = (int)(DateTime.Now.Date.Ticks / TimeSpan.TicksPerDay);
         var chestResource = Resources.Load<GameObject>("Chest");
 
-        var m = chestMarkers[chestIndex];
-        var s = Instantiate(chestResource, m.position, m.rotation) as GameObject;
-        var treasureChest = s.GetComponent<TreasureChest>();
+        var marker = chestMarkers[chestIndex];
+        var chest = Instantiate(chestResource, marker.position, marker.rotation) as GameObject;
+        var treasureChest = chest.GetComponent<TreasureChest>();
         if (treasureChest == null)
         {
             Debug.LogError("Chest in resources doesn't have script TreasureChest attached");

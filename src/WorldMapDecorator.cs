@@ -189,8 +189,7 @@ public class WorldMapDecorator : MonoBehaviour
                 icon.AddComponent<MarkerGroup>();
             }
 
-            var icon2 = _markersPerQuest[quest][0].gameObject;
-            MarkerGroup group = icon2.GetComponent<MarkerGroup>();
+            MarkerGroup group = _markersPerQuest[quest][0].GetComponent<MarkerGroup>();
             if (group != null)
             {
                 group.AddMarkers(marker);
@@ -219,11 +218,11 @@ public class WorldMapDecorator : MonoBehaviour
 
         // The marker is recorded before placement so that OffsetMarker can find its stack index.
         RecordMarker(player.Progress, marker);
-        SocialNetwork.Service.RetrieveProfilePicture(player.User.Id, (result, d) =>
+        SocialNetwork.Service.RetrieveProfilePicture(player.User.Id, (result, texture) =>
         {
             if (sRenderer && result.Succeeded)
             {
-                sRenderer.sprite = d.SpriteFromTexture();
+                sRenderer.sprite = texture.SpriteFromTexture();
             }
         });
         return marker;
@@ -295,11 +294,11 @@ public class WorldMapDecorator : MonoBehaviour
     /// Ties count as highest, because only a strictly higher friend average returns false. With no
     /// friends, every checked quest is crowned.
     /// </summary>
-    bool UserHighestScore(ISocialPlayer user, int map, int questsToAvg)
+    bool UserHighestScore(ISocialPlayer user, int map, int quest)
     {
         for (int j = 0; j < _friends.Count; j++)
         {
-            if (user.GetLevelAverage(map, questsToAvg) < _friends[j].GetLevelAverage(map, questsToAvg))
+            if (user.GetLevelAverage(map, quest) < _friends[j].GetLevelAverage(map, quest))
                 return false;
         }
 
