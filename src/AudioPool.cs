@@ -696,13 +696,13 @@ public class AudioPool : MonoBehaviour
   /// <summary>
   /// Plays audio then unmutes the music after its length
   /// </summary>
-  private IEnumerator BestiaryUnlock(bool setUnmute)
+  private IEnumerator BestiaryUnlock(bool wasMuted)
   {
     PlaySound(Clips.animalAdded);
     // Waiting one second less than the clip's length brings the music back just before the unlock
     // sound ends.
     yield return new WaitForSeconds(Clips.animalAdded.length - 1f);
-    if(!setUnmute)
+    if(!wasMuted)
     {
       MusicMuted = false;
     }
@@ -713,12 +713,12 @@ public class AudioPool : MonoBehaviour
     // The player's own mute setting is remembered, and the music is unmuted afterwards only if it
     // was playing before; the temporary mute is still written to PlayerPrefs through the
     // MusicMuted setter.
-    bool setUnmute = MusicMuted;
+    bool wasMuted = MusicMuted;
     if(!MusicMuted)
     {
       MusicMuted = true;
     }
-    StartCoroutine(BestiaryUnlock(setUnmute));
+    StartCoroutine(BestiaryUnlock(wasMuted));
   }
 
 	#endregion // Goblin Audio

@@ -34,8 +34,8 @@ public static class BestiaryMediator {
         int notified = BestiaryMediator.StarsNotified;
         int star = BestiaryMediator.StarsOwned;
         int newAmount = 0;
-        for (int c = 0, category = BestiaryData.GetCategoryCount(); c < category; c++) {
-            for (int i = 0, entry = BestiaryData.GetEntryCount(c); i < entry; i++) {
+        for (int c = 0, categoryCount = BestiaryData.GetCategoryCount(); c < categoryCount; c++) {
+            for (int i = 0, entryCount = BestiaryData.GetEntryCount(c); i < entryCount; i++) {
                 var cEntry = BestiaryData.GetEntry(c, i);
                 if (cEntry.starRequirement > notified && cEntry.starRequirement <= star) {
                     newAmount += 1;

@@ -82,9 +82,9 @@ public class RoadblockLosePopupControl : AnimatedPopupControl
 		base.StartCoroutine(this.RetryCoroutine(delegate
 		{
 			base.Close();
-			int num = MapConstants.GlobalPuzzleNumber(this._data.map, this._data.quest, this._data.level);
-			AnalyticsEventHandler.levelReset.FireEvent(num);
-			LevelAnalytics.SaveRetryHit(num);
+			int puzzleNumber = MapConstants.GlobalPuzzleNumber(this._data.map, this._data.quest, this._data.level);
+			AnalyticsEventHandler.levelReset.FireEvent(puzzleNumber);
+			LevelAnalytics.SaveRetryHit(puzzleNumber);
 			StateMachine.LoadNewState(new GameState(this._data));
 		}));
 	}

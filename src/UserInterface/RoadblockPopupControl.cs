@@ -142,8 +142,8 @@ namespace UserInterface
 			{
 				return;
 			}
-			int num = Mathf.Min(this._icons.Length, rbFriendIDs.Count);
-			for (int i = 0; i < num; i++)
+			int shown = Mathf.Min(this._icons.Length, rbFriendIDs.Count);
+			for (int i = 0; i < shown; i++)
 			{
 				if (rbFriendIDs[i] == "Quest")
 				{
@@ -151,12 +151,12 @@ namespace UserInterface
 				}
 				else
 				{
-					this.AsssignFriendPic(this._icons[i], rbFriendIDs[i]);
+					this.AssignFriendPic(this._icons[i], rbFriendIDs[i]);
 				}
 			}
 		}
 
-		private void AsssignFriendPic(Image icon, string id)
+		private void AssignFriendPic(Image icon, string id)
 		{
 			SocialNetwork.Service.RetrieveProfilePicture(id, delegate(Result result, Texture2D texture)
 			{
