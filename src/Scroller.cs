@@ -138,7 +138,7 @@ public class Scroller : MonoBehaviour {
 	#endregion
 	#region Main Code
 
-	private void CalculateIntertia() {
+	private void CalculateInertia() {
 		_inertia = CalculateVelocity() * inertiaMultiplier;
 	}
 
@@ -178,7 +178,7 @@ public class Scroller : MonoBehaviour {
 				_progression = 1; 
 			}
 		}
-		content.anchoredPosition = (Vector2)new Vector3(content.anchoredPosition.x, newPos, 0 );
+		content.anchoredPosition = new Vector3(content.anchoredPosition.x, newPos, 0 );
 
 		// Reaching the end clears the inertia, so Update stops calling ApplyInertia.
 		if (_progression == 1) { 
@@ -213,7 +213,7 @@ public class Scroller : MonoBehaviour {
 		_progression		= Mathf.Clamp((Time.time - _startTime) / _RETURN_DURATION, 0f, 1f);
 		float newPos		= Mathf.Lerp(_initalPos, _targetPos, returnCurve.Evaluate(_progression));
 
-		content.anchoredPosition = (Vector2)new Vector3(content.anchoredPosition.x, newPos, 0 );
+		content.anchoredPosition = new Vector3(content.anchoredPosition.x, newPos, 0 );
 
 		if (_progression == 1) { 
 			_progression		= 0;
@@ -245,11 +245,11 @@ public class Scroller : MonoBehaviour {
 	/// Returns the distance past the nearer edge; inside the bounds the result is zero or negative.
 	/// </summary>
 	private float OutsideBoundDistance(float offset = 0) {
-		float width = content.anchoredPosition.y + offset;
-		if (width < _contentBounds.x) {
-			return _contentBounds.x - width;
+		float contentPos = content.anchoredPosition.y + offset;
+		if (contentPos < _contentBounds.x) {
+			return _contentBounds.x - contentPos;
 		} else {
-			return width - _contentBounds.y;
+			return contentPos - _contentBounds.y;
 		}
 	}
 
@@ -360,7 +360,7 @@ public class Scroller : MonoBehaviour {
 		// Content that fits inside the bounds gets no drag, inertia or return.
 		if (!CanScroll || _contentHeight < _boundsHeight) { return; }
 
-		float _mouseMovement = 0;
+		float mouseMovement = 0;
 		bool dragged = false;
 
 		// On mouse down, notice location and stop any movement
@@ -376,7 +376,7 @@ public class Scroller : MonoBehaviour {
 			// A release counts as a flick only past the tap threshold; releasing out of bounds
 			// leaves no inertia, so the return lerp takes over.
 			if (Mathf.Abs(_mouseDownPos - Input.mousePosition.y) > (_TAP_THRESHOLD * Screen.height)) { 
-				CalculateIntertia();
+				CalculateInertia();
 			}
 		}
 		
@@ -406,7 +406,7 @@ public class Scroller : MonoBehaviour {
 						}
 					}
 				}
-				_mouseMovement					= worldOffset;
+				mouseMovement					= worldOffset;
 				
 				// worldOffset is in world units, so it moves content.position rather than
 				// anchoredPosition.
@@ -437,7 +437,7 @@ public class Scroller : MonoBehaviour {
 		if(Input.GetMouseButton(0)) {
 			// A sample is pushed every held frame, including zero when the pointer is still, so
 			// pausing before release drains the velocity.
-			UpdateVelocitySamples(_mouseMovement);
+			UpdateVelocitySamples(mouseMovement);
 		}
 	}
 	#endregion

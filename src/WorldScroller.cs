@@ -179,7 +179,7 @@ public class WorldScroller : MonoBehaviour {
 
     if (Input.GetMouseButtonUp(0)) {
       if (Mathf.Abs(_mouseDownPos - Input.mousePosition.y) > _TAP_THRESHOLD * Screen.height) {
-        CalculateIntertia();
+        CalculateInertia();
       }
     }
 
@@ -207,7 +207,7 @@ public class WorldScroller : MonoBehaviour {
     _velocitySamples[0] = sample;
   }
 
-  void CalculateIntertia() {
+  void CalculateInertia() {
     _inertia = CalculateVelocity() * -inertiaMultiplier;
   }
 
