@@ -22,7 +22,7 @@ public abstract class PreloadablePopup<T> : Popup where T : PopupControl
 		}
 
 		SpawnedUi = PreloadedUi.gameObject;
-		SpawnedControl = PreloadedUi as PopupControl;
+		SpawnedControl = PreloadedUi;
 
 		if (SpawnedControl == null)
 		{

@@ -56,7 +56,7 @@ namespace UserInterface.System
 				}
 
 				GameObject getRes = Resources.Load<GameObject>("MainUiCanvas");
-				GameObject getSpawn = GameObject.Instantiate(getRes) as GameObject;
+				GameObject getSpawn = GameObject.Instantiate(getRes);
 
 				if (getSpawn == null)
 				{
@@ -236,7 +236,7 @@ namespace UserInterface.System
 			}
 
 			// Create the object
-			GameObject newObject = MonoBehaviour.Instantiate(toAdd) as GameObject;
+			GameObject newObject = MonoBehaviour.Instantiate(toAdd);
 			if (newObject == null)
 			{
 				return null;
