@@ -23,8 +23,8 @@ public class RoadblockUpdater : MonoBehaviour
             yield return null;
             // Three or more completed roadblock quests or helping friends unlock the roadblock on
             // load.
-            if (ParseModule.GameStateController.GameState.RbQuestsCompleted >= 3 ||
-                ParseModule.GameStateController.GameState.RbFriendIDs.Count >= 3)
+            if (ParseModule.GameStateController.GameState.RbQuestsCompleted >= MapConstants.ROADBLOCK_PUZZLES ||
+                ParseModule.GameStateController.GameState.RbFriendIDs.Count >= MapConstants.ROADBLOCK_PUZZLES)
             {
                 UnlockRoadBlock();
             }
@@ -50,7 +50,7 @@ public class RoadblockUpdater : MonoBehaviour
 
     void UpdateRoadBlockPictures()
     {
-        if (ParseModule.GameStateController.GameState.RbFriendIDs.Count >= 3)
+        if (ParseModule.GameStateController.GameState.RbFriendIDs.Count >= MapConstants.ROADBLOCK_PUZZLES)
         {
             // The unlock is deferred until no popup is showing, so it never plays underneath an
             // open popup; further help meanwhile queues no second unlock.

@@ -107,7 +107,7 @@ namespace UserInterface
 					GameStateController.UpdateCompletedQuests(null);
 					GameStateController.SetGateTimer(true, null);
 					GameStateController.UpdateFriendIDs("Quest", null);
-					if (GameStateController.GameState.RbFriendIDs.Count >= 3)
+					if (GameStateController.GameState.RbFriendIDs.Count >= MapConstants.ROADBLOCK_PUZZLES)
 					{
 						base.Close();
 					}
