@@ -53,13 +53,13 @@ public class CloudBox : MonoBehaviour {
         // Places one cloud per spacing step out to the zone length. A length of 6 and spacing of
         // 2.5 put clouds at offsets 0, 2.5 and 5.
         while (z < cloudZoneLength) {
-            GameObject p = cloudPrefabs[UnityEngine.Random.Range(0, cloudPrefabs.Length)];
-            GameObject g = Instantiate(p);
-            g.transform.parent = transform;
-            Cloud c = g.GetComponent<Cloud>();
-            _clouds.Add(c);
+            GameObject prefab = cloudPrefabs[UnityEngine.Random.Range(0, cloudPrefabs.Length)];
+            GameObject cloudObject = Instantiate(prefab);
+            cloudObject.transform.parent = transform;
+            Cloud cloud = cloudObject.GetComponent<Cloud>();
+            _clouds.Add(cloud);
 
-            c.RandomSpawn(cloudZoneWidth, cam.transform.position.z + z);
+            cloud.RandomSpawn(cloudZoneWidth, cam.transform.position.z + z);
             z += spacing;
         }
     }
