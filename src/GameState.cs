@@ -163,11 +163,11 @@ public class GameState : UiState
 				ParseModule.GameStateController.UpdateFriendIDs("Quest", null);
 				ParseModule.GameStateController.UpdateQuestCompletedTime(null);
 
-				SendAnalyticsData(data, -ParseModule.GameStateController.GameState.RbQuestsCompleted - (ParseModule.GameStateController.GameState.RoadblocksCompleted * 3));
+				SendAnalyticsData(data, -ParseModule.GameStateController.GameState.RbQuestsCompleted - (ParseModule.GameStateController.GameState.RoadblocksCompleted * MapConstants.ROADBLOCK_PUZZLES));
 
 				PopupMachine.Spawn(new RoadblockWinPopup(() =>
 				{
-					if (ParseModule.GameStateController.GameState.RbFriendIDs.Count < 3)
+					if (ParseModule.GameStateController.GameState.RbFriendIDs.Count < MapConstants.ROADBLOCK_PUZZLES)
 						StateMachine.LoadNewState(new MapState(true, _levelData));
 					else
 						StateMachine.LoadNewState(new MapState(false));
